@@ -1,0 +1,9 @@
+using PC;
+using UnityEngine;
+
+/// <summary>
+/// Carries no members.
+/// </summary>
+public class CPushHoomanOnCollision : MonoBehaviour
+{
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class pcMall_HideWall : MonoBehaviour
+{
+    private void Start()
+    {
+        _Player = FindObjectOfType<pcPlayer>();
+        _OriginalScale = transform.localScale;
+    }
+
+    void Update()
+    {
+        CheckPlayerPosition();
+    }
+
+    private void CheckPlayerPosition()
+    {
+        Vector3 wantedScale = _OriginalScale;
+
+        // Wall shrinks in height while the player is on its +X side and grows back otherwise.
+        if (_Player.transform.position.x > transform.position.x)
+        {
+            wantedScale = new Vector3(_OriginalScale.x, _OriginalScale.y * _ShrinkSize, _OriginalScale.z);
+        }
+
+        // 1 - pow(speed, dt) with speed > 1 gives a negative factor that Lerp clamps to 0, so the
+        // default 2 never changes the scale; values between 0 and 1 give frame-rate independent
+        // smoothing.
+        transform.localScale = Vector3.Lerp(transform.localScale, wantedScale, 1.0f - Mathf.Pow(_ScaleSpeed, Time.deltaTime));
+    }
+
+    private pcPlayer _Player;
+    private Vector3 _OriginalScale;
+
+    public float _ScaleSpeed = 2;
+    public float _ShrinkSize = 0.2f;
+}
