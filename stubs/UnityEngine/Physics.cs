@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine (physics module).
+namespace UnityEngine
+{
+	public static class Physics
+	{
+		internal static void Simulate(float inStep) { }
+		internal static void ResetState() { }
+	}
+}

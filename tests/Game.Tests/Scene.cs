@@ -1,0 +1,27 @@
+// Shared test setup: the engine stand-in is static, so tests run one at a time, each on a fresh engine.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class EngineTest : IDisposable
+{
+	protected EngineTest()
+	{
+		Stub.Reset();
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+	}
+
+	public virtual void Dispose() => Stub.Reset();
+
+	/// <summary>Loads an empty scene named inName, or one built by inBuild, as the player loads a scene file.</summary>
+	protected static void Begin(string inName, Action inBuild = null)
+	{
+		Stub.RegisterScene(inName, inBuild ?? (() => { }));
+		Stub.Begin(inName);
+	}
+
+	protected static string ActiveScene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+}
