@@ -6,4 +6,9 @@ namespace UnityEngine
 		internal static void Simulate(float inStep) { }
 		internal static void ResetState() { }
 	}
+
+	public struct LayerMask { }
+	public struct RaycastHit { }
+	public class Collider : Component { }
+	public class Rigidbody : Component { }
 }

@@ -1,0 +1,5 @@
+// Stand-in for UnityEngine (audio module).
+namespace UnityEngine
+{
+	public sealed class AudioClip : Object { }
+}
