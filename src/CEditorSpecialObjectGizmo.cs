@@ -1,5 +1,4 @@
 using UnityEngine;
-using pcFR;
 using PC;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using K;
-using pcFR;
 using PC;
 
 /// <summary>

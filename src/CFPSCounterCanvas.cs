@@ -77,7 +77,7 @@ public class CFPSCounterCanvas : MonoBehaviour
 
 	void Update()
 	{
-		if ( pcFR.pcEngineObject.ShouldAllowCheats() && Input.GetKeyUp(KeyCode.F11))
+		if ( pcEngineObject.ShouldAllowCheats() && Input.GetKeyUp(KeyCode.F11))
 		{
 			SetVisible(!_IsShowing);
 		}

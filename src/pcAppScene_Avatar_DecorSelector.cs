@@ -1,6 +1,5 @@
 using K;
 using PC;
-using PL.Config;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -190,9 +189,9 @@ public class pcAppScene_Avatar_DecorSelector : MonoBehaviour
 
             // Coins are deducted only when the balance covers the whole cost, so the balance never
             // goes negative here.
-            if (PC.pcPersistentData.Instance._Cash >= cost)
+            if (pcPersistentData.Instance._Cash >= cost)
             {
-                PC.pcPersistentData.Instance._Cash -= cost;
+                pcPersistentData.Instance._Cash -= cost;
                 _DecorManager.UnlockDecor(_CurrentSelected.GetDecorID());
                 _DecorManager.SetEquippedDecor(_CurrentSelected);
                 CurrentIsPurchased = true;

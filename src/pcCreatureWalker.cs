@@ -4,8 +4,6 @@ using System.Diagnostics;
 
 using Debug = UnityEngine.Debug;
 
-using KMath;
-using KFSM;
 
 /// <summary>
 /// Moves a creature with its NavMeshAgent, switching between walk and run tuning, and lets pushes

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PritevanEngine_2018_v1;
 using System.Runtime;
 
 /// <summary>

@@ -201,7 +201,7 @@ public class pcCutsceneSpeaker_CanvasTextAnimator : pcCutsceneSpeaker_Base
     {
         // Useful to bearer know dialogue is done
         if (_OnLineFinishedShowing != null)
-            _OnLineFinishedShowing(this);
+            _OnLineFinishedShowing.Invoke(this);
     }
 
     /// <summary>

@@ -219,7 +219,7 @@ public class pcCutsceneSpeaker_SpeechBubble : pcCutsceneSpeaker_Base
     {
         // Useful to bearer know dialogue is done
         if (_OnLineFinishedShowing != null)
-            _OnLineFinishedShowing(this);
+            _OnLineFinishedShowing.Invoke(this);
     }
 
     private void Update()

@@ -5,7 +5,6 @@ using ECM2;
 using K;
 using Rewired;
 using Cinemachine;
-using pcFR;
 using PC;
 using System.Security.Cryptography;
 using System;

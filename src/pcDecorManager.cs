@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
-using K.Unity;
 
 // Loads all decor data from resources and deals with picking up and spawning decor objects in the scene
 [DefaultExecutionOrder(-500)]

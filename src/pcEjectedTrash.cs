@@ -18,7 +18,7 @@ public class pcEjectedTrash : MonoBehaviour
     {
         // Start caches the config flag and the starting layer that the non-optimised path
         // restores.
-        _Optimize = pcConfig.Instance.GetBool(cOptimizeConfigKey);
+        _Optimize = pcConfig.Instance.GetBool(cOptimizeConfigKey, false);
 
         _myRigidbody = GetComponent<Rigidbody>();
         _DefaultLayer = gameObject.layer;

@@ -116,7 +116,7 @@ public class pcGrime : pcLevelMonoBehavior
         ++pcGrimeSystem.Instance._GrimeCleaned;
         gameObject.SetActive(false);
 
-        PC.pcEventSystem.Execute<ICleaned>((x, y) => { x.OnGrimeCleaned(this); });
+        pcEventSystem.Execute<ICleaned>((x, y) => { x.OnGrimeCleaned(this); });
     }
 
 

@@ -369,7 +369,7 @@ public class pcHooman : pcLevelMonoBehavior
 	public void MsgAboutToBePlayerPickedUp( GameObject inPlayerGO )
 	{
 		// change state
-		pcAIState_CarriedByPlayer t = _myStateMachine.ChangeState<pcAIState_CarriedByPlayer>();
+		_myStateMachine.ChangeState<pcAIState_CarriedByPlayer>();
 	}
 
 }

@@ -43,7 +43,7 @@ public class pcMopSystem : pcCleaningSystemBase, pcMoppable.ICleaned
 
     void Start()
     {
-        _CleanedSparklePool = CGameObjectStaticPool.AddPoolToGameObject(gameObject, _CleanedSparkleVFX, 10, respectParent: true, autoResize: true, CGameObjectStaticPool.EFullBehvior.ReUseSpawned);
+        _CleanedSparklePool = CGameObjectStaticPool.AddPoolToGameObject(gameObject, _CleanedSparkleVFX, 10, true, true, CGameObjectStaticPool.EFullBehvior.ReUseSpawned);
         // The sparkle prefab may be a scene child used as the pool template. It is hidden so the
         // template itself never shows.
         if(_CleanedSparkleVFX.transform.parent == transform)
@@ -133,7 +133,7 @@ public class pcMopSystem : pcCleaningSystemBase, pcMoppable.ICleaned
         {
             PlayFullyCleanedSFXIfCan();
             // trigger ending: cleaning done!
-            pcEventSystem.Execute<IFullyCleaned>(target: null, functor: (i, d) => i.OnMopSystemFullyCleaned());
+            pcEventSystem.Execute<IFullyCleaned>(eventData: null, functor: (i, d) => i.OnMopSystemFullyCleaned());
             
             Debug.Log("pcMopSystem: All Moppables are fully cleaned :)");
         }
@@ -152,7 +152,7 @@ public class pcMopSystem : pcCleaningSystemBase, pcMoppable.ICleaned
         }
         CleanedAmount = 1;
         IsCleanedFully = true;
-        pcEventSystem.Execute<IFullyCleaned>(target: null, functor: (i, d) => i.OnMopSystemFullyCleaned());
+        pcEventSystem.Execute<IFullyCleaned>(eventData: null, functor: (i, d) => i.OnMopSystemFullyCleaned());
     }
 
     public static pcMopSystem Instance

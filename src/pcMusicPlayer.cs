@@ -92,7 +92,7 @@ public class pcMusicPlayer : MonoBehaviour
 
     private void Awake()
     {
-        _AudioSource = Unity.GetOrAddComponent<AudioSource>(base.gameObject);
+        _AudioSource = K.Unity.GetOrAddComponent<AudioSource>(base.gameObject);
         _AudioSource.clip = _AudioClip;
         // Fully 2D so music does not pan or attenuate with the listener's position.
         _AudioSource.spatialBlend = 0f;
@@ -105,7 +105,7 @@ public class pcMusicPlayer : MonoBehaviour
         }
         // Disabling happens after the play call, so a disabled GameObject keeps its AudioSource
         // but never updates.
-        if (pcConfig.Instance.GetBool("AUDIO.DisableMusic", defaultVal: false))
+        if (pcConfig.Instance.GetBool("AUDIO.DisableMusic", inDefault: false))
         {
             base.gameObject.SetActive(value: false);
         }

@@ -103,7 +103,7 @@ public class pcOverWorld_LevelMarkerProgressCanvas : MonoBehaviour
 			// second after load.
 			if(_ShowSFX && _CurrentShowAmount == 0f && Time.timeSinceLevelLoad > 1f)
 			{
-				pcSoundManager.PlaySFX(_ShowSFX, volume:_ShowSFXVolume);
+				pcSoundManager.PlaySFX(_ShowSFX, inVolume:_ShowSFXVolume);
 			}
 			
 			// Example: a 0.5 second duration adds 2 per second, so the panel is fully shown after
@@ -121,7 +121,7 @@ public class pcOverWorld_LevelMarkerProgressCanvas : MonoBehaviour
 			// The hide sound plays only when starting from fully shown.
 			if(_HideSFX && _CurrentShowAmount >= 1f)
 			{
-				pcSoundManager.PlaySFX(_HideSFX, volume:_HideSFXVolume);
+				pcSoundManager.PlaySFX(_HideSFX, inVolume:_HideSFXVolume);
 			}
 			
 			_CurrentShowAmount -= Time.deltaTime / _ShowTransitionDur;

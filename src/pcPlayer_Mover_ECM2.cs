@@ -2,7 +2,6 @@ using UnityEngine;
 using ECM2;
 using Febucci.UI;
 using Rewired;
-using Static;
 
 /// <summary>
 /// Drives an ECM2 Character from Rewired input: move direction is camera-relative on the ground

@@ -6,7 +6,6 @@ using UnityEngine;
 using K;
 
 using System.Runtime.CompilerServices;
-using Monarch.Settings;
 
 /// <summary>
 /// Runs before default-order scripts so the singleton is set before others look up Instance in

@@ -1,4 +1,3 @@
-using Monarch.Settings;
 using TMPro;
 using UnityEngine;
 

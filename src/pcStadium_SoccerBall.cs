@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class pcStadium_SoccerBall : MonoBehaviour
 {
+    private Rigidbody _myRB;
+
     void Start()
     {
         _myRB = GetComponent<Rigidbody>();

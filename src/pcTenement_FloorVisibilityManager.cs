@@ -11,6 +11,8 @@ public class pcTenement_FloorVisibilityManager : MonoBehaviour, ILevelEndingEven
 {
     public int CurrentFloor { get; private set; }
 
+    private GameObject _PlayerGO;
+
     private void Start()
     {
         _PlayerGO = GameObject.FindGameObjectWithTag("Player");

@@ -48,11 +48,11 @@ namespace UnityEngine
 			foreach (Transform c in _Transform.Children) c.gameObject.MoveToScene(inScene);
 		}
 
-		public void SetActive(bool inValue)
+		public void SetActive(bool value)
 		{
-			if (_ActiveSelf == inValue) return;
+			if (_ActiveSelf == value) return;
 			bool was = activeInHierarchy;
-			_ActiveSelf = inValue;
+			_ActiveSelf = value;
 			bool now = activeInHierarchy;
 			if (was != now) StubEngine.ActiveChanged(this, now);
 		}
@@ -91,6 +91,7 @@ namespace UnityEngine
 		public Component GetComponent(string inTypeName) => _Components.FirstOrDefault(c => c.IsAlive && c.GetType().Name == inTypeName);
 		public T GetComponent<T>() => (T)(object)_Components.FirstOrDefault(c => c.IsAlive && c is T);
 		public bool TryGetComponent<T>(out T outComponent) { outComponent = GetComponent<T>(); return outComponent != null; }
+		public bool TryGetComponent(Type inType, out Component outComponent) { outComponent = GetComponent(inType); return outComponent != null; }
 		public T[] GetComponents<T>() => _Components.Where(c => c.IsAlive).OfType<T>().ToArray();
 		public void GetComponents<T>(List<T> outList) { outList.Clear(); outList.AddRange(GetComponents<T>()); }
 		public Component[] GetComponents(Type inType) => _Components.Where(c => c.IsAlive && inType.IsInstanceOfType(c)).ToArray();
@@ -202,6 +203,7 @@ namespace UnityEngine
 		public Component GetComponent(Type inType) => _GameObject.GetComponent(inType);
 		public Component GetComponent(string inTypeName) => _GameObject.GetComponent(inTypeName);
 		public bool TryGetComponent<T>(out T outComponent) => _GameObject.TryGetComponent(out outComponent);
+		public bool TryGetComponent(Type inType, out Component outComponent) => _GameObject.TryGetComponent(inType, out outComponent);
 		public T[] GetComponents<T>() => _GameObject.GetComponents<T>();
 		public void GetComponents<T>(List<T> outList) => _GameObject.GetComponents(outList);
 		public Component[] GetComponents(Type inType) => _GameObject.GetComponents(inType);

@@ -41,6 +41,7 @@ namespace UnityEngine
 		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+		public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0, 0);
 		public bool Equals(Vector2 o) => x == o.x && y == o.y;
 		public override bool Equals(object o) => o is Vector2 v && Equals(v);
 		public override int GetHashCode() => HashCode.Combine(x, y);

@@ -21,7 +21,11 @@ namespace UnityEngine
 
 		public Object() { _InstanceID = sNextID++; }
 
-		public string name { get => _Name; set => _Name = value ?? ""; }
+		public string name
+		{
+			get => this is Component c && c.gameObject != null ? c.gameObject.name : _Name;
+			set { if (this is Component c && c.gameObject != null) c.gameObject.name = value; else _Name = value ?? ""; }
+		}
 		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() => _InstanceID;
 		public override string ToString() => $"{name} ({GetType().Name})";

@@ -190,7 +190,15 @@ namespace UnityEngine
 	{
 		public int width, height;
 		public int refreshRate;
+		public RefreshRate refreshRateRatio => new RefreshRate { numerator = (uint)refreshRate, denominator = 1 };
 		public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
+	}
+
+	public struct RefreshRate
+	{
+		public uint numerator, denominator;
+		public double value => denominator == 0 ? 0 : (double)numerator / denominator;
+		public override string ToString() => value.ToString("0.##");
 	}
 
 	/// <summary>A plain window: the host's fixed list of resolutions, the chosen one kept as state.</summary>

@@ -223,9 +223,11 @@ namespace UnityEngine
 			return found;
 		}
 
+		/// <summary>Messages are not sent to inactive objects.</summary>
 		internal static bool SendMessageTo(GameObject inGO, string inMethod, object inValue)
 		{
 			bool any = false;
+			if (!inGO.activeInHierarchy) return false;
 			foreach (MonoBehaviour m in inGO._Components.OfType<MonoBehaviour>().ToList())
 			{
 				if (m._Destroyed) continue;
@@ -421,6 +423,8 @@ namespace UnityEngine
 			Time.ResetState();
 			Input.ResetState();
 			Physics.ResetState();
+			Rewired.ReInput.ResetState();
+			AudioListener.ResetState();
 		}
 		#endregion
 

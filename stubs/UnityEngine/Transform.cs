@@ -104,6 +104,21 @@ namespace UnityEngine
 		public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
 		public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 		public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
+		public Matrix4x4 worldToLocalMatrix
+		{
+			get
+			{
+				Quaternion inv = Quaternion.Inverse(rotation);
+				Vector3 s = lossyScale;
+				Vector3 x = inv * Vector3.right, y = inv * Vector3.up, z = inv * Vector3.forward, t = inv * -position;
+				return new Matrix4x4
+				{
+					m00 = Div(x.x, s.x), m01 = Div(y.x, s.x), m02 = Div(z.x, s.x), m03 = Div(t.x, s.x),
+					m10 = Div(x.y, s.y), m11 = Div(y.y, s.y), m12 = Div(z.y, s.y), m13 = Div(t.y, s.y),
+					m20 = Div(x.z, s.z), m21 = Div(y.z, s.z), m22 = Div(z.z, s.z), m23 = Div(t.z, s.z), m33 = 1,
+				};
+			}
+		}
 
 		public void SetPositionAndRotation(Vector3 inPos, Quaternion inRot) { position = inPos; rotation = inRot; }
 		public void GetPositionAndRotation(out Vector3 outPos, out Quaternion outRot) { outPos = position; outRot = rotation; }

@@ -1,0 +1,5 @@
+public enum EDecorType
+{
+	Hat,
+	Skin
+}

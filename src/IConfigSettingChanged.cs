@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IConfigSettingChanged : IEventSystemHandler
+{
+	void OnConfigSettingChanged(string inSetting);
+}

@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface ICurrentPlayerDecorChanged : IEventSystemHandler
+{
+	void OnPlayerDecorChanged(bool inHatChanged, bool inSkinChanged);
+}

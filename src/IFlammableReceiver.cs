@@ -1,0 +1,4 @@
+public interface IFlammableReceiver
+{
+	void AddInflamation(float inAmount, pcFlammable inSource);
+}

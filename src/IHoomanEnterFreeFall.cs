@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IHoomanEnterFreeFall : IEventSystemHandler
+{
+	void OnHoomanEnterFreefall(pcHooman inHooman);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IPlayerMover
+{
+	void ApplyImpactForce(Vector3 inForce);
+}

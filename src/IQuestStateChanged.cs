@@ -1,0 +1,8 @@
+using UnityEngine.EventSystems;
+
+public interface IQuestStateChanged : IEventSystemHandler
+{
+	void OnQuestStarted(pcQuest inQuest);
+	void OnQuestStateChanged(pcQuest inQuest);
+	void OnQuestUnhidden(pcQuest inQuest);
+}

@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IQuestStateLoadedFromPersistentData : IEventSystemHandler
+{
+	void OnQuestStateLoaded(pcQuest inQuest);
+}

@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IShatterableShattering : IEventSystemHandler
+{
+	void OnShatterableShattering(pcShatterable_Base inShatterable);
+}

@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface ISomethingGotInflamed : IEventSystemHandler
+{
+	void OnSomethingGotInflamed(pcFlammable inFlammable);
+}

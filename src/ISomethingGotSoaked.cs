@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface ISomethingGotSoaked : IEventSystemHandler
+{
+	void OnSomethingGotSoaked(pcWettable inWettable);
+}

@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IXboxOneUserDisplayInfoChangedChanged : IEventSystemHandler
+{
+	void OnXboxOneUserDisplayInfoChangedChanged();
+}

@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IZombieDying : IEventSystemHandler
+{
+	void OnZombieDying(pcZombie inZombie);
+}

@@ -1,0 +1,10 @@
+namespace K
+{
+	public static class Strings
+	{
+		public static string WrapDoubleQuotes(string inText)
+		{
+			return "\"" + inText + "\"";
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine.EventSystems;
+
+namespace PC
+{
+	public interface ILevelPauseMenu : IEventSystemHandler
+	{
+		void OnLevelPauseMenu(bool inIsShowing);
+	}
+}
