@@ -114,12 +114,10 @@ public class AimCursorMover : MonoBehaviour
     {
         _AimMesh.localPosition = _AimMeshOffset;
         
-        // These axis names have no spaces, unlike the mover's "Move Horizontal"; Rewired looks
-        // them up by exact name.
         Vector2 newInput = new Vector2
         {
-            x = _Player.GetAxis("MoveHorizontal"),
-            y = _Player.GetAxis("MoveVertical")
+            x = _Player.GetAxis("Move Horizontal"),
+            y = _Player.GetAxis("Move Vertical")
         };
 
         Vector3 dir = Vector3.zero;

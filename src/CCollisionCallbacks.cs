@@ -77,9 +77,8 @@ public class CCollisionCallbacks : MonoBehaviour
 
         if(_FilterByLayer)
         {
-            // The layer index is masked directly, not shifted into a bit, and a match rejects the
-            // object.
-            if ((_LayerMask & inGO.layer) != 0)
+            // A layer in the mask rejects the object.
+            if ((_LayerMask & (1 << inGO.layer)) != 0)
             {
                 return false;
             }

@@ -42,7 +42,7 @@ public class CTriggerCallbacks : MonoBehaviour {
     }
 
     /// <summary>
-    /// Same filter rules as the collision version: the include list wins, and a masked layer index
+    /// Same filter rules as the collision version: the include list wins, and a layer in the mask
     /// rejects the object.
     /// </summary>
     protected bool CheckFilter(GameObject inGO)
@@ -74,7 +74,7 @@ public class CTriggerCallbacks : MonoBehaviour {
 
         if (_FilterByLayer)
         {
-            if ((_LayerMask & inGO.layer) != 0)
+            if ((_LayerMask & (1 << inGO.layer)) != 0)
             {
                 return false;
             }

@@ -189,7 +189,7 @@ public class pcCamera_FadeObjectsWhenBlockingPlayerView : pcMonoBehaviour
     static public bool IsObjectFadingEnabled { get { return Instance && Instance._IsFadingEnabled && pcConfig.Instance.GetBool("GAME.EnableObjectsFadingWhenObstructingPlayerView", true); } }
     static public void ToggleIsObjectFadingEnabled(bool inIsIt)
     {
-        pcConfig.Instance.GetBool("GAME.EnableObjectsFadingWhenObstructingPlayerView", inIsIt);
+        pcConfig.Instance.SetBool("GAME.EnableObjectsFadingWhenObstructingPlayerView", inIsIt);
     }
 
     static public void RegisterObject(IFadeObjectWhenBlockingPlayerView inObj)

@@ -25,7 +25,7 @@ public class pcCredits_FontLicensesCanvas : MonoBehaviour
 
 	private pcPlayer _Player;
 
-	private void Start()
+	private void Awake()
 	{
 		if (_ScrollRect == null)
 		{
@@ -41,9 +41,8 @@ public class pcCredits_FontLicensesCanvas : MonoBehaviour
 
 	private void OnEnable()
 	{
-		// The view is reset each time the screen is shown. This runs before Start on the first
-		// enable, so _ScrollRect and _Player must already be set.
-		_ScrollRect.horizontalNormalizedPosition = 0f;
+		// The view is reset to the top each time the screen is shown.
+		_ScrollRect.verticalNormalizedPosition = 1f;
 		if (EventSystem.current)
 		{
 			EventSystem.current.SetSelectedGameObject(_ScrollRect.gameObject);

@@ -17,6 +17,7 @@ public class pcCutscenePlayer_Base : MonoBehaviour
 
 	void Awake()
 	{
+		myCutscene = GetComponent<pcCutscene>();
 	}
 
 

@@ -236,7 +236,8 @@ public class pcCutscenePlayer_MultiSpeaker : pcCutscenePlayer_Base {
 				{
 					string	cameraID = line.Substring ("#camera ".Length);
 					Debug.Log("pcCutscenePlayer_MultiSpeaker switching camera track: " + cameraID);
-					_CameraTrackController.SwitchTrack( cameraID );
+					if (_CameraTrackController != null)
+						_CameraTrackController.SwitchTrack( cameraID );
 					
 					AdvanceLine();
 				}

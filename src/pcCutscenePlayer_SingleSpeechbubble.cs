@@ -188,7 +188,7 @@ public class pcCutscenePlayer_SingleSpeechbubble : pcCutscenePlayer_Base
 	}
 
 	public void Update() {
-		if (!myCutscene.IsPlaying) return;
+		if (myCutscene == null || !myCutscene.IsPlaying) return;
 
 		// update timer
 		_StageTime += Time.deltaTime;

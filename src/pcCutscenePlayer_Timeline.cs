@@ -68,12 +68,12 @@ public class pcCutscenePlayer_Timeline : pcCutscenePlayer_Base
 
 		if (_CanBeSkipped)
 		{
-			// Tells event handlers whether to show a skip prompt or hide the cutscene controls.
-			pcEventSystem.Execute<pcCutscene.IEventsHandler>(null, (i, d) => i.OnMakeTimelineCutsceneSkippable(true));
+			// Tells the cutscene manager whether to show a skip prompt or hide the cutscene controls.
+			pcCutsceneManager.Instance.OnMakeTimelineCutsceneSkippable(true);
 		}
 		else
 		{
-			pcEventSystem.Execute<pcCutscene.IEventsHandler>(null, (i, d) => i.OnMakeControlsHidden());
+			pcCutsceneManager.Instance.OnMakeControlsHidden();
 		}
 
 		_PlayableDirector.Play();

@@ -143,7 +143,7 @@ public class pcCutsceneSpeaker_CanvasTextAnimator : pcCutsceneSpeaker_Base
     public override void SayLine(string inText)
     {
         // Ensure faded in
-        if (_FadeState != EFadeState.FadeIn || _FadeState != EFadeState.Showing)
+        if (_FadeState != EFadeState.FadeIn && _FadeState != EFadeState.Showing)
             _FadeState = EFadeState.FadeIn;
 
         if (_UseAnimator)

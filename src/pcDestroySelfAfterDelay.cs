@@ -98,7 +98,8 @@ public class pcDestroySelfAfterDelay : pcLevelMonoBehavior
 			// level flags start over.
 			if (_myPool)
 			{
-				transform.localScale = _ShrinkBaseScale;	// Restore original scale just in case
+				if (_ShrinkBaseScale != Vector3.zero)
+					transform.localScale = _ShrinkBaseScale;	// Restore original scale just in case
 				_DelayTimer = 0;
 				_ShrinkBaseScale = Vector3.zero;
 

@@ -117,10 +117,10 @@ public class pcEngineObject : MonoBehaviour
 		}
 
 		sInstance = this;
+		BootSceneName = gameObject.scene.name;
 		transform.SetParent(null);
 		DontDestroyOnLoad(gameObject);
 
-		BootSceneName = gameObject.scene.name;
 		_ActiveScenario = GetComponent<pcScenarioInfo>();
 
 		Debug.Log("pcEngineObject Awakes in " + BootSceneName + " on " + GetPlatform() + ", scenario " + (_ActiveScenario ? _ActiveScenario._ScenarioName : "none"));

@@ -137,9 +137,6 @@ public class pcFireParticleVFX : pcMonoBehaviour
 		if ( _myFireLight )
 		{
 			_myFireLight.gameObject.SetActive( false );
-			// The current, possibly partly faded, intensity becomes the new maximum, so a light
-			// disabled mid-fade comes back dimmer.
-			_myFireLightIntensity = _myFireLight.intensity;
 			_myFireLight.intensity = 0.0f;
 		}
 	}

@@ -245,7 +245,7 @@ public class pcFontSwapLibrary : MonoBehaviour
 			}
 
 			//----- Step 2, TMP no UI
-			TextMeshPro[] tTMPWorldInfo = inGO.GetComponentsInChildren< TextMeshPro >();
+			TextMeshPro[] tTMPWorldInfo = inGO.GetComponentsInChildren< TextMeshPro >(true);
 			foreach(TextMeshPro txt in tTMPWorldInfo)
 			{
 				if (sInstance._DebugLog == true)

@@ -41,7 +41,10 @@ public class pcInteractable_Action_GiveInventoryItem : pcInteractable_Action_Bas
 		string lItemNames = "";
 		for ( int i = 0; i < _Items.Count; ++i )
 		{
-			lInventory.AddItemFromDefinition( _Items[i]._Definition, _Items[i]._Count );
+			for ( int j = 0; j < _Items[i]._Count; ++j )
+			{
+				lInventory.AddItemFromDefinition( _Items[i]._Definition, 1 );
+			}
 			if ( i > 0 )
 			{
 				lItemNames += ", ";

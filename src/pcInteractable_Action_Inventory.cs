@@ -22,7 +22,7 @@ public class pcInteractable_Action_Inventory : pcInteractable_Action_Base
         pcItemInventory go = inObject.GetComponent<pcItemInventory>();
         if (go == null)
         {
-            Debug.LogError(K.Unity.GetHierarchicalName(gameObject) + ": Interacting Object doesn't have an inventory: " + K.Unity.GetHierarchicalName(gameObject));
+            Debug.LogError(K.Unity.GetHierarchicalName(gameObject) + ": Interacting Object doesn't have an inventory: " + K.Unity.GetHierarchicalName(inObject));
             return;
         }
 

@@ -37,7 +37,7 @@ public class pcInteractable_Action_ItemTransmutator : pcInteractable_Action_Base
         pcItemInventory playerInventory = inObject.GetComponent<pcItemInventory>();
         if (playerInventory == null)
         {
-            Debug.LogError(K.Unity.GetHierarchicalName(gameObject) + ": Interacting Object doesn't have an inventory: " + K.Unity.GetHierarchicalName(gameObject));
+            Debug.LogError(K.Unity.GetHierarchicalName(gameObject) + ": Interacting Object doesn't have an inventory: " + K.Unity.GetHierarchicalName(inObject));
             return;
         }
 

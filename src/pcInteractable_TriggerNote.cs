@@ -12,9 +12,8 @@ public class pcInteractable_TriggerNote : MonoBehaviour
     {
         if (!_Triggered && other.gameObject.CompareTag("Player"))
         {
-            // Passes the note itself as activator, so the hide-by-distance check measures from the
-            // note to itself.
-            _Note.InteractStart(_Note.gameObject);
+            // Passes the entering player as activator, so the note hides once the player walks away.
+            _Note.InteractStart(other.gameObject);
             _Triggered = true;
         }
     }

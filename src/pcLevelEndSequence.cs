@@ -207,7 +207,7 @@ public class pcLevelEndSequence : MonoBehaviour
         string cutsceneID = inLvlDef._OutroFaceCutsceneID;
         EEndSequenceStyle endSequenceStyle = inLvlDef._EndSequenceStyle;
 
-        // Import the cutscene as long as it's not null.
+        // Import the cutscene as long as it's not empty.
         if(cutsceneID != null)
         {
             List<string> lines = pcCutsceneLinesLibrary.Instance.GetLines(cutsceneID);

@@ -100,7 +100,7 @@ public class pcLevelPauseMenu : MonoBehaviour
 	
 	protected static pcLevelPauseMenu sInstance;
 	
-	void Awake()
+	protected virtual void Awake()
 	{
 		// Only the first instance stays active. Later copies deactivate themselves, so IsShowing
 		// is driven by one menu.

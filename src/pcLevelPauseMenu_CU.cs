@@ -23,8 +23,10 @@ public class pcLevelPauseMenu_CU : pcLevelPauseMenu
 
 	private bool _WantsToClose = false;
 
-	private void Awake()
+	protected override void Awake()
 	{
+		base.Awake();
+
 		// The confirm prompt needs a CanvasGroup component or the next lines throw.
 		this._ConfirmPromptCanvasGroup = _ConfirmPromptGO.GetComponent<CanvasGroup>();
 

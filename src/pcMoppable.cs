@@ -176,7 +176,7 @@ public class pcMoppable : pcMonoBehaviour, pcMopSystem.IFullyCleaned
             SetAllPixels(0.0f);
             _myRenderer.enabled = false;
 
-            if (_PlayCleanedSparkleVFX && _myCleanedVFX) 
+            if (_PlayCleanedVFX && _myCleanedVFX) 
             {
                 _myCleanedVFX.gameObject.SetActive(true);
                 _myCleanedVFX.Play();

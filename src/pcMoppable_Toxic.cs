@@ -52,7 +52,7 @@ public class pcMoppable_Toxic : pcMoppable
                 _DirtyVGXOptimization.enabled = false;
             }
 
-            if (_PlayCleanedSparkleVFX && _myCleanedVFX) 
+            if (_PlayCleanedVFX && _myCleanedVFX) 
             {
                 _myCleanedVFX.gameObject.SetActive(true);
                 _myCleanedVFX.Play();

@@ -157,6 +157,7 @@ public class pcPersistentData : MonoBehaviour
         _UnlockedDecors.Clear();
         _PlayerAvatar = new pcPersistentData.CPlayerAvatar();
         _Levels.Clear();
+        SendMessage("MsgResetAllProgress", SendMessageOptions.DontRequireReceiver);
     }
 
     #region Monobehavior 

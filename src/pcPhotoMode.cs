@@ -498,14 +498,14 @@ public class pcPhotoMode : pcLevelMonoBehavior {
 			ver_rot = Input.GetAxis("Mouse Y") * _MouseAngularSpeedMul;
 		}
 		float x = _PlayerGO.transform.localEulerAngles.y + (hor_rot * dt * _HorAngularSpeed);
-		_PlayerGO.transform.localEulerAngles = new Vector3(_PlayerGO.transform.rotation.x, x, _PlayerGO.transform.rotation.x);
+		_PlayerGO.transform.localEulerAngles = new Vector3(_PlayerGO.transform.localEulerAngles.x, x, _PlayerGO.transform.localEulerAngles.z);
 		
 		// Lateral motion
 		float x_axis_input = _RewiredPlayer.GetAxis("Move Horizontal");
 		float z_axis_input = _RewiredPlayer.GetAxis("Move Vertical");
 		// The D-pad is read from the default player and gives vertical movement of +1, -1 or 0. Up
 		// wins when both are held.
-		float y_axis_input = pcEngineObject.DefaultRewiredPlayer.GetButton("Dpad Up") ? 1 : (pcEngineObject.DefaultRewiredPlayer.GetButton("Dpad Down") ? -1 : 0);
+		float y_axis_input = pcEngineObject.DefaultRewiredPlayer.GetButton("DPad Up") ? 1 : (pcEngineObject.DefaultRewiredPlayer.GetButton("DPad Down") ? -1 : 0);
 		Vector3 translation = new Vector3(0f, 0f, 0f);
 		Vector3 camera_plane_right = _MainCamera.transform.right;
 		camera_plane_right.y = 0f;

@@ -12,7 +12,7 @@ public class pcPlayer_AudioListener : MonoBehaviour
     private void Awake()
     {
         // A disabled component adds no listener.
-        if (!this.isActiveAndEnabled)
+        if (!this.enabled)
             return;
 
         if (_IsCameraDependent)

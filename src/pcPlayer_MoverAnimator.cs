@@ -12,6 +12,7 @@ public class pcPlayer_MoverAnimator : MonoBehaviour
     private bool _HasJumped;
     public Animator _myAnimator;
     private float _Speed;
+    private float _LandedNextMinTime = 0;
 
     void Start()
     {
@@ -34,7 +35,7 @@ public class pcPlayer_MoverAnimator : MonoBehaviour
         _myAnimator.SetBool("IsCrouching", _myMover.IsCrouching);
         _myAnimator.SetBool("IsGrounded", _myMover.IsGrounded);
 
-        if (_HasJumped && _myMover.IsGrounded)
+        if (_HasJumped && _myMover.IsGrounded && Time.time > _LandedNextMinTime)
         {
             _HasJumped = false;
             // Clearing a pending Jump trigger stops a stale jump from replaying after landing.
@@ -55,6 +56,7 @@ public class pcPlayer_MoverAnimator : MonoBehaviour
         _myAnimator.ResetTrigger("JumpLand");
         _myAnimator.SetTrigger("Jump");
         _HasJumped = true;
+        _LandedNextMinTime = Time.time + 0.1f;
     }
 
     void MsgBikeMounting()

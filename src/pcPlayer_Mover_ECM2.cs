@@ -8,7 +8,7 @@ using Rewired;
 /// plane, facing follows the aim cursor (mouse) or the look stick (controller), and sprint is
 /// limited by a meter plus an exhaustion cooldown.
 /// </summary>
-public class pcPlayer_Mover_ECM2 : pcPlayer_MoverBase, IConfigSettingChanged
+public class pcPlayer_Mover_ECM2 : pcPlayer_MoverBase, IConfigSettingChanged, IPlayerMover
 {
     public float _DefaultConfigSensitivity = 0.5f;
     private float _MoveSensitivity             = 0.5f;
@@ -519,6 +519,16 @@ public class pcPlayer_Mover_ECM2 : pcPlayer_MoverBase, IConfigSettingChanged
             _CharacterECM2.SetVelocity(Vector3.zero);
             _CharacterECM2.AddForce(Vector3.up * 7f, ForceMode.VelocityChange);
         }
+    }
+
+    void MsgPlayerHitByZombie()
+    {
+        TakeDamageAndLaunch();
+    }
+
+    public void ApplyImpactForce(Vector3 inForce)
+    {
+        _CharacterECM2.AddForce(inForce, ForceMode.VelocityChange);
     }
 
     #endregion

@@ -202,7 +202,8 @@ public class pcPlayer_Tool_Hands : pcPlayer_Tool_Base
 					CarriedRB.useGravity = false;
 				}
 
-				CarriedRB.gameObject.SendMessage("MsgPlayerPickingUp", SendMessageOptions.DontRequireReceiver);
+				CarriedRB.gameObject.SendMessage("MsgAboutToBePlayerPickedUp", gameObject, SendMessageOptions.DontRequireReceiver);
+				CarriedRB.gameObject.SendMessage("MsgPlayerPickedUp", gameObject, SendMessageOptions.DontRequireReceiver);
 
 				// Set gameObject layer so it doesn't get hit with the cleaning blobs, and doesn't push the player around
 				foreach( Collider col in CarriedRB.gameObject.GetComponentsInChildren<Collider>() )
@@ -239,6 +240,7 @@ public class pcPlayer_Tool_Hands : pcPlayer_Tool_Base
 		CarriedRB.isKinematic = false;
 		CarriedRB.useGravity = true;
 
+		CarriedRB.gameObject.SendMessage("MsgPlayerDropped", SendMessageOptions.DontRequireReceiver);
 		CarriedRB = null;
 	}
 }

@@ -128,9 +128,9 @@ public class pcQuestTask : MonoBehaviour
 	public string GetPreparedName()
 	{
 		string text = Quest.PersistentID + "." + _GameObjectName;
-		if (text.StartsWith("pcTutorialMini."))
+		if (text.StartsWith("pctutorialmini."))
 		{
-			text = text.Replace("pcTutorialMini.", "pcTutorial.");
+			text = text.Replace("pctutorialmini.", "pctutorial.");
 		}
 		if (pcCutsceneLinesLibrary.Instance.HasKey(text))
 		{

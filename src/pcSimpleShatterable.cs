@@ -160,10 +160,12 @@ public class pcSimpleShatterable : pcShatterable_Base
             _ShatterPieces[i].AddTorque(_ShatterPieces[i].transform.right * UnityEngine.Random.Range(-360, 360) + _ShatterPieces[i].transform.forward * UnityEngine.Random.Range(-360, 360));
         }
 
-        if (_CollisionFX != null)
+        if (_CollisionFX != null && inCol != null)
         {
             pcCollisionFXManager.Instance.PlayCollisionFX(_CollisionFX, inCol);
         }
+
+		SendMessage("MsgShattering", SendMessageOptions.DontRequireReceiver);
 
 		if (_TrashContainer != null)
 		{

@@ -31,11 +31,9 @@ public class pcSpawnTrashWithRaycasts_IncludeBoundary : MonoBehaviour {
 
     void FindSpot()
     {
-        // The y component is the spawner's height, so in circle mode it affects the normalized
-        // direction and not just x and z.
         Vector3 _xzOffset = new Vector3(
             Random.Range(-_SpawnRange, _SpawnRange), //x
-            transform.position.y,
+            0f,
             Random.Range(-_SpawnRange, _SpawnRange) //z
             );
         RaycastHit hit;
@@ -48,8 +46,6 @@ public class pcSpawnTrashWithRaycasts_IncludeBoundary : MonoBehaviour {
         }
         else
         {
-            // Adding the whole position also adds the height a second time, so in square mode rays
-            // start at twice the spawner's y.
             _xzOffset += transform.position;
         }
         if (Physics.Raycast(_xzOffset, Vector3.down, out hit, 100, _LayerMask)) //Shoot the ray downwards, from the above position

@@ -48,7 +48,7 @@ public class pcSpawnTrashWithRaycasts : MonoBehaviour
     private void FindSpot()
     {
         Vector3 spotPos = new Vector3(Random.Range(-_SpawnRange, _SpawnRange), 
-            transform.position.y, Random.Range(-_SpawnRange, _SpawnRange));
+            0f, Random.Range(-_SpawnRange, _SpawnRange));
         RaycastHit hit;
 
         //Easiest way to create a venn diagram effect in my opinion, but there is more than one way to do it. 

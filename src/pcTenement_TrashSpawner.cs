@@ -27,8 +27,6 @@ public class pcTenement_TrashSpawner : MonoBehaviour {
 	void FindSpot()
     {
 
-        // The y component is the spawner's own height, so in circle mode it also bends the
-        // direction; the two random values alone do not set the angle.
         Vector3 _xzOffset = new Vector3(
             Random.Range(-_SpawnRange, _SpawnRange), //x
             transform.position.y,
@@ -38,7 +36,7 @@ public class pcTenement_TrashSpawner : MonoBehaviour {
         //Spawn In a circle
         if (_SpawnInCircleRadius)
         {
-            var radDirection = _xzOffset.normalized;
+            var radDirection = new Vector3(_xzOffset.x, 0f, _xzOffset.z).normalized;
             // A uniform distance along the radius packs spots toward the centre.
             var distance = Random.Range(0, _SpawnRange);
             _xzOffset = transform.position + radDirection * distance;

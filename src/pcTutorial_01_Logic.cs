@@ -144,7 +144,7 @@ public class pcTutorial_01_Logic : MonoBehaviour
 		}
 
 		if (_Broom_Target_CollisionTracker.gameObject.activeSelf
-			&& _Broom_Target_CollisionTracker._CollidingObjects.Count > _Broom_Target_NeededTrashCount)
+			&& _Broom_Target_CollisionTracker._CollidingObjects.Count >= _Broom_Target_NeededTrashCount)
 		{
 			_Broom_Target_CollisionTracker.gameObject.SetActive(false);
 			OnBroomTrashSweptIntoTarget();

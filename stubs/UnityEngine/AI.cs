@@ -6,7 +6,8 @@ namespace UnityEngine.AI
 	#region NavMeshAgent
 	/// <summary>
 	/// Each Update the agent steers its velocity toward its destination at speed (changing by at most acceleration per
-	/// second), moves its transform by it, stops within stoppingDistance and turns toward its motion at angularSpeed.
+	/// second), moves its transform by it, stops within stoppingDistance and turns toward its motion at angularSpeed. A path
+	/// whose end was reached is dropped on the next Update.
 	/// </summary>
 	public class NavMeshAgent : Behaviour
 	{
@@ -76,6 +77,8 @@ namespace UnityEngine.AI
 			bool steering = _HasPath && !_IsStopped;
 			Vector3 toTarget = _Destination - pos;
 			float dist = toTarget.magnitude;
+			// An agent that reached the end of its path on an earlier step completes it, as Unity's does: hasPath turns false.
+			if (steering && dist <= 1e-4f) { _HasPath = false; steering = false; }
 			float left = Mathf.Max(dist - m_StoppingDistance, 0f);
 			Vector3 desired = steering && left > 1e-4f ? toTarget / dist * m_Speed : Vector3.zero;
 			_Velocity = Vector3.MoveTowards(_Velocity, desired, m_Acceleration * dt);

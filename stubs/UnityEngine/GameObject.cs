@@ -80,6 +80,7 @@ namespace UnityEngine
 				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 					if (t != null && GetComponent(t) == null) AddComponent(t);
 			Component c = (Component)Activator.CreateInstance(inType, true);
+			StubEngine.FillSerializedDefaults(c, 0);
 			c.Attach(this);
 			_Components.Add(c);
 			StubEngine.Register(c);

@@ -130,6 +130,14 @@ namespace UnityEngine
 		/// <summary>A development build runs with the debug tools; the host sets this.</summary>
 		public static bool isDevelopmentBuild { get => sIsDevelopmentBuild; set => sIsDevelopmentBuild = value; }
 		public static void Quit() { quitting?.Invoke(); StubEngine.sQuitRequested = true; }
+		internal static void ResetState()
+		{
+			platform = RuntimePlatform.LinuxPlayer; targetFrameRate = -1; version = "1.0"; systemLanguage = SystemLanguage.English; sIsDevelopmentBuild = false;
+			logMessageReceived = null; onBeforeRender = null; quitting = null;
+			Screen.SetResolution(1920, 1080, true); Screen.fullScreenMode = FullScreenMode.FullScreenWindow;
+			QualitySettings.SetQualityLevel(QualitySettings.count - 1);
+			Cursor.lockState = CursorLockMode.None; Cursor.visible = true;
+		}
 		public static void Quit(int inExitCode) => Quit();
 		public static void OpenURL(string inURL) => Debug.Log("[Application] OpenURL " + inURL);
 		internal static void BeforeRender() => onBeforeRender?.Invoke();

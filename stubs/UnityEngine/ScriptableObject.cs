@@ -16,6 +16,7 @@ namespace UnityEngine
 		internal static ScriptableObject CreateInstanceUnawoken(Type inType)
 		{
 			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(inType, true);
+			StubEngine.FillSerializedDefaults(so, 0);
 			StubEngine.Register(so);
 			return so;
 		}

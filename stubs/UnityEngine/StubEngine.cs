@@ -421,6 +421,8 @@ namespace UnityEngine
 			sPendingLoads.Clear(); sScenes.Clear(); sBuilders.Clear();
 			SceneManager.ResetState();
 			Time.ResetState();
+			Application.ResetState();
+			Random.InitState(0);
 			Input.ResetState();
 			Physics.ResetState();
 			Rewired.ReInput.ResetState();
@@ -461,6 +463,10 @@ namespace UnityEngine
 				}
 				sPendingLoads.Remove(p);
 				LoadSceneNow(p.Name, p.Mode);
+				// Unity's legacy message: after a scene replaces the others, every active script hears OnLevelWasLoaded(buildIndex), before Start.
+				if (p.Mode == LoadSceneMode.Single)
+					foreach (Behaviour b in sBehaviours.ToArray())
+						if (!b._Destroyed && StateOf(b).Awoken && b.gameObject.activeInHierarchy) Call(b, "OnLevelWasLoaded", SceneManager.GetActiveScene().buildIndex, true);
 				p.Op?.Complete();
 			}
 		}
@@ -563,6 +569,38 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (IsSerialized(f)) yield return f;
 		}
+
+		/// <summary>
+		/// A script's serialized data never holds null for a string, array, list or [Serializable] class: the
+		/// serializer fills them (empty, or a new instance), as a scene or a newly added script has them.
+		/// </summary>
+		internal static void FillSerializedDefaults(object inObj, int inDepth)
+		{
+			if (inDepth > 7) return;
+			foreach (FieldInfo f in SerializedFields(inObj.GetType()))
+			{
+				if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
+				object v = f.GetValue(inObj);
+				Type t = f.FieldType;
+				if (v != null)
+				{
+					if (IsSerializableClass(t)) FillSerializedDefaults(v, inDepth + 1);
+					continue;
+				}
+				if (t == typeof(string)) v = "";
+				else if (t.IsArray && t.GetArrayRank() == 1) v = Array.CreateInstance(t.GetElementType(), 0);
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+				else if (IsSerializableClass(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+				{
+					v = Activator.CreateInstance(t, true);
+					FillSerializedDefaults(v, inDepth + 1);
+				}
+				if (v != null) f.SetValue(inObj, v);
+			}
+		}
+
+		static bool IsSerializableClass(Type t) => t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+			&& t != typeof(string) && !t.IsArray && !t.IsGenericTypeDefinition && !(t.Namespace ?? "").StartsWith("System") && t.IsDefined(typeof(SerializableAttribute), false);
 
 		static void CopyFields(object inSrc, object inDst, Dictionary<Object, Object> inMap, int inDepth)
 		{

@@ -315,8 +315,6 @@ namespace MineTo.AI
 				_myRigidbody.constraints = _OrgConstraints;
 				_myRigidbody.angularDrag = _OrgAngularDrag;
 				_myRigidbody.drag = _OrgDrag;
-				_myRigidbody.angularDrag = 0.0f;
-				_myRigidbody.drag = 0.0f;
 			}
 					
 			if(_myNavMeshAgent.isActiveAndEnabled)

@@ -141,6 +141,7 @@ namespace UnityEngine.UI
 			set { SetNormalized(0, value.x); SetNormalized(1, value.y); }
 		}
 		public float horizontalNormalizedPosition { get => GetNormalized(0); set => SetNormalized(0, value); }
+		public float verticalNormalizedPosition { get => GetNormalized(1); set => SetNormalized(1, value); }
 
 		float GetNormalized(int inAxis)
 		{
