@@ -8,8 +8,8 @@ public class Exhibit_EngineLogic : MonoBehaviour {
     public KeyCode _QuickRestartKey = KeyCode.F5;
 
     public bool _AllowJoystickQuickRestart = true;
-    public string _JoystickRestartButtonOne = "PrevTool";
-    public string _JoystickRestartButtonTwo = "NextTool";
+    public string _JoystickRestartButtonOne = "Prev Tool";
+    public string _JoystickRestartButtonTwo = "Next Tool";
     private int _JoystickQuickRestartSequence = 0;
 
     private void Update() {

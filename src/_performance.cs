@@ -17,6 +17,13 @@ public class PEW_TimerEnd : MonoBehaviour
 		// milliseconds.
 		PEW_PerfTimer.FoldTimeInto( ref PEW_PerfTimer.updateTime );
 
+		// This frame's summed fixed steps and the physics after them.
+		PEW_PerfTimer.FoldTimeInto( ref PEW_PerfTimer.fixedUpdateTime, PEW_PerfTimer.currentFixedUpdateTime );
+		PEW_PerfTimer.currentFixedUpdateTime = 0.0f;
+		PEW_PerfTimer.physicsTimer.Stop();
+		PEW_PerfTimer.FoldTimeInto( ref PEW_PerfTimer.physicsTime, PEW_PerfTimer.physicsTimer );
+		PEW_PerfTimer.physicsTimer.Reset();
+
 		PEW_PerfTimer.timer.Reset();
 		// Restarting here means the next reading covers everything from this late Update until the
 		// next stop.

@@ -63,10 +63,11 @@ public class pcAppScene_Tool_Box : MonoBehaviour
             Init();
         }
 
-        // Locked tools show "?????" and no icon; their upgrade rows stay hidden from Init.
+        // Locked tools show the locked icon, "?????" and no tool icon; their upgrade rows stay hidden
+        // from Init.
         if (_ManagedTool.IsUnlocked() == false)
         {
-            _LockedIcon.gameObject.SetActive(false);
+            _LockedIcon.gameObject.SetActive(true);
             _imgToolIcon.gameObject.SetActive(false);
             _txtToolName.text = "?????";
         }

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public class pcDynamicResolutionScaler : MonoBehaviour, IDynamicResolutionConfigChange
+public class pcDynamicResolutionScaler : MonoBehaviour, IDynamicResolutionConfigChange, IConfigSettingChanged
 {
 	// PUBLIC FIELDS
 
@@ -188,6 +188,12 @@ public class pcDynamicResolutionScaler : MonoBehaviour, IDynamicResolutionConfig
 		_IntervalFrames = 0;
 	}
 
+	public void OnConfigSettingChanged(string inSetting)
+	{
+		if (inSetting.ToLower() == "graphics.enabledynamicresolution")
+			OnDynamicResolutionConfigChange();
+	}
+
 
 
 	protected static pcDynamicResolutionScaler sInstance = null;
@@ -228,6 +234,7 @@ public class pcDynamicResolutionScaler : MonoBehaviour, IDynamicResolutionConfig
 
 			// register with event system for config change
 			pcEventSystem.Register<IDynamicResolutionConfigChange>(this);
+			pcEventSystem.Register<IConfigSettingChanged>(this);
 
 			Debug.Log( "pcDynamicResolutionScaler Created, enabled: " + _IsEnabled);
 		}
@@ -245,6 +252,7 @@ public class pcDynamicResolutionScaler : MonoBehaviour, IDynamicResolutionConfig
 
 		// unregister
 		pcEventSystem.Unregister<IDynamicResolutionConfigChange>(this);
+		pcEventSystem.Unregister<IConfigSettingChanged>(this);
 
 		sInstance = null;
 

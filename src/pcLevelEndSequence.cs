@@ -208,7 +208,7 @@ public class pcLevelEndSequence : MonoBehaviour
         EEndSequenceStyle endSequenceStyle = inLvlDef._EndSequenceStyle;
 
         // Import the cutscene as long as it's not empty.
-        if(cutsceneID != null)
+        if(!string.IsNullOrEmpty(cutsceneID))
         {
             List<string> lines = pcCutsceneLinesLibrary.Instance.GetLines(cutsceneID);
             if(lines != null)

@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 using System;
 
 /// <summary>
-/// Runs its Awake early so the material is swapped before other scripts' Awake.
+/// Runs its Start early so the material is swapped before other scripts' Start.
 /// </summary>
 [DefaultExecutionOrder(-10)]
 public class pcOptimize_IdyllicAnimeJapanTree_Material : MonoBehaviour, IConfigSettingChanged
@@ -19,7 +19,7 @@ public class pcOptimize_IdyllicAnimeJapanTree_Material : MonoBehaviour, IConfigS
 	private bool							_HasInitialized;
 	private MeshRenderer					_myRenderer;
 
-	void Awake()
+	void Start()
 	{
 		UpdateSettings();
 

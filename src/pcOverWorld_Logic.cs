@@ -31,6 +31,7 @@ public class pcOverWorld_Logic : MonoBehaviour, ILevelPauseMenu
 	public PC.CAudioClipList _DeleteLevelProgressConfirmCanvasShowSFX = null;
 	public PC.CAudioClipList _DeleteLevelProgressConfirmCanvas_YesSFX = null;
 	public PC.CAudioClipList _DeleteLevelProgressConfirmCanvas_NoSFX = null;
+	private bool _IsConfirmingDeleteLevelProgress = false;
 	
 	[Header("Level Select: Mode Picker")]
 	public CanvasGroup _LevelModePickerCanvas = null;
@@ -411,9 +412,12 @@ public class pcOverWorld_Logic : MonoBehaviour, ILevelPauseMenu
 			_CurrentLevelMarker.DeleteLevelData();
 		}
 		
-		// The panel is hidden before the No path reshows it, so the reset data is displayed.
+		// The panel is hidden before the No path reshows it, so the reset data is displayed. The No
+		// path skips its own sound here, so only the Yes sound plays.
 		_LevelInfoCanvas.HideInfoPanel();
+		_IsConfirmingDeleteLevelProgress = true;
 		OnDeleteLevelProgressConfirmClickNo();
+		_IsConfirmingDeleteLevelProgress = false;
 		
 		if(_DeleteLevelProgressConfirmCanvas_YesSFX != null)
 		{
@@ -436,10 +440,10 @@ public class pcOverWorld_Logic : MonoBehaviour, ILevelPauseMenu
 		
 		if(_Music)
 		{
-			_Music.FadeInFromZero();
+			_Music.PlayAndFadeInFromZero();
 		}
 		
-		if(_DeleteLevelProgressConfirmCanvas_NoSFX != null)
+		if(_DeleteLevelProgressConfirmCanvas_NoSFX != null && !_IsConfirmingDeleteLevelProgress)
 		{
 			_DeleteLevelProgressConfirmCanvas_NoSFX.Play();
 		}

@@ -108,6 +108,8 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool inIncludeInactive)
 		{
+			// Unity always searches the object it is called on, active or not.
+			if (!inIncludeInactive && !activeInHierarchy) return GetComponent<T>();
 			foreach (GameObject g in SelfAndDescendants(inIncludeInactive))
 			{
 				T t = g.GetComponent<T>();
@@ -117,7 +119,7 @@ namespace UnityEngine
 		}
 		public Component GetComponentInChildren(Type inType) => GetComponentInChildren(inType, false);
 		public Component GetComponentInChildren(Type inType, bool inIncludeInactive)
-			=> SelfAndDescendants(inIncludeInactive).Select(g => g.GetComponent(inType)).FirstOrDefault(c => c != null);
+			=> !inIncludeInactive && !activeInHierarchy ? GetComponent(inType) : SelfAndDescendants(inIncludeInactive).Select(g => g.GetComponent(inType)).FirstOrDefault(c => c != null);
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool inIncludeInactive) => SelfAndDescendants(inIncludeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
 		public void GetComponentsInChildren<T>(bool inIncludeInactive, List<T> outList) { outList.Clear(); outList.AddRange(GetComponentsInChildren<T>(inIncludeInactive)); }

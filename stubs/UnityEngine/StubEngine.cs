@@ -407,6 +407,7 @@ namespace UnityEngine
 			CallAll("Update");
 			ResumeCoroutines(Phase.Update);
 			CallAll("LateUpdate");
+			Application.BeforeRender();
 			ResumeCoroutines(Phase.EndOfFrame);
 			ProcessDestroyQueue();
 			ProcessSceneLoads();

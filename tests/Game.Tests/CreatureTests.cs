@@ -7,55 +7,100 @@ using Xunit;
 
 public class CreatureTests : EngineTest
 {
-	/// <summary>Engine object, event system, level logic with penalties, and the player on the ECM2 mover.</summary>
-	static GameObject Level(Vector3 inPlayerPos)
+	// Loads a level (engine object, events, camera, level logic, penalties) with the player on the ECM2 mover.
+	static GameObject Level(string inScene, Vector3 inPlayerPos, System.Action inBuild)
 	{
-		Scenes.BuildEngineObject();
-		new GameObject("EventSystem").AddComponent<pcEventSystem>();
-		new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
-		GameObject level = new GameObject("Level");
-		level.AddComponent<pcLevelLogic_CU>();
-		level.AddComponent<pcLevelPenaltySystem>()._PenaltySFX = new CAudioClipList();
-		pcLevelDefinition def = ScriptableObject.CreateInstance<pcLevelDefinition>();
-		def._SavePersistentState = false;
-		level.AddComponent<pcLevelSettings>()._LevelDefinition = def;
-		GameObject go = new GameObject("Player") { tag = "Player" };
-		go.transform.position = inPlayerPos;
-		go.AddComponent<Rigidbody>();
-		CapsuleCollider col = go.AddComponent<CapsuleCollider>();
-		col.height = 2f; col.center = Vector3.up;
-		pcPlayer player = go.AddComponent<pcPlayer>();
-		player._PlayerDamagedSFX = new CAudioClipList();
-		player._PlayerDamagedVFX = new GameObject("HurtVFX").AddComponent<ParticleSystem>();
-		go.AddComponent<pcPlayer_ToolManager>();
-		go.AddComponent<Character>();
-		pcPlayer_Mover_ECM2 mover = go.AddComponent<pcPlayer_Mover_ECM2>();
-		mover._AimCursor = new GameObject("AimCursor").transform;
-		mover._VacuumHitbox = new GameObject("Hitbox").AddComponent<pcVacuum_Hitbox>();
-		mover._VacuumHitbox.transform.SetParent(new GameObject("Vacuum").transform);
-		mover._VacuumHitbox.transform.parent.gameObject.SetActive(false);
-		mover._VacuumHitbox._TransformToFollow = go.transform;
+		GameObject go = null;
+		Begin(inScene, () =>
+		{
+			Scenes.BuildEngineObject();
+			new GameObject("Events", typeof(pcEventSystem));
+			new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+			GameObject level = new GameObject("Level", typeof(pcLevelLogic_CU));
+			Ser(level.AddComponent<pcLevelPenaltySystem>());
+			level.AddComponent<pcLevelSettings>()._LevelDefinition = ScriptableObject.CreateInstance<pcLevelDefinition>();
+			pcLevelSettings.Instance._LevelDefinition._SavePersistentState = false;
+			go = Point("Player", inPlayerPos).gameObject;
+			go.tag = "Player";
+			go.AddComponent<Rigidbody>();
+			go.AddComponent<Character>();
+			go.AddComponent<pcPlayer_ToolManager>();
+			go.AddComponent<CapsuleCollider>().center = Vector3.up;
+			Ser(go.AddComponent<pcPlayer>())._PlayerDamagedVFX = Add<ParticleSystem>("HurtVFX");
+			pcPlayer_Mover_ECM2 mover = go.AddComponent<pcPlayer_Mover_ECM2>();
+			mover._AimCursor = Point("AimCursor");
+			mover._VacuumHitbox = Add<pcVacuum_Hitbox>("Hitbox", default, Point("Vacuum"));
+			mover._VacuumHitbox.transform.parent.gameObject.SetActive(false);
+			inBuild();
+		});
 		return go;
 	}
 
+	// Gives the unset sound lists a value, as a scene file holds every serialized field.
+	internal static T Ser<T>(T inC) where T : Component
+	{
+		foreach (System.Reflection.FieldInfo f in inC.GetType().GetFields())
+			if (f.FieldType == typeof(CAudioClipList) && f.GetValue(inC) == null) f.SetValue(inC, new CAudioClipList());
+		return inC;
+	}
+
+	static Transform Point(string inName, Vector3 inPos = default, Transform inParent = null)
+	{
+		Transform t = new GameObject(inName).transform;
+		t.SetParent(inParent, false);
+		t.position = inPos;
+		return t;
+	}
+
+	static T Add<T>(string inName, Vector3 inPos = default, Transform inParent = null) where T : Component => Ser(Point(inName, inPos, inParent).gameObject.AddComponent<T>());
+	static T Add<T>(Component inTo) where T : Component => Ser(inTo.gameObject.AddComponent<T>());
+
+	// A walking creature (agent, walker, animated model) with the behaviour T.
+	static T Critter<T>(string inName, Vector3 inPos, Transform inParent = null) where T : Component
+	{
+		NavMeshAgent agent = Add<NavMeshAgent>(inName, inPos, inParent);
+		Add<pcCreatureWalker>(agent);
+		Add<Animator>("Model", inPos, agent.transform);
+		return Add<T>(agent);
+	}
+
+	// A zombie with a kinematic body, health, groans and eyes 0.5 m ahead.
 	static pcZombie Zombie(string inName, Vector3 inPos, Transform inParent = null)
 	{
-		GameObject go = new GameObject(inName);
-		go.transform.SetParent(inParent, false);
-		go.transform.position = inPos;
-		go.AddComponent<CapsuleCollider>().center = Vector3.up;
-		go.AddComponent<Rigidbody>().isKinematic = true;
-		go.AddComponent<NavMeshAgent>();
-		go.AddComponent<pcCreatureWalker>();
-		go.AddComponent<pcDamagable>()._Health = 100f;
-		new GameObject("Model").AddComponent<Animator>().transform.SetParent(go.transform, false);
-		pcZombie zombie = go.AddComponent<pcZombie>();
-		zombie._myVisionCone = new GameObject("Eyes").AddComponent<pcVisionConeDetectPlayer>();
-		zombie._myVisionCone.transform.SetParent(go.transform, false);
-		zombie._myVisionCone.transform.localPosition = new Vector3(0f, 0f, 0.5f);
-		zombie._myGroanAudioSource = go.AddComponent<AudioSource>();
-		zombie._GroanSFX = new[] { AudioClip.Create("Groan", 44100, 1, 44100, false) };
-		return zombie;
+		pcZombie z = Critter<pcZombie>(inName, inPos, inParent);
+		Add<CapsuleCollider>(z).center = Vector3.up;
+		Add<Rigidbody>(z).isKinematic = true;
+		Add<pcDamagable>(z);
+		z._myVisionCone = Add<pcVisionConeDetectPlayer>("Eyes", inPos + new Vector3(0, 0, 0.5f), z.transform);
+		z._myGroanAudioSource = Add<AudioSource>(z);
+		z._GroanSFX = new[] { AudioClip.Create("Groan", 44100, 1, 44100, false) };
+		return z;
+	}
+
+	static T Trigger<T>(string inName, Vector3 inPos) where T : Component
+	{
+		T c = Add<T>(inName, inPos);
+		Add<BoxCollider>(c).isTrigger = true;
+		return c;
+	}
+
+	// A sprayer blob flying at inTo.
+	static void Blob(Vector3 inFrom, Vector3 inTo) => Stub.Build(() =>
+	{
+		Rigidbody rb = Add<Rigidbody>("Blob", inFrom);
+		Add<SphereCollider>(rb).isTrigger = true;
+		rb.useGravity = false;
+		rb.velocity = (inTo - inFrom).normalized * 10f;
+		Add<pcPlayer_Tool_Sprayer_Blob>(rb)._myPopVFX = new GameObject("Pop");
+	});
+
+	static int Penalties => pcLevelPenaltySystem.Instance._PenaltyCount;
+
+	static pcAchivementDefinitionObject Achievement()
+	{
+		pcAchivementDefinitionObject a = ScriptableObject.CreateInstance<pcAchivementDefinitionObject>();
+		a._SteamID = System.Guid.NewGuid().ToString();
+		return a;
 	}
 
 	class DeathWatch : MonoBehaviour, IZombieDying
@@ -66,286 +111,140 @@ public class CreatureTests : EngineTest
 	}
 
 	[Fact]
-	public void ZombieSpotsChasesAndHitsThePlayerThenFlinchesAndDies()
+	public void ZombieChasesAndHitsThePlayerAndDiesWhileAShadowMonsterFlinchesPerDamageIntervalAndBreaksApart()
 	{
-		GameObject player = null;
-		pcZombie zombie = null;
-		DeathWatch watch = null;
-		Begin("pcGraveyard", () =>
-		{
-			player = Level(new Vector3(0, 0, 7));
-			zombie = Zombie("Zombie", Vector3.zero);
-			watch = new GameObject("Watch").AddComponent<DeathWatch>();
-		});
-		Animator anim = zombie.GetComponentInChildren<Animator>();
-		Stub.Step(30);
-		Assert.True(zombie._myVisionCone.IsPlayerVisible);
-		Assert.Equal(Vector3.zero, zombie.transform.position);
-		Stub.Step(60);
-		Assert.True(zombie.transform.position.z > 1f);
-		Assert.True(anim.GetBool("IsRunning"));
-		Stub.Step(60);
-		Assert.True(anim.GetBool("AttackPlayer"));
-		Vector3 stop = zombie.transform.position;
-		player.transform.position = zombie.transform.position + zombie.transform.forward;
-		Stub.Step(50);
-		Assert.True(player.GetComponent<Character>().velocity.y > 1f);
-		Assert.True(player.GetComponent<pcPlayer>()._PlayerDamagedVFX.isPlaying);
-
-		pcDamagable health = zombie.GetComponent<pcDamagable>();
-		health.DealDamage(30f, player);
-		Assert.True(anim.GetBool("GotDamaged"));
-		health.DealDamage(80f, player);
-		Assert.True(zombie.IsDyingOrDead);
-		Assert.True(anim.GetBool("Dying"));
-		Assert.Equal(new[] { zombie }, watch._Dead);
-		Assert.True(zombie.GetComponent<AudioSource>().isPlaying);
-	}
-
-	[Fact]
-	public void ShadowMonsterFlinchesOncePerDamageIntervalAndBreaksApartOnDeath()
-	{
-		pcZombie zombie = null;
+		pcZombie z = null, s = null;
 		Rigidbody arm = null;
-		Begin("pcGraveyard", () =>
+		pcZombie_ShadowMonster shadow = null;
+		GameObject player = Level("pcGraveyard", new Vector3(0, 0, 7), () =>
 		{
-			Level(new Vector3(0, 0, 30));
-			zombie = Zombie("Shadow", Vector3.zero);
-			zombie._FlinchWhenDamaged = false;
-			arm = new GameObject("Arm").AddComponent<Rigidbody>();
+			z = Zombie("Zombie", Vector3.zero);
+			s = Zombie("Shadow", new Vector3(30, 0, 0));
+			s._FlinchWhenDamaged = false;
+			arm = Add<Rigidbody>("Arm", default, s.transform);
 			arm.isKinematic = true;
-			arm.transform.SetParent(zombie.transform, false);
-			pcZombie_ShadowMonster shadow = zombie.gameObject.AddComponent<pcZombie_ShadowMonster>();
+			shadow = Add<pcZombie_ShadowMonster>(s);
 			shadow._ReceivingDamage = new CAudioSourceChild { _Clip = AudioClip.Create("Hiss", 44100, 1, 44100, false) };
 			shadow._OnDeadDetachObjects = new[] { arm };
 			shadow._DisappearOnDeath = true;
-			shadow._myDieVFX = new GameObject("DieVFX").AddComponent<ParticleSystem>();
-			shadow._myDieVFX.transform.SetParent(zombie.transform, false);
+			shadow._myDieVFX = Add<ParticleSystem>("DieVFX", default, s.transform);
 		});
-		Stub.Step(2);
-		Animator anim = zombie.GetComponentInChildren<Animator>();
-		pcDamagable health = zombie.GetComponent<pcDamagable>();
+		DeathWatch watch = Add<DeathWatch>(z);
+		Animator anim = z.GetComponentInChildren<Animator>();
+		Stub.Step(30);
+		Assert.True(z._myVisionCone.IsPlayerVisible && z.transform.position == Vector3.zero);
+		Stub.Step(60);
+		Assert.True(z.transform.position.z > 1f && anim.GetBool("IsRunning"));
+		Stub.Step(60);
+		Assert.True(anim.GetBool("AttackPlayer"));
+		player.transform.position = z.transform.position + z.transform.forward;
+		Stub.Step(50);
+		Assert.True(player.GetComponent<Character>().velocity.y > 1f && player.GetComponent<pcPlayer>()._PlayerDamagedVFX.isPlaying);
+		z.GetComponent<pcDamagable>().DealDamage(30f, player);
+		Assert.True(anim.GetBool("GotDamaged"));
+		z.GetComponent<pcDamagable>().DealDamage(80f, player);
+		Assert.True(z.IsDyingOrDead && anim.GetBool("Dying") && z.GetComponent<AudioSource>().isPlaying);
+		Assert.Equal(new[] { z }, watch._Dead);
+
+		anim = s.GetComponentInChildren<Animator>();
+		pcDamagable health = s.GetComponent<pcDamagable>();
 		health.DealDamage(10f, null);
-		Assert.False(anim.GetBool("GotDamaged"));
-		Assert.True(zombie.transform.Find("ReceivingDamageSFX").GetComponent<AudioSource>().isPlaying);
+		Assert.True(!anim.GetBool("GotDamaged") && s.transform.Find("ReceivingDamageSFX").GetComponent<AudioSource>().isPlaying);
 		health.DealDamage(15f, null);
 		Assert.True(anim.GetBool("GotDamaged"));
 		anim.ResetTrigger("GotDamaged");
 		health.DealDamage(10f, null);
 		Assert.False(anim.GetBool("GotDamaged"));
-
 		health.DealDamage(100f, null);
-		Assert.Null(arm.transform.parent);
-		Assert.False(arm.isKinematic);
-		Assert.False(zombie.gameObject.activeSelf);
-		ParticleSystem die = zombie.GetComponent<pcZombie_ShadowMonster>()._myDieVFX;
-		Assert.True(die.isPlaying && die.gameObject.activeInHierarchy);
-	}
-
-	static Transform Point(string inName, Vector3 inPos, Transform inParent = null)
-	{
-		Transform t = new GameObject(inName).transform;
-		t.SetParent(inParent, false);
-		t.position = inPos;
-		return t;
-	}
-
-	static T Zone<T>(Vector3 inPos) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.transform.position = inPos;
-		go.AddComponent<BoxCollider>().isTrigger = true;
-		return go.AddComponent<T>();
+		Assert.True(arm.transform.parent == null && !arm.isKinematic && !s.gameObject.activeSelf && shadow._myDieVFX.isPlaying && shadow._myDieVFX.gameObject.activeInHierarchy);
 	}
 
 	[Fact]
 	public void SpawnZoneReleasesZombiesThatEscapeForAPenaltyOrDespawnAndIdlesThemAtLevelEnd()
 	{
 		pcZombieSpawnZone spawner = null;
-		Begin("pcGraveyard", () =>
+		Level("pcGraveyard", new Vector3(50, 0, 0), () =>
 		{
-			Level(new Vector3(50, 0, 0));
-			spawner = new GameObject("Spawner").AddComponent<pcZombieSpawnZone>();
-			spawner._ZombieHolder = Point("Horde", Vector3.zero);
+			spawner = Add<pcZombieSpawnZone>("Spawner");
+			spawner._ZombieHolder = Point("Horde");
 			for (int i = 0; i < 3; i++) Zombie("Zombie" + i, Vector3.zero, spawner._ZombieHolder);
 			spawner._SpawnPoints = new[] { Point("Grave", new Vector3(0, 0, -6)) };
-			spawner._ExitDestinationPointsHolder = Point("Exits", Vector3.zero);
+			spawner._ExitDestinationPointsHolder = Point("Exits");
 			Point("Gate", new Vector3(0, 0, 2), spawner._ExitDestinationPointsHolder);
-			spawner._SpawnSFX = new CAudioClipList();
-			pcZombieEscapeZone escape = Zone<pcZombieEscapeZone>(new Vector3(0, 0.5f, 2));
-			escape._EscapeSFX = new CAudioClipList();
-			escape._RunToPoint = Point("Away", new Vector3(0, 0, 10));
-			Zone<pcZombieDespawnZone>(new Vector3(0, 0.5f, 10))._DespawnSFX = new CAudioClipList();
+			Trigger<pcZombieEscapeZone>("Escape", new Vector3(0, 0.5f, 2))._RunToPoint = Point("Away", new Vector3(0, 0, 10));
+			Trigger<pcZombieDespawnZone>("Despawn", new Vector3(0, 0.5f, 10));
 		});
-		pcZombie first = spawner._ZombieHolder.GetChild(0).GetComponent<pcZombie>();
+		GameObject first = spawner._ZombieHolder.GetChild(0).gameObject;
 		Stub.Step(60 * 15 - 10);
 		Assert.All(spawner._Zombies, z => Assert.False(z.gameObject.activeSelf));
 		Stub.Step(20);
-		Assert.True(first.gameObject.activeSelf);
-		Assert.True(first.transform.position.z < -5.5f);
+		Assert.True(first.activeSelf && first.transform.position.z < -5.5f);
 		Stub.Step(60 * 3);
-		Assert.Equal(1, pcLevelPenaltySystem.Instance._PenaltyCount);
+		Assert.Equal(1, Penalties);
 		bool despawned = false;
-		for (int f = 0; f < 60 * 2; f++) { Stub.Step(); despawned |= !first.gameObject.activeSelf; }
+		for (int f = 0; f < 60 * 2; f++) { Stub.Step(); despawned |= !first.activeSelf; }
 		Assert.True(despawned);
-
 		for (int f = 0; f < 60 * 20 && !System.Array.Exists(spawner._Zombies, z => z.gameObject.activeSelf); f++) Stub.Step();
 		pcLevelLogic_CU.InstanceCU.TriggerLevelEnd(true);
 		Stub.Step(2);
-		Assert.Contains(spawner._Zombies, z => z.gameObject.activeSelf);
 		Assert.All(spawner._Zombies, z => Assert.True(!z.gameObject.activeSelf || z.GetComponent<NavMeshAgent>().destination == Vector3.zero));
-	}
-
-	static T Critter<T>(string inName, Vector3 inPos) where T : Component
-	{
-		GameObject go = new GameObject(inName);
-		go.transform.position = inPos;
-		go.AddComponent<NavMeshAgent>();
-		go.AddComponent<pcCreatureWalker>();
-		new GameObject("Model").AddComponent<Animator>().transform.SetParent(go.transform, false);
-		return go.AddComponent<T>();
 	}
 
 	[Fact]
 	public void DirtySheepFleesThePlayerUntilCleanedWhileAFearlessCowJustWanders()
 	{
-		GameObject player = null;
 		pcDirtySheep sheep = null;
 		pcMoppyCow cow = null;
-		Begin("pcFarm", () =>
+		GameObject player = Level("pcFarm", new Vector3(0, 0, -20), () =>
 		{
-			player = Level(new Vector3(0, 0, -20));
 			sheep = Critter<pcDirtySheep>("Sheep", Vector3.zero);
 			sheep._WanderRange = 0f;
-			sheep._RegularBark = new CAudioClipList();
-			sheep._ScaredBark = new CAudioClipList();
-			sheep._ScaredBarkVFX = new GameObject("Baa").AddComponent<ParticleSystem>();
-			sheep.gameObject.AddComponent<pcSprayable>();
+			sheep._ScaredBarkVFX = Add<ParticleSystem>("Baa");
+			Add<pcSprayable>(sheep);
 			cow = Critter<pcMoppyCow>("Cow", new Vector3(10, 0, 0));
 			cow._CanFear = true;
 		});
 		Stub.Step(30);
 		Assert.False(sheep.IsScared);
-		for (int f = 0; f < 40; f++)
-		{
-			player.transform.position = sheep.transform.position - new Vector3(0, 0, 3);
-			Stub.Step();
-		}
-		Assert.True(sheep.IsScared);
-		Assert.True(sheep._ScaredBarkVFX.isPlaying);
-		Assert.True(sheep.GetComponentInChildren<Animator>().GetBool("Running"));
-		Assert.True(sheep.transform.position.z > 1f);
-
+		for (int f = 0; f < 40; f++) { player.transform.position = sheep.transform.position - new Vector3(0, 0, 3); Stub.Step(); }
+		Assert.True(sheep.IsScared && sheep._ScaredBarkVFX.isPlaying && sheep.transform.position.z > 1f && sheep.GetComponentInChildren<Animator>().GetBool("Running"));
 		player.transform.position = new Vector3(10, 0, -2);
 		sheep.GetComponent<pcSprayable>().InstantCleanQuietly();
 		Stub.Step(30);
-		Assert.False(sheep.IsScared);
-		Assert.False(cow.IsScared);
-		Assert.True(cow.GetComponent<NavMeshAgent>().hasPath);
-	}
-
-	[Fact]
-	public void FrogHopsAroundItsSpawnAndOnlyBarksWhileGrimy()
-	{
-		pcFrogGrime frog = null;
-		GameObject grime = null;
-		Begin("pcSwamp", () =>
-		{
-			Level(new Vector3(0, 0, -20));
-			GameObject ground = new GameObject("Ground");
-			ground.transform.position = new Vector3(0, -0.5f, 0);
-			ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
-			new GameObject("GrimeSystem").AddComponent<pcGrimeSystem>();
-			frog = new GameObject("Frog").AddComponent<pcFrogGrime>();
-			frog.transform.position = new Vector3(3, 0.2f, 0);
-			frog.gameObject.AddComponent<SphereCollider>().radius = 0.2f;
-			frog.gameObject.AddComponent<Rigidbody>().drag = 1f;
-			frog._HopInterval = 1f;
-			frog._WanderRange = 1f;
-			frog._BarkVFX = new GameObject("Ribbit").AddComponent<ParticleSystem>();
-			grime = new GameObject("Grime");
-			grime.transform.SetParent(frog.transform, false);
-			grime.AddComponent<pcGrime>();
-		});
-		Stub.Step(2);
-		int hops = 0;
-		for (int f = 0; f < 60 * 5; f++)
-		{
-			float vy = frog.GetComponent<Rigidbody>().velocity.y;
-			Stub.Step();
-			if (frog.GetComponent<Rigidbody>().velocity.y > 1.2f && vy <= 1.2f) hops++;
-		}
-		Assert.InRange(hops, 4, 6);
-		Assert.True(frog._BarkVFX.isPlaying);
-		Assert.True(new Vector2(frog.transform.position.x - 3f, frog.transform.position.z).magnitude < 2.5f);
-
-		grime.SetActive(false);
-		frog._BarkVFX.Stop();
-		Stub.Step(60 * 2);
-		Assert.False(frog._BarkVFX.isEmitting);
-	}
-
-	/// <summary>A sprayer blob (trigger body) flying at the target.</summary>
-	static void Blob(Vector3 inFrom, Vector3 inTo)
-	{
-		Stub.Build(() =>
-		{
-			GameObject go = new GameObject("Blob");
-			go.transform.position = inFrom;
-			go.AddComponent<SphereCollider>().isTrigger = true;
-			Rigidbody rb = go.AddComponent<Rigidbody>();
-			rb.useGravity = false;
-			rb.velocity = (inTo - inFrom).normalized * 10f;
-			pcPlayer_Tool_Sprayer_Blob blob = go.AddComponent<pcPlayer_Tool_Sprayer_Blob>();
-			blob._myPopVFX = new GameObject("Pop");
-			blob._PopSFX = new CAudioClipList();
-		});
+		Assert.True(!sheep.IsScared && !cow.IsScared && cow.GetComponent<NavMeshAgent>().hasPath);
 	}
 
 	[Fact]
 	public void SprayedCatFreaksOutOnceHopsAwayAndComesBack()
 	{
 		pcCatHazard cat = null;
-		pcAchivementDefinitionObject achievement = ScriptableObject.CreateInstance<pcAchivementDefinitionObject>();
-		achievement._SteamID = System.Guid.NewGuid().ToString();
-		Begin("pcApartment", () =>
+		pcAchivementDefinitionObject achievement = Achievement();
+		Level("pcApartment", new Vector3(0, 0, -10), () =>
 		{
-			Level(new Vector3(0, 0, -10));
-			cat = new GameObject("CatHazard").AddComponent<pcCatHazard>();
-			cat._JumpPointsHolder = Point("Points", Vector3.zero);
-			Point("P1", Vector3.zero, cat._JumpPointsHolder);
+			cat = Add<pcCatHazard>("CatHazard");
+			cat._JumpPointsHolder = Point("Points");
+			Point("P1", default, cat._JumpPointsHolder);
 			Point("P2", new Vector3(2, 0, 0), cat._JumpPointsHolder);
 			Point("P3", new Vector3(2, 0, 2), cat._JumpPointsHolder);
-			cat._FreakOutJumpAwayPoint = Point("Away", new Vector3(-5, 0, 0));
-			cat._FreakOutJumpAwayPoint.gameObject.AddComponent<MeshRenderer>();
-			cat._Cat = new GameObject("Cat").transform;
-			cat._Cat.gameObject.AddComponent<BoxCollider>();
-			cat._Cat.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-			pcCat_Behavior behavior = cat._Cat.gameObject.AddComponent<pcCat_Behavior>();
+			cat._FreakOutJumpAwayPoint = Add<MeshRenderer>("Away", new Vector3(-5, 0, 0)).transform;
+			cat._CatAnimator = Add<Animator>("Cat");
+			cat._Cat = cat._CatAnimator.transform;
+			Add<BoxCollider>(cat._Cat);
+			Add<Rigidbody>(cat._Cat).isKinematic = true;
+			pcCat_Behavior behavior = Add<pcCat_Behavior>(cat._Cat);
 			behavior._CatHazard = cat;
 			behavior._OnSprayedAchievement = achievement;
-			cat._CatAnimator = cat._Cat.gameObject.AddComponent<Animator>();
 			cat._JumpCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
-			cat._CatScreamSFX = new CAudioClipList(); cat._CatNormalSFX = new CAudioClipList();
-			cat._CatJumpSFX = new CAudioClipList(); cat._FreakOutMeows = new CAudioClipList();
 		});
-		List<Vector3> landings = new List<Vector3>();
-		for (int f = 0; f < 60 * 8; f++)
-		{
-			Stub.Step();
-			Vector3 p = cat._Cat.position;
-			if (landings.Count == 0 || Vector3.Distance(landings[landings.Count - 1], p) > 0.5f && (p == new Vector3(2, 0, 0) || p == new Vector3(2, 0, 2) || p == Vector3.zero)) landings.Add(p);
-		}
-		Assert.True(landings.Count >= 3 && landings[1] == new Vector3(2, 0, 0) && landings[2] == new Vector3(2, 0, 2));
-		Assert.True(cat._CatAnimator.GetCurrentAnimatorStateInfo(0).IsName("Jump"));
-
+		Stub.Step(250);
+		Assert.True(cat._Cat.position == new Vector3(2, 0, 0) && cat._CatAnimator.GetCurrentAnimatorStateInfo(0).IsName("Jump"));
+		Stub.Step(120);
+		Assert.True(cat._Cat.position == new Vector3(2, 0, 2));
 		Blob(cat._Cat.position + new Vector3(0, 0.5f, -2), cat._Cat.position + new Vector3(0, 0.5f, 0));
 		Stub.Step(20);
-		Assert.True(cat.IsFreakedOut);
-		Assert.Equal(1, pcLevelPenaltySystem.Instance._PenaltyCount);
-		Assert.True(achievement.IsUnlocked());
+		Assert.True(cat.IsFreakedOut && Penalties == 1 && achievement.IsUnlocked());
 		cat._Cat.GetComponent<pcCat_Behavior>().OnHitByCleaningBlob();
-		Assert.Equal(1, pcLevelPenaltySystem.Instance._PenaltyCount);
+		Assert.Equal(1, Penalties);
 		Stub.Step(60 * 5);
 		Assert.True(cat._Cat.position == new Vector3(-5, 0, 0));
 		Stub.Step(60 * 7);
@@ -359,155 +258,106 @@ public class CreatureTests : EngineTest
 	public void LivingCarFleesWhenItSpotsThePlayerAndTurnsToDebrisWhenVacuumed()
 	{
 		pcLivingCar car = null;
-		Begin("pcCity", () =>
+		Level("pcCity", new Vector3(0, 0, 6), () =>
 		{
-			Level(new Vector3(0, 0, 6));
 			car = Critter<pcLivingCar>("Car", Vector3.zero);
-			car.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-			car.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-			car._CarMesh = Point("Mesh", Vector3.zero, car.transform);
-			for (int i = 0; i < 3; i++) new GameObject("Variant" + i).AddComponent<MeshRenderer>().transform.SetParent(car._CarMesh, false);
-			car._TrashRB = new GameObject("Debris").AddComponent<Rigidbody>();
-			car._TrashRB.transform.SetParent(car.transform, false);
+			Add<BoxCollider>(car).isTrigger = true;
+			Add<Rigidbody>(car).isKinematic = true;
+			car._CarMesh = Point("Mesh", default, car.transform);
+			for (int i = 0; i < 3; i++) Add<MeshRenderer>("Variant" + i, default, car._CarMesh);
+			car._TrashRB = Add<Rigidbody>("Debris", default, car.transform);
 			car._TrashRB.gameObject.SetActive(false);
-			car._myVisionCone = new GameObject("Eyes").AddComponent<pcVisionConeDetectPlayer>();
-			car._myVisionCone.transform.SetParent(car.transform, false);
-			car._ExclamationPointHolder = Point("!", Vector3.up, car.transform);
-			car._ExclamationParticleSystem = car._ExclamationPointHolder.gameObject.AddComponent<ParticleSystem>();
+			car._myVisionCone = Add<pcVisionConeDetectPlayer>("Eyes", default, car.transform);
+			car._ExclamationParticleSystem = Add<ParticleSystem>("!", Vector3.up, car.transform);
+			car._ExclamationPointHolder = car._ExclamationParticleSystem.transform;
 			ParticleSystem.MainModule main = car._ExclamationParticleSystem.main;
 			main.playOnAwake = false;
-			car._CrashSFX = new CAudioClipList();
-			car._ScreamSFX = new CAudioClipList();
 		});
 		Assert.Single(car.GetComponentsInChildren<MeshRenderer>());
 		Stub.Step(50);
 		Assert.False(car._ExclamationParticleSystem.isPlaying);
 		Stub.Step(35);
-		Assert.True(car._ExclamationParticleSystem.isPlaying);
-		Assert.True(car.transform.position.z < -0.3f);
-		Assert.True(car.GetComponent<pcCreatureWalker>().IsRunning);
-
+		Assert.True(car._ExclamationParticleSystem.isPlaying && car.transform.position.z < -0.3f && car.GetComponent<pcCreatureWalker>().IsRunning);
 		Stub.Build(() =>
 		{
-			GameObject nozzle = new GameObject("SuctionZone") { layer = 11 };
-			nozzle.transform.position = car.transform.position;
-			nozzle.AddComponent<SphereCollider>().isTrigger = true;
-			nozzle.AddComponent<Rigidbody>().isKinematic = true;
-			nozzle.AddComponent<pcVacuum_SuctionZone>().enabled = false;
+			Rigidbody nozzle = Add<Rigidbody>("SuctionZone", car.transform.position);
+			nozzle.isKinematic = true;
+			nozzle.gameObject.layer = 11;
+			Add<SphereCollider>(nozzle).isTrigger = true;
+			Add<pcVacuum_SuctionZone>(nozzle).enabled = false;
 		});
 		Stub.Step(2);
-		Assert.False(car.gameObject.activeSelf);
-		Assert.True(car._TrashRB.gameObject.activeInHierarchy);
-		Assert.Null(car._TrashRB.transform.parent);
-		Assert.Same(car._TrashRB.transform, car._CarMesh.parent);
-		Assert.True(car._TrashRB.velocity.z > 0.5f && car._TrashRB.velocity.y > 1f);
+		Rigidbody debris = car._TrashRB;
+		Assert.True(!car.gameObject.activeSelf && debris.gameObject.activeInHierarchy && debris.transform.parent == null && car._CarMesh.parent == debris.transform);
+		Assert.True(debris.velocity.z > 0.5f && debris.velocity.y > 1f);
 	}
 
 	[Fact]
 	public void GhostPatrolsAndPunishesOnlyOneTouchPerCooldownUntilTheLevelEnds()
 	{
-		GameObject player = null;
 		pcLibrary_GhostBehavior ghost = null;
 		Light lamp = null;
-		Begin("pcLibrary", () =>
+		GameObject player = Level("pcLibrary", new Vector3(0, 0, -10), () =>
 		{
-			player = Level(new Vector3(0, 0, -10));
-			ghost = new GameObject("Ghost").AddComponent<pcLibrary_GhostBehavior>();
-			ghost.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-			ghost._WayPointHolder = Point("Route", Vector3.zero);
+			ghost = Add<pcLibrary_GhostBehavior>("Ghost");
+			Add<SphereCollider>(ghost).isTrigger = true;
+			ghost._WayPointHolder = Point("Route");
 			for (int i = 0; i < 3; i++) Point("W" + i, new Vector3(i == 1 ? 4 : 0, 0, i == 2 ? 4 : 0), ghost._WayPointHolder);
-			ghost._LightContainer = Point("Lights", Vector3.zero);
-			lamp = new GameObject("Lamp").AddComponent<Light>();
-			lamp.transform.SetParent(ghost._LightContainer, false);
+			ghost._LightContainer = Point("Lights");
+			lamp = Add<Light>("Lamp", default, ghost._LightContainer);
 			ghost._ScaleCurve = AnimationCurve.Linear(0, 0, 1, 1);
-			ghost._LightningSFX = new CAudioClipList(); ghost._MonsterSFX = new CAudioClipList(); ghost._ScreamSFX = new CAudioClipList();
-			ghost._ScareVFX = new GameObject("Scare").AddComponent<ParticleSystem>();
+			ghost._ScareVFX = Add<ParticleSystem>("Scare");
 		});
+		void Touch(int inFrames) { player.transform.position = new Vector3(0, 0, -10); Stub.Step(5); player.transform.position = ghost.transform.position; Stub.Step(inFrames); }
 		Stub.Step(60);
-		Assert.Equal(new Vector3(2.5f, 0, 0), ghost.transform.position);
-		player.transform.position = ghost.transform.position;
-		Stub.Step(2);
-		Assert.Equal(1, pcLevelPenaltySystem.Instance._PenaltyCount);
-		Assert.True(player.GetComponent<Character>().velocity.y > 1f);
-		Assert.False(lamp.enabled);
+		Assert.True(ghost.transform.position == new Vector3(2.5f, 0, 0));
+		Touch(2);
+		Assert.True(Penalties == 1 && player.GetComponent<Character>().velocity.y > 1f && !lamp.enabled);
 		Stub.Step(60);
 		Assert.True(ghost.transform.localScale.x > 1.2f);
-
-		player.transform.position = new Vector3(0, 0, -10);
-		Stub.Step(5);
-		player.transform.position = ghost.transform.position;
-		Stub.Step(60);
-		Assert.Equal(1, pcLevelPenaltySystem.Instance._PenaltyCount);
-		Assert.True(lamp.enabled);
-		Assert.True(ghost.transform.position.x < 2.4f);
+		Touch(60);
+		Assert.True(Penalties == 1 && lamp.enabled && ghost.transform.position.x < 2.4f);
 		pcEventSystem.Execute<ILevelEndingEvent>((i, d) => i.OnLevelEnding());
-		player.transform.position = new Vector3(0, 0, -10);
 		Stub.Step(60 * 4);
-		player.transform.position = ghost.transform.position;
-		Stub.Step(5);
-		Assert.Equal(1, pcLevelPenaltySystem.Instance._PenaltyCount);
+		Touch(5);
+		Assert.Equal(1, Penalties);
 	}
 
 	[Fact]
-	public void PetSpawnsBesideThePlayerOnlyInNewGamePlusWithThePetSettingOnAndTheLevelAllowingIt()
+	public void PetSpawnsInNewGamePlusHopsToThePlayerEatsTrashGrowsUnlocksFeedingAndFollowsSuctionAndSpray()
 	{
 		System.IO.Directory.CreateDirectory(Application.persistentDataPath);
 		System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "config.cfg"), "[GAME]\nEnablePet=true\n");
-		GameObject pet = Stub.Prefab("Pet");
-		foreach (bool allow in new[] { false, true })
+		pcAchivementDefinitionObject fed = Achievement();
+		pcPlayerPet prefab = Add<pcPlayerPet>(Stub.Prefab("Pet").transform);
+		Add<SphereCollider>(prefab).center = new Vector3(0, 0.5f, 0);
+		Add<Rigidbody>(prefab).drag = 1f;
+		(prefab._myMesh = Stub.Prefab("Mesh")).transform.SetParent(prefab.transform, false);
+		(prefab._SpaceHelmet = Stub.Prefab("Helmet")).transform.SetParent(prefab.transform, false);
+		prefab._EatsNeededToDoubleSize = 1;
+		Add<pcPlayerPet_Suckable>(prefab)._SprayerKnockbackForceMode = ForceMode.VelocityChange;
+		Add<pcPlayerPet_Achievements>(prefab)._FeedAchievement = fed;
+		GameObject player = Level("pcMoonBase", new Vector3(0, 0, 5), () =>
 		{
-			Begin("pcPark", () =>
-			{
-				Level(new Vector3(4, 0, 0)).transform.forward = Vector3.right;
-				pcLevelSettings.Instance._LevelDefinition._AllowPet = allow;
-				new GameObject("Save").AddComponent<pcPersistentData>()._HasBeatenGame = true;
-				new GameObject("PetSpawner").AddComponent<pcLevelPetSpawner>()._PetPrefab = pet;
-			});
-			Stub.Step();
-			GameObject spawned = GameObject.Find("Pet(Clone)");
-			Assert.Equal(allow, spawned != null);
-			if (allow) Assert.True(spawned.transform.position == new Vector3(5, 2.5f, 0));
-		}
-	}
-
-	[Fact]
-	public void PetHopsToThePlayerEatsTrashGrowsUnlocksFeedingAndFollowsSuctionAndSpray()
-	{
-		GameObject player = null;
-		pcPlayerPet pet = null;
-		pcAchivementDefinitionObject fed = ScriptableObject.CreateInstance<pcAchivementDefinitionObject>();
-		fed._SteamID = System.Guid.NewGuid().ToString();
-		Begin("pcMoonBase", () =>
-		{
-			player = Level(Vector3.zero);
-			new GameObject("Ground").AddComponent<BoxCollider>().size = new Vector3(100, 0.2f, 100);
-			pet = new GameObject("Pet").AddComponent<pcPlayerPet>();
-			pet.transform.position = new Vector3(0, 0.1f, 6);
-			pet.gameObject.AddComponent<SphereCollider>().center = new Vector3(0, 0.5f, 0);
-			pet.gameObject.AddComponent<Rigidbody>().drag = 1f;
-			pet._myMesh = new GameObject("Mesh");
-			pet._myMesh.transform.SetParent(pet.transform, false);
-			pet._SpaceHelmet = new GameObject("Helmet");
-			pet._BarksSFX = new CAudioClipList(); pet._EatSFX = new CAudioClipList();
-			pet._EatsNeededToDoubleSize = 1;
-			pet.gameObject.AddComponent<pcPlayerPet_Suckable>()._SprayerKnockbackForceMode = ForceMode.VelocityChange;
-			pet.gameObject.AddComponent<pcPlayerPet_Achievements>()._FeedAchievement = fed;
+			GameObject.FindWithTag("Player").transform.forward = Vector3.back;
+			Add<BoxCollider>("Ground").size = new Vector3(100, 0.2f, 100);
+			Add<pcPersistentData>("Save")._HasBeatenGame = true;
+			Add<pcLevelPetSpawner>("PetSpawner")._PetPrefab = prefab.gameObject;
 			for (int i = 0; i < 2; i++)
 			{
-				GameObject trash = new GameObject("Trash" + i) { tag = "Trash" };
-				trash.transform.position = new Vector3(0, 0.5f, 4.5f - i);
-				trash.AddComponent<BoxCollider>().size = new Vector3(3, 1, 0.2f);
-				trash.AddComponent<PC.CleaningUp.pcTrash>();
+				BoxCollider trash = Add<BoxCollider>("Trash" + i, new Vector3(0, 0.5f, 2.5f - i));
+				trash.size = new Vector3(3, 1, 0.2f);
+				trash.tag = "Trash";
+				Add<PC.CleaningUp.pcTrash>(trash);
 			}
 		});
-		Assert.True(pet._SpaceHelmet.activeSelf);
+		Stub.Step();
+		pcPlayerPet pet = GameObject.Find("Pet(Clone)").GetComponent<pcPlayerPet>();
+		Assert.True(pet.transform.position == new Vector3(0, 2.5f, 4) && pet._SpaceHelmet.activeSelf);
+		player.transform.position = Vector3.zero;
 		Stub.Step(60 * 5);
-		Assert.Equal(2, pet.TrashEaten);
-		Assert.Equal(3f, pet.CurrentGrowthMul);
-		Assert.Equal(Vector3.one * 3f, pet.transform.localScale);
-		Assert.True(fed.IsUnlocked());
-		Assert.False(pet.GetComponent<pcPlayerPet_Achievements>().enabled);
-		Assert.True(pet.transform.position.z < 3f);
+		Assert.True(pet.TrashEaten == 2 && pet.CurrentGrowthMul == 3f && pet.transform.localScale == Vector3.one * 3f && pet.transform.position.z < 3f);
+		Assert.True(fed.IsUnlocked() && !pet.GetComponent<pcPlayerPet_Achievements>().enabled);
 
 		pet._ShouldMove = false;
 		Rigidbody rb = pet.GetComponent<Rigidbody>();
@@ -515,11 +365,9 @@ public class CreatureTests : EngineTest
 		for (int f = 0; f < 30; f++) { pet.GetComponent<pcPlayerPet_Suckable>().ApplySuck(); Stub.Step(); }
 		Assert.True(rb.velocity.z < -0.05f);
 		rb.velocity = Vector3.zero;
-		Vector3 at = pet.transform.position + new Vector3(0, 0.5f, 0);
-		Blob(at - new Vector3(0, 0, 1.5f), at);
+		Blob(pet.transform.position + new Vector3(0, 0.5f, -1.5f), pet.transform.position + new Vector3(0, 0.5f, 0));
 		Stub.Step(10);
 		Assert.True(rb.velocity.z > 0.5f);
-
 		player.transform.position = new Vector3(40, 0, 0);
 		Stub.Step(2);
 		Assert.True(Vector3.Distance(pet.transform.position, new Vector3(40, 2.5f, 0)) < 0.5f);

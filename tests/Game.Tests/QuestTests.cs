@@ -6,7 +6,6 @@ using Xunit;
 
 public class QuestTests : EngineTest
 {
-	/// <summary>Records every quest message and event that reaches it.</summary>
 	class Events : MonoBehaviour, IQuestStateChanged, IQuestStateLoadedFromPersistentData
 	{
 		void Awake() { pcEventSystem.Register<IQuestStateChanged>(this); pcEventSystem.Register<IQuestStateLoadedFromPersistentData>(this); }
@@ -16,6 +15,7 @@ public class QuestTests : EngineTest
 		public void OnQuestStateLoaded(pcQuest inQuest) => Watch.sSeen.Add("loaded " + inQuest.State);
 	}
 
+	// Records the quest messages and callbacks that reach quest, step and task.
 	class Watch : MonoBehaviour
 	{
 		public static List<string> sSeen = new List<string>();
@@ -26,37 +26,36 @@ public class QuestTests : EngineTest
 		void MsgQuestTaskCompletedSuccess() => sSeen.Add("MsgQuestTaskCompletedSuccess");
 	}
 
-	/// <summary>The level's shared objects (event system, prefab library with the quest sounds, lines) and the save store kept across loads.</summary>
-	static void Level(string inLines = "")
+	// Loads inScene with the level's shared objects (event system, prefab library, and once the engine object with lines and the quest save store) and a quest "inQuest" whose one step holds the task "inTask".
+	static T Quest<T>(string inScene, string inQuest, string inTask, System.Action<T> inSetup = null, string inLines = "") where T : pcQuestTask
 	{
-		new GameObject("EventSystem").AddComponent<pcEventSystem>().gameObject.AddComponent<Events>();
-		pcPrefabLibrary lib = new GameObject("PrefabLibrary").AddComponent<pcPrefabLibrary>();
-		lib._QuestStartedSFX = new CAudioClipList(); lib._QuestSuccessSFX = new CAudioClipList(); lib._QuestFailSFX = new CAudioClipList();
-		lib._QuestTaskSuccessSFX = new CAudioClipList(); lib._QuestTaskFailSFX = new CAudioClipList();
-		if (pcEngineObject.Instance) return;
-		GameObject engine = Scenes.BuildEngineObject();
-		engine.AddComponent<pcLocalizer>()._LanguageDefinitions = new List<pcLocalizer.CLanguageEntry>();
-		engine.AddComponent<pcCutsceneLinesLibrary>()._SourceAssets = new[] { new TextAsset("Key,english\n" + inLines) };
-		engine.AddComponent<pcQuestPersistentData>();
-	}
-
-	/// <summary>A quest object with one step holding the given task (with a watch on each level).</summary>
-	static T Quest<T>(string inQuest, string inTask, bool inStartOnStart = true) where T : pcQuestTask
-	{
-		pcQuest quest = new GameObject(inQuest).AddComponent<pcQuest>();
-		quest._StartOnStart = inStartOnStart;
-		quest.gameObject.AddComponent<Watch>();
-		quest._OnQuestStart.AddListener((q, loaded) => Watch.sSeen.Add("OnQuestStart"));
-		quest._OnQuestEnd.AddListener((q, loaded) => Watch.sSeen.Add("OnQuestEnd " + loaded));
-		pcQuestStep step = new GameObject("Step").AddComponent<pcQuestStep>();
-		step.transform.SetParent(quest.transform, false);
-		step.gameObject.AddComponent<Watch>();
-		step._OnStepStart.AddListener(s => Watch.sSeen.Add("OnStepStart"));
-		step._OnStepEnd.AddListener(s => Watch.sSeen.Add("OnStepEnd"));
-		T task = new GameObject(inTask).AddComponent<T>();
-		task.transform.SetParent(step.transform, false);
-		task.gameObject.AddComponent<Watch>();
-		task._OnTaskCompletedSuccess.AddListener(t => Watch.sSeen.Add("OnTaskCompletedSuccess"));
+		T task = null;
+		pcEngineObject.sIsSandboxMode = false;
+		Begin(inScene, () =>
+		{
+			new GameObject("EventSystem", typeof(pcEventSystem), typeof(Events));
+			CreatureTests.Ser(new GameObject("PrefabLibrary").AddComponent<pcPrefabLibrary>());
+			if (!pcEngineObject.Instance)
+			{
+				GameObject engine = Scenes.BuildEngineObject();
+				engine.AddComponent<pcLocalizer>()._LanguageDefinitions = new List<pcLocalizer.CLanguageEntry>();
+				engine.AddComponent<pcCutsceneLinesLibrary>()._SourceAssets = new[] { new TextAsset("Key,english\n" + inLines) };
+				engine.AddComponent<pcQuestPersistentData>();
+			}
+			pcQuest quest = new GameObject(inQuest, typeof(Watch)).AddComponent<pcQuest>();
+			quest._StartOnStart = true;
+			quest._OnQuestStart.AddListener((q, loaded) => Watch.sSeen.Add("OnQuestStart"));
+			quest._OnQuestEnd.AddListener((q, loaded) => Watch.sSeen.Add("OnQuestEnd " + loaded));
+			pcQuestStep step = new GameObject("Step", typeof(Watch)).AddComponent<pcQuestStep>();
+			step.transform.SetParent(quest.transform, false);
+			step._OnStepStart.AddListener(s => Watch.sSeen.Add("OnStepStart"));
+			step._OnStepEnd.AddListener(s => Watch.sSeen.Add("OnStepEnd"));
+			task = new GameObject(inTask, typeof(Watch)).AddComponent<T>();
+			task.transform.SetParent(step.transform, false);
+			task._OnTaskCompletedSuccess.AddListener(t => Watch.sSeen.Add("OnTaskCompletedSuccess"));
+			inSetup?.Invoke(task);
+		});
+		Stub.Step(3);
 		return task;
 	}
 
@@ -67,49 +66,39 @@ public class QuestTests : EngineTest
 		return zone.AddComponent<CCollisionTracker>();
 	}
 
-	static GameObject Body(string inName, Vector3 inPos, Transform inParent = null)
+	static Transform Body(string inName, Vector3 inPos, Transform inParent = null)
 	{
-		GameObject go = new GameObject(inName);
+		GameObject go = new GameObject(inName, typeof(SphereCollider));
 		go.transform.SetParent(inParent, false);
 		go.transform.position = inPos;
-		go.AddComponent<SphereCollider>().radius = 0.2f;
 		go.AddComponent<Rigidbody>().useGravity = false;
-		return go;
+		return go.transform;
 	}
 
 	[Fact]
 	public void QuestSucceedsWhenItsTaskCompletesAndIsRestoredCompletedOnReload()
 	{
-		pcQuestTask_ObjectsInTrigger task = null;
-		void Build()
+		System.Action<pcQuestTask_ObjectsInTrigger> setup = t =>
 		{
-			Level();
-			task = Quest<pcQuestTask_ObjectsInTrigger>("FindCat", "BringCats");
-			task._RequiredCount = 3;
-			task._CollisionTracker = Tracker();
+			t._RequiredCount = 3;
+			t._CollisionTracker = Tracker();
 			for (int i = 0; i < 3; i++) Body("Cat" + i, new Vector3(i, 0, 5));
-		}
+		};
 		Watch.sSeen.Clear();
-		Begin("pcDiner", Build);
-		Stub.Step(5);
+		pcQuestTask_ObjectsInTrigger task = Quest("pcDiner", "FindCat", "BringCats", setup);
 		pcQuest quest = task.Quest;
-		Assert.Equal(pcQuest.EState.InProgress, quest.State);
-		Assert.Equal("0/3", task.GetCompletionProgressText());
-		foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>()) rb.transform.position = Vector3.zero + Random.insideUnitSphere * 0.3f;
+		Assert.True(quest.State == pcQuest.EState.InProgress && task.GetCompletionProgressText() == "0/3");
+		foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>()) rb.transform.position = Random.insideUnitSphere * 0.3f;
 		Stub.Step(3);
-		Assert.Equal("3/3", task.GetCompletionProgressText());
-		Assert.Equal(pcQuest.EState.CompletedSuccess, quest.State);
-		Assert.Equal("FindCat [SUCCESS]", quest.name);
-		Assert.Equal("[OK] BringCats", task.name);
+		Assert.True(quest.State == pcQuest.EState.CompletedSuccess && task.GetCompletionProgressText() == "3/3");
+		Assert.True(quest.name == "FindCat [SUCCESS]" && task.name == "[OK] BringCats");
 		Assert.Equal(new[] { "MsgQuestStepStart", "OnStepStart", "MsgQuestStart", "started", "OnQuestStart", "OnTaskCompletedSuccess", "MsgQuestTaskCompletedSuccess",
 			"changed", "MsgQuestStepEnd", "OnStepEnd", "changed", "MsgQuestEndSuccess False", "OnQuestEnd False" }, Watch.sSeen);
 		pcQuestPersistentData.CQuestData saved = pcQuestPersistentData.Instance.GetQuestData("pcdiner.findcat");
-		Assert.Equal(pcQuest.EState.CompletedSuccess, saved._State);
-		Assert.Equal("pcDiner", saved._LevelID);
+		Assert.True(saved._State == pcQuest.EState.CompletedSuccess && saved._LevelID == "pcDiner");
 
 		Watch.sSeen.Clear();
-		Begin("pcDiner", Build);
-		Stub.Step(5);
+		task = Quest("pcDiner", "FindCat", "BringCats", setup);
 		Assert.Equal(pcQuest.EState.CompletedSuccess, task.transform.root.GetComponent<pcQuest>().State);
 		Assert.Equal(new[] { "MsgQuestEndSuccess True", "loaded CompletedSuccess", "OnQuestEnd True" }, Watch.sSeen);
 	}
@@ -117,17 +106,14 @@ public class QuestTests : EngineTest
 	[Fact]
 	public void QuestAndTaskNamesComeFromLinesElseFromTheirFieldsAndMiniTutorialTasksUseTutorialLines()
 	{
-		pcQuestTask sweep = null, mop = null;
-		Begin("pcTutorialMini", () =>
+		pcQuestTask mop = null;
+		pcQuestTask sweep = Quest<pcQuestTask>("pcTutorialMini", "Lesson", "Sweep", t =>
 		{
-			Level("pctutorialmini.lesson,Learn to clean\npctutorial.lesson.sweep,Sweep the floor");
-			sweep = Quest<pcQuestTask>("Lesson", "Sweep");
+			t.transform.root.GetComponent<pcQuest>()._QuestName = "Lesson name";
 			mop = new GameObject("Mop").AddComponent<pcQuestTask>();
-			mop.transform.SetParent(sweep.transform.parent, false);
+			mop.transform.SetParent(t.transform.parent, false);
 			mop._Name = "Mop it";
-			sweep.transform.root.GetComponent<pcQuest>()._QuestName = "Lesson name";
-		});
-		Stub.Step(2);
+		}, "pctutorialmini.lesson,Learn to clean\npctutorial.lesson.sweep,Sweep the floor");
 		Assert.Equal("Learn to clean", sweep.Quest.GetPreparedName());
 		Assert.Equal("pctutorialmini.lesson\tLesson name", sweep.Quest.GetLocalizationExportText());
 		Assert.Equal("Sweep the floor", sweep.GetPreparedName());
@@ -138,72 +124,57 @@ public class QuestTests : EngineTest
 	[Fact]
 	public void SpecificObjectsTaskCountsOnlyItsObjectsNotHeldByThePlayer()
 	{
-		pcQuestTask_SpecificObjectsInTrigger task = null;
-		GameObject player = null;
-		Begin("pcDiner", () =>
+		pcQuestTask_SpecificObjectsInTrigger task = Quest<pcQuestTask_SpecificObjectsInTrigger>("pcDiner", "Dishes", "StackPlates", t =>
 		{
-			Level();
-			task = Quest<pcQuestTask_SpecificObjectsInTrigger>("Dishes", "StackPlates");
-			task._CollisionTracker = Tracker();
-			task._NotHeldByPlayer = true;
-			task._ObjectRoot = new GameObject("Plates");
-			Body("Plate0", new Vector3(0, 0, 5), task._ObjectRoot.transform);
-			Body("Plate1", new Vector3(2, 0, 5), task._ObjectRoot.transform);
+			t._CollisionTracker = Tracker();
+			t._NotHeldByPlayer = true;
+			t._ObjectRoot = new GameObject("Plates");
+			Body("Plate0", new Vector3(0, 0, 5), t._ObjectRoot.transform);
+			Body("Plate1", new Vector3(2, 0, 5), t._ObjectRoot.transform);
 			Body("Cup", Vector3.zero);
-			player = new GameObject("Player") { tag = "Player" };
+			new GameObject("Player") { tag = "Player" };
 		});
-		Stub.Step(3);
 		Assert.Equal("0/2", task.GetCompletionProgressText());
-		GameObject held = task._ObjectRoot.transform.GetChild(1).gameObject;
-		held.transform.SetParent(player.transform, true);
+		Transform held = task._ObjectRoot.transform.GetChild(1);
+		held.SetParent(GameObject.FindWithTag("Player").transform, true);
 		task._ObjectRoot.transform.GetChild(0).position = new Vector3(0.2f, 0, 0);
-		held.transform.position = new Vector3(-0.2f, 0, 0);
+		held.position = new Vector3(-0.2f, 0, 0);
 		Stub.Step(3);
-		Assert.Equal("1/2", task.GetCompletionProgressText());
-		Assert.False(task.IsCompletedAny);
-		held.transform.SetParent(null, true);
+		Assert.True(task.GetCompletionProgressText() == "1/2" && !task.IsCompletedAny);
+		held.SetParent(null, true);
 		Stub.Step(3);
-		Assert.Equal(pcQuestTask.EState.CompletedSuccess, task.State);
-		Assert.Equal(pcQuest.EState.CompletedSuccess, task.Quest.State);
+		Assert.True(task.State == pcQuestTask.EState.CompletedSuccess && task.Quest.State == pcQuest.EState.CompletedSuccess);
 	}
 
 	[Fact]
-	public void PhotoModeTaskCompletesOnToggleReleaseOnlyWhileTheGameRuns()
+	public void PollingTasksCompleteOnPhotoToggleReleaseWhileUnpausedAndOnCutsceneEnd()
 	{
-		pcQuestTask_PhotoModeEnter task = null;
-		Begin("pcDiner", () => { Level(); task = Quest<pcQuestTask_PhotoModeEnter>("Snap", "TakePhoto"); });
+		pcCutscene story = null;
+		pcQuestTask_PlayCutscene watch = null;
+		pcQuestTask_PhotoModeEnter photo = Quest<pcQuestTask_PhotoModeEnter>("pcDiner", "Snap", "TakePhoto", t =>
+		{
+			new GameObject("CutsceneManager").AddComponent<pcCutsceneManager>();
+			story = new GameObject("Story", typeof(pcCutscenePlayer_Base)).AddComponent<pcCutscene>();
+			watch = new GameObject("HearStory").AddComponent<pcQuestTask_PlayCutscene>();
+			watch.transform.SetParent(t.transform.parent, false);
+			watch._CutScene = story;
+			watch._TriggerOn = pcQuestTask_PlayCutscene.ETriggerOn.End;
+		});
 		Player pad = ReInput.players.GetPlayer(0);
-		Stub.Step(2);
 		Time.timeScale = 0f;
 		pad.SetButton("Photomode Toggle", true); Stub.Step(); pad.SetButton("Photomode Toggle", false); Stub.Step();
-		Assert.False(task.IsCompletedAny);
+		Assert.False(photo.IsCompletedAny);
 		Time.timeScale = 1f;
 		pad.SetButton("Photomode Toggle", true); Stub.Step();
-		Assert.False(task.IsCompletedAny);
+		Assert.False(photo.IsCompletedAny);
 		pad.SetButton("Photomode Toggle", false); Stub.Step();
-		Assert.Equal(pcQuestTask.EState.CompletedSuccess, task.State);
-	}
+		Assert.Equal(pcQuestTask.EState.CompletedSuccess, photo.State);
 
-	[Fact]
-	public void CutsceneTaskCompletesWhenItsCutsceneEnds()
-	{
-		pcQuestTask_PlayCutscene task = null;
-		Begin("pcDiner", () =>
-		{
-			Level();
-			new GameObject("CutsceneManager").AddComponent<pcCutsceneManager>();
-			task = Quest<pcQuestTask_PlayCutscene>("Chat", "HearStory");
-			task._TriggerOn = pcQuestTask_PlayCutscene.ETriggerOn.End;
-			GameObject cs = new GameObject("Story");
-			cs.AddComponent<pcCutscenePlayer_Base>();
-			task._CutScene = cs.AddComponent<pcCutscene>();
-		});
-		Stub.Step(2);
-		task._CutScene.CutsceneStart();
+		story.CutsceneStart();
 		Stub.Step(3);
-		Assert.False(task.IsCompletedAny);
-		task._CutScene.CutsceneEnd();
+		Assert.False(watch.IsCompletedAny);
+		story.CutsceneEnd();
 		Stub.Step(2);
-		Assert.Equal(pcQuestTask.EState.CompletedSuccess, task.State);
+		Assert.True(watch.State == pcQuestTask.EState.CompletedSuccess && watch.Quest.State == pcQuest.EState.CompletedSuccess);
 	}
 }

@@ -11,6 +11,7 @@ public abstract class EngineTest : IDisposable
 	protected EngineTest()
 	{
 		Stub.Reset();
+		pcEngineObject.sIsSandboxMode = false;
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 	}
 
