@@ -37,11 +37,8 @@ public class pcWarehouse_HangingLiftTransparency : MonoBehaviour
                     SetRenderersAlphaThreshold(.8f);
                     return;
                 }
-                else
-                {
-                    SetRenderersAlphaThreshold(0);
-                }
             }
+            SetRenderersAlphaThreshold(0);
         }
     }
 

@@ -43,9 +43,7 @@ public class pcWarehouse_LiftButton : MonoBehaviour
     {
         if (other.CompareTag("Player"))
         {
-            // This moves the trigger's own transform, while the default and pressed positions were
-            // read from the button mesh.
-            transform.localPosition = _LowerPressedLocalPosition;
+            _ButtonMesh.transform.localPosition = _LowerPressedLocalPosition;
             _PlayerInTrigger = true;
             if (_RaiseLift)
             {
@@ -64,7 +62,7 @@ public class pcWarehouse_LiftButton : MonoBehaviour
     {
         if (other.CompareTag("Player"))
         {
-            transform.localPosition = _DefaultLocalPosition;
+            _ButtonMesh.transform.localPosition = _DefaultLocalPosition;
             _ButtonMesh.material = _DefaultButtonMaterial;
             _PlayerInTrigger = false;
             // Both sounds stop on exit, whichever direction this button drives.

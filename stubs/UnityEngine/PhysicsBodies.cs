@@ -96,6 +96,7 @@ namespace UnityEngine
 		[SerializeField] RigidbodyConstraints m_Constraints;
 		Vector3 _Velocity, _AngularVelocity, _Acceleration, _AngularAcceleration, _VelocityChange, _AngularVelocityChange;
 		Vector3? _MovePosition;
+		Vector3 _MoveFrom;
 		Quaternion? _MoveRotation;
 
 		public float mass { get => m_Mass; set => m_Mass = Math.Max(1e-7f, value); }
@@ -111,7 +112,8 @@ namespace UnityEngine
 		public Vector3 position { get => transform.position; }
 		public Quaternion rotation { get => transform.rotation; }
 
-		public void MovePosition(Vector3 inPosition) => _MovePosition = inPosition;
+		/// <summary>A teleport through the transform before the next step wins over the pending move.</summary>
+		public void MovePosition(Vector3 inPosition) { _MovePosition = inPosition; _MoveFrom = transform.position; }
 		public void MoveRotation(Quaternion inRotation) => _MoveRotation = inRotation;
 
 		#region Forces (applied at the next simulation step)
@@ -159,7 +161,7 @@ namespace UnityEngine
 
 		internal void Integrate(float inStep)
 		{
-			if (_MovePosition.HasValue) { transform.position = _MovePosition.Value; _MovePosition = null; }
+			if (_MovePosition.HasValue) { if (transform.position == _MoveFrom) transform.position = _MovePosition.Value; _MovePosition = null; }
 			if (_MoveRotation.HasValue) { transform.rotation = _MoveRotation.Value; _MoveRotation = null; }
 			if (!m_IsKinematic)
 			{

@@ -132,7 +132,8 @@ namespace UnityEngine
 		public static void Quit() { quitting?.Invoke(); StubEngine.sQuitRequested = true; }
 		internal static void ResetState()
 		{
-			platform = RuntimePlatform.LinuxPlayer; targetFrameRate = -1; version = "1.0"; systemLanguage = SystemLanguage.English; sIsDevelopmentBuild = false;
+			platform = RuntimePlatform.LinuxPlayer; targetFrameRate = -1; version = "1.0"; Stub.FrameRate = 60;
+			streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); ScalableBufferManager.ResizeBuffers(1f, 1f); systemLanguage = SystemLanguage.English; sIsDevelopmentBuild = false;
 			logMessageReceived = null; onBeforeRender = null; quitting = null;
 			Screen.SetResolution(1920, 1080, true); Screen.fullScreenMode = FullScreenMode.FullScreenWindow;
 			QualitySettings.SetQualityLevel(QualitySettings.count - 1);

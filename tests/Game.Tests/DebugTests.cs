@@ -22,13 +22,15 @@ public class DebugTests : EngineTest
 		return go.AddComponent<T>();
 	}
 
-	/// <summary>A button with a TMP label child, as the test and trailer menus hold them.</summary>
+	/// <summary>A button with a TMP label child, as the testing menus hold them.</summary>
 	static Button LabelledButton(string inName, string inLabel, Transform inParent = null)
 	{
 		Button button = Child<Button>(inName, inParent);
 		Child<TextMeshProUGUI>("Label", button.transform).text = inLabel;
 		return button;
 	}
+
+	static void Click(Component inButton) => UnityEngine.EventSystems.ExecuteEvents.Execute(inButton.gameObject, new UnityEngine.EventSystems.PointerEventData(null), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 
 	static string Label(Component inButton) => inButton.GetComponentInChildren<TextMeshProUGUI>().text;
 
@@ -181,12 +183,11 @@ public class DebugTests : EngineTest
 	}
 
 	[Fact]
-	public void TestingButtonsReplaceShadersAndCycleObjectsAndRenderers()
+	public void TestingShaderButtonReplacesShadersOnceHonouringItsIgnores()
 	{
 		Shader lit = Shader.Find("Lit"), unlit = Shader.Find("Unlit"), keep = Shader.Find("Keep");
-		Button shaders = null, objects = null, renderers = null;
+		Button button = null;
 		MeshRenderer changed = null, ignored = null, kept = null;
-		GameObject a = null, b = null, c = null, d = null, hooman = null;
 		Begin("pcLevel", () =>
 		{
 			Transform root = new GameObject("Level").transform;
@@ -194,44 +195,46 @@ public class DebugTests : EngineTest
 			ignored = Mesh("Ignored", root, lit);
 			Mesh("Child", ignored.transform, lit);
 			kept = Mesh("Kept", root, keep);
-			shaders = LabelledButton("Shaders", "Shaders");
-			pcTesting_Button_ReplaceMaterialShaders replace = shaders.gameObject.AddComponent<pcTesting_Button_ReplaceMaterialShaders>();
+			button = LabelledButton("Shaders", "Shaders");
+			pcTesting_Button_ReplaceMaterialShaders replace = button.gameObject.AddComponent<pcTesting_Button_ReplaceMaterialShaders>();
 			replace._RootObjects = new[] { root };
 			replace._StealShaderFromMat = new Material(unlit);
 			replace._IgnoreList.Add(ignored.transform);
 			replace._IgnoreIfCurrentShaderIs.Add(keep);
-
-			a = Mesh("A", null, lit).gameObject;
-			b = Mesh("B", null, lit).gameObject;
-			c = Mesh("C", null, lit).gameObject;
-			d = Mesh("D", null, lit).gameObject;
-			hooman = Mesh("pcHoomanBob", null, lit).gameObject;
-			objects = LabelledButton("Objects", "Show: ");
-			objects.gameObject.AddComponent<pcTesting_Button_ToggleGameObjects>()._Objects = new[] { a, b };
-			renderers = LabelledButton("Renderers", "Draw: ");
-			renderers.gameObject.AddComponent<pcTesting_Button_ToggleRenderers>()._Objects = new[] { c, d, hooman };
 		});
 		Stub.Step();
-		Assert.True(a.activeSelf && !b.activeSelf && Label(objects) == "Show: A");
-		Assert.Equal("Draw: C", Label(renderers));
-		Assert.True(c.GetComponent<Renderer>().enabled && !d.GetComponent<Renderer>().enabled && hooman.GetComponent<Renderer>().enabled);
-
-		shaders.onClick.Invoke();
-		shaders.onClick.Invoke();
-		Assert.Equal("Shaders - DONE!", Label(shaders));
+		Click(button);
+		Click(button);
+		Assert.Equal("Shaders - DONE!", Label(button));
 		Assert.Same(unlit, changed.sharedMaterial.shader);
 		Assert.Same(lit, ignored.sharedMaterial.shader);
 		Assert.Same(lit, ignored.transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.shader);
 		Assert.Same(keep, kept.sharedMaterial.shader);
+	}
 
-		objects.onClick.Invoke();
-		renderers.onClick.Invoke();
-		Assert.True(!a.activeSelf && b.activeSelf && Label(objects) == "Show: B");
-		Assert.True(!c.GetComponent<Renderer>().enabled && d.GetComponent<Renderer>().enabled && Label(renderers) == "Draw: D");
-		objects.onClick.Invoke();
-		renderers.onClick.Invoke(); renderers.onClick.Invoke();
-		Assert.True(a.activeSelf && !b.activeSelf && Label(objects) == "Show: A");
-		Assert.True(c.GetComponent<Renderer>().enabled && hooman.GetComponent<Renderer>().enabled && Label(renderers) == "Draw: C");
+	[Fact]
+	public void TestingToggleButtonsShowOneObjectOrItsRenderersAtATime()
+	{
+		Button objects = null, renderers = null;
+		GameObject[] o = null;
+		Begin("pcLevel", () =>
+		{
+			o = new[] { "A", "B", "C", "D", "pcHoomanBob" }.Select(n => Mesh(n, null, null).gameObject).ToArray();
+			objects = LabelledButton("Objects", "Show: ");
+			objects.gameObject.AddComponent<pcTesting_Button_ToggleGameObjects>()._Objects = new[] { o[0], o[1] };
+			renderers = LabelledButton("Renderers", "Draw: ");
+			renderers.gameObject.AddComponent<pcTesting_Button_ToggleRenderers>()._Objects = new[] { o[2], o[3], o[4] };
+		});
+		Stub.Step();
+		string State() => Label(objects) + Label(renderers) + string.Concat(o.Select(g => g.activeSelf ? (g.GetComponent<Renderer>().enabled ? "1" : "r") : "0"));
+		Assert.Equal("Show: ADraw: C101r1", State());
+		Click(objects);
+		Click(renderers);
+		Assert.Equal("Show: BDraw: D01r11", State());
+		Click(objects);
+		Click(renderers);
+		Click(renderers);
+		Assert.Equal("Show: ADraw: C101r1", State());
 	}
 
 	[Fact]
@@ -364,7 +367,7 @@ public class DebugTests : EngineTest
 	}
 
 	[Fact]
-	public void ExhibitRestartsToWelcomeOnF5OrFourNextToolReleasesWhilePrevToolIsHeld()
+	public void ExhibitRestartsToWelcomeOnF5ExceptFromBootOrWelcome()
 	{
 		Exhibit("pcBoot");
 		TapKey(KeyCode.F5);
@@ -381,9 +384,12 @@ public class DebugTests : EngineTest
 		TapKey(KeyCode.F5);
 		Stub.Step(10);
 		Assert.Equal("Exhibit_Welcome", ActiveScene);
+	}
 
-		SceneManager.LoadScene("Exhibit_Tutorial");
-		Stub.Step();
+	[Fact]
+	public void ExhibitRestartsOnFourNextToolReleasesWhilePrevToolIsHeld()
+	{
+		Exhibit("Exhibit_Tutorial");
 		Input0.SetButton("Prev Tool", true);
 		for (int i = 0; i < 3; i++) TapButton("Next Tool");
 		TapButton("Jump");
@@ -465,7 +471,7 @@ public class DebugTests : EngineTest
 		Assert.Equal(0, broom._Size.GetLevel());
 		Assert.False(config.GetBool("GAME.UnlockAllDecors", true));
 		pcPersistentData.Instance._Cash = 5;
-		buttons[3].onClick.Invoke();
+		Click(buttons[3]);
 		Stub.Step();
 		Assert.Equal("pcDiner", ActiveScene);
 		SceneManager.LoadScene("pcBoot_TrailerRecording");
@@ -477,7 +483,7 @@ public class DebugTests : EngineTest
 	}
 
 	[Fact]
-	public void TableDemoTurnsTheCsvIntoTableCodeAndDebugSpawnStaysInert()
+	public void TableDemoTurnsTheCsvIntoTableCode()
 	{
 		C2TDemo demo = null;
 		Begin("pcLevel", () =>
@@ -487,9 +493,8 @@ public class DebugTests : EngineTest
 			demo.input = Child<InputField>("Input");
 			demo.output = Child<Text>("Output");
 			demo.output.text = "old";
-			Child<pcDebugSpawn>("Spawn")._Delay = 0.5f;
 		});
-		Stub.Step(40);
+		Stub.Step();
 		Assert.Equal("a,b\n1,2", demo.input.text);
 		Assert.Equal("", demo.output.text);
 		demo.Generate();

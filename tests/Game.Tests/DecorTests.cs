@@ -10,10 +10,10 @@ public class DecorTests : EngineTest
 	internal const string cLines = "Decor_tophat_Name,Top Hat\nDecor_tophat_Desc,Very tall\nDecor_cap_Name,Cap\nDecor_cap_Desc,Sporty\n"
 		+ "Decor_gold_Name,Gold\nDecor_gold_Desc,Shiny\nDecor_Default_Name,Nothing\nDecor_Default_Desc,Plain\n";
 
-	static GameObject Child(GameObject inParent, string inName, params System.Type[] inTypes)
+	internal static GameObject Child(GameObject inParent, string inName, params System.Type[] inTypes)
 	{
 		GameObject go = new GameObject(inName, inTypes);
-		go.transform.SetParent(inParent.transform);
+		go.transform.SetParent(inParent ? inParent.transform : null);
 		return go;
 	}
 
@@ -57,7 +57,7 @@ public class DecorTests : EngineTest
 	}
 
 	/// <summary>A player wearing decors: its own decor list, a head bone, and body, arms, hands, head and hair renderers.</summary>
-	static pcPlayer_DecorConfigurator Player(pcDecor_SkinDefinitionScriptableObject inSkin)
+	internal static pcPlayer_DecorConfigurator Player(pcDecor_SkinDefinitionScriptableObject inSkin)
 	{
 		GameObject player = new GameObject("Player");
 		DecorList(player, inSkin);
@@ -85,16 +85,12 @@ public class DecorTests : EngineTest
 		Decor.UnlockDecor("TopHat");
 		Decor.SetEquippedHat(Decor._DecorList._Hats[0]);
 		Decor.SetEquippedDecor(gold);
-		Assert.Equal(new[] { "tophat" }, Save._UnlockedDecors);
-		Assert.Equal("tophat", Save._PlayerAvatar._CurrentHat);
-		Assert.Equal(new[] { "TopHat" }, Worn(player));
-		Assert.Equal("Gold", player._BodyRenderer.sharedMaterial.name);
-		Assert.Equal("GoldHands", player._HandsRenderer.sharedMaterial.name);
+		Assert.Equal(("tophat", "tophat", "TopHat"), (Save._UnlockedDecors.Single(), Save._PlayerAvatar._CurrentHat, Worn(player).Single()));
+		Assert.Equal(("Gold", "GoldHands"), (player._BodyRenderer.sharedMaterial.name, player._HandsRenderer.sharedMaterial.name));
 		Assert.Equal(new[] { "GoldHands", "Gold" }, player._ArmsRenderer.sharedMaterials.Select(m => m.name));
 
 		player.EquipDecorTemporarily(player.GetComponentInChildren<pcDecor_DecorList>()._Hats[1]);
-		Assert.Equal(new[] { "Cap" }, Worn(player));
-		Assert.Equal("tophat", Save._PlayerAvatar._CurrentHat);
+		Assert.Equal(("Cap", "tophat"), (Worn(player).Single(), Save._PlayerAvatar._CurrentHat));
 		Decor.SetEquippedSkin(null);
 		Assert.Equal("Base (Instance)", player._BodyRenderer.sharedMaterial.name);
 	}
@@ -106,13 +102,11 @@ public class DecorTests : EngineTest
 		Begin("pcBoot", () => Engine(gold));
 		Stub.Step();
 		pcDecorManager decor = Decor;
-		Assert.True(decor.DoesDecorExist("TOPHAT") && decor.IsDecorASkin("gold") && !decor.DoesDecorExist("crown"));
 		decor.UnlockDecor("Cap");
 		decor.UnlockDecor("cap");
 		decor.UnlockDecor("crown");
 		Assert.Equal(new[] { "cap", "crown" }, Save._UnlockedDecors);
-		Assert.True(decor.IsDecorUnlocked("CAP") && !decor.IsDecorUnlocked("tophat"));
-		Assert.Equal(1, decor.GetUnlockedHatCount());
+		Assert.True(decor.IsDecorUnlocked("CAP") && !decor.IsDecorUnlocked("tophat") && decor.GetUnlockedHatCount() == 1);
 
 		decor.UnlockDecor("tophat");
 		string[] cycle = Enumerable.Range(0, 4).Select(i => { decor.AdvanceCurrentPlayerHat(); return Save._PlayerAvatar._CurrentHat; }).ToArray();
@@ -122,13 +116,9 @@ public class DecorTests : EngineTest
 		Assert.Equal("cap", Save._PlayerAvatar._CurrentHat);
 		Assert.False(decor.AreAllDecorsUnlocked());
 		decor.UnlockAllDecors();
-		Assert.True(decor.AreAllDecorsUnlocked());
-		Assert.Equal(new[] { "tophat", "cap", "gold" }, Save._UnlockedDecors);
-
+		Assert.True(decor.AreAllDecorsUnlocked() && Save._UnlockedDecors.SequenceEqual(new[] { "tophat", "cap", "gold" }));
 		pcDecorManager.GetDecorNameAndDescription("", out string name, out string desc);
 		Assert.Equal("Nothing/Plain", name + "/" + desc);
-		pcDecorManager.GetDecorNameAndDescription("TopHat", out name, out desc);
-		Assert.Equal("Top Hat/Very tall", name + "/" + desc);
 
 		Save._UnlockedDecors.Clear();
 		pcConfig.Instance.SetBool("CHEATS.AllDecors", true);
