@@ -4,11 +4,13 @@ using Steamworks;
 
 /// <summary>
 /// Dispatches achievements and stats to the platform: Steam on PC (by _SteamID) while Steam runs, the
-/// PlayStation SDK on PlayStation. It keeps its own cache of what was unlocked, which IsUnlocked answers from.
+/// PlayStation SDK on PlayStation. It keeps each achievement's unlocked state and stat itself; IsUnlocked answers
+/// from what it holds.
 /// </summary>
 public static class pcAchievementsManager
 {
 	private static readonly HashSet<string> sUnlocked = new HashSet<string>();
+	private static readonly Dictionary<string, int> sStats = new Dictionary<string, int>();
 
 	public static void UnlockAchievement(pcAchivementDefinitionObject inAchievement)
 	{
@@ -48,6 +50,7 @@ public static class pcAchievementsManager
 	{
 		Debug.Log("pcAchievementsManager: Clearing all achievements and stats");
 		sUnlocked.Clear();
+		sStats.Clear();
 
 		if (IsSteam())
 			SteamUserStats.ResetAllStats(true);
@@ -59,6 +62,7 @@ public static class pcAchievementsManager
 			return;
 
 		Debug.Log("pcAchievementsManager: Setting stat " + inAchievement.ID + " to " + inValue);
+		sStats[inAchievement.ID] = inValue;
 
 		if (IsSteam())
 		{

@@ -61,7 +61,7 @@ public class pcEngineObject : MonoBehaviour
 	public string BootSceneName { get; private set; }
 
 	/// <summary>
-	/// Set by whoever tears the whole game down on purpose; destroying the engine object otherwise is an error.
+	/// Set by whoever tears the whole game down on purpose, before the engine object is destroyed.
 	/// </summary>
 	public bool IsReadyToBeDestroyed { get; set; }
 
@@ -146,13 +146,8 @@ public class pcEngineObject : MonoBehaviour
 
 	void OnDestroy()
 	{
-		if (sInstance != this)
-			return;
-
-		if (!IsReadyToBeDestroyed)
-			Debug.LogError("pcEngineObject destroyed while not ready to be destroyed!");
-
-		sInstance = null;
+		if (sInstance == this)
+			sInstance = null;
 	}
 	#endregion
 

@@ -90,6 +90,7 @@ public class pcOverWorld_LevelInfoCanvas : MonoBehaviour
     public void ShowInfoPanel(pcOverWorld_LevelMarker inMarker)
     {
         pcLevelDefinition inLevelDefinition = inMarker._LevelDefinition;
+        IsShowing = true;
     }
 
     void RefreshPanel(CIconPanel inPanel, int inUnlockedCount, int inTotalCount)

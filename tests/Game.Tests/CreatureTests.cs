@@ -215,6 +215,37 @@ public class CreatureTests : EngineTest
 	}
 
 	[Fact]
+	public void FrogHopsOnItsIntervalHeadsBackFromAfarAndBarksOnlyWhileGrimy()
+	{
+		pcFrogGrime frog = null;
+		GameObject grime = null;
+		Level("pcPond", new Vector3(0, 0, -30), () =>
+		{
+			Add<BoxCollider>("Ground", new Vector3(0, -0.5f, 0)).size = new Vector3(100, 1, 100);
+			frog = Add<pcFrogGrime>("Frog", new Vector3(0, 0.5f, 0));
+			frog._HopInterval = 1f;
+			frog._WanderRange = 5f;
+			frog._BarkVFX = Add<ParticleSystem>("Ribbit", default, frog.transform);
+			Add<SphereCollider>(frog).radius = 0.5f;
+			Add<Rigidbody>(frog);
+			grime = Add<pcGrime>("Grime", default, frog.transform).gameObject;
+		});
+		Rigidbody body = frog.GetComponent<Rigidbody>();
+		int hops = 0;
+		bool rising = false;
+		for (int f = 0; f < 60 * 5; f++) { Stub.Step(); if (body.velocity.y > 1f && !rising) hops++; rising = body.velocity.y > 1f; }
+		Assert.InRange(hops, 4, 6);
+		Assert.True(frog._BarkVFX.isEmitting);
+
+		frog.transform.position = new Vector3(20, 0.5f, 0);
+		grime.SetActive(false);
+		frog._BarkVFX.Stop();
+		for (int f = 0; f < 60 * 2 && body.velocity.y <= 1f; f++) Stub.Step();
+		Assert.True(Vector3.Dot(frog.transform.forward, Vector3.left) > 0.99f);
+		Assert.False(frog._BarkVFX.isEmitting);
+	}
+
+	[Fact]
 	public void SprayedCatFreaksOutOnceHopsAwayAndComesBack()
 	{
 		pcCatHazard cat = null;

@@ -138,6 +138,7 @@ public class WorldTests : EngineTest
 		logic.OnDeleteLevelProgressConfirmClickNo();
 		Stub.Step(70);
 		Assert.True(!confirm.gameObject.activeSelf && music.isPlaying && music.volume == pcSoundManager.Instance.MusicVolumeFloat);
+		Assert.Equal(0f, Find<pcOverWorld_LevelInfoCanvas>()._InfoPanel.rectTransform.anchoredPosition.x);
 		Assert.Equal(3, Save.GetLevelData("pcDiner")._StarsEarned);
 
 		Press("Cancel");
