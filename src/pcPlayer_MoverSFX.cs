@@ -105,6 +105,19 @@ public class pcPlayer_MoverSFX : MonoBehaviour
             }
         }
 
+        // Breathing plays while the sprint meter is between _SprintBreathingStart and _SprintBreathingEnd of its
+        // maximum; at the maximum the exhaustion clip takes over.
+        pcPlayer_Mover_ECM2 moverECM2 = _myMover as pcPlayer_Mover_ECM2;
+        float sprintRatio = moverECM2 ? moverECM2.CurrentSprintMeter / moverECM2._MaxSprintDuration : 0;
+        if (sprintRatio >= _SprintBreathingStart && sprintRatio < _SprintBreathingEnd)
+        {
+            if (_SprintBreathingSFX.IsPlaying() == false) _SprintBreathingSFX.Play();
+        }
+        else
+        {
+            _SprintBreathingSFX.Stop();
+        }
+
         // The landing window blocks landing from firing on the same frames as the jump, while the
         // mover may still report grounded.
         if (_HasJumped && _myMover.IsGrounded && Time.time > _LandedNextMinTime)

@@ -205,7 +205,7 @@ public class PlayerTests : EngineTest
 			go.AddComponent<pcPlayer_MoverAnimator>()._myAnimator = anim;
 			pcPlayer_MoverSFX sfx = go.AddComponent<pcPlayer_MoverSFX>();
 			sfx._WalkSFX = walk; sfx._SprintSFX = sprint;
-			sfx._SprintBreathingSFX = new CAudioSourceChild();
+			sfx._SprintBreathingSFX = new CAudioSourceChild { _Clip = AudioClip.Create("Breath", 44100, 1, 44100, false), _Loop = true };
 			sfx._SprintExhaustReached = new CAudioClipList(); sfx._JumpSFX = new CAudioClipList(); sfx._LandSFX = new CAudioClipList();
 			pcPlayer_MeshDeforms deforms = go.AddComponent<pcPlayer_MeshDeforms>();
 			deforms._Mesh = mesh; deforms._Breathe = false;
@@ -233,6 +233,14 @@ public class PlayerTests : EngineTest
 		Stub.Step(75);
 		Assert.True(anim.GetBool("JumpLand") && !anim.GetBool("Jump"));
 		Assert.True(mesh.localScale.y < 0.95f);
+
+		AudioSource breath = mover.transform.Find("SprintBreathingSFX").GetComponent<AudioSource>();
+		Assert.False(breath.isPlaying);
+		Stub.Step(60 * 3);
+		Assert.True(breath.isPlaying);
+		Input0.SetButton("Sprint", false);
+		Stub.Step(60 * 3);
+		Assert.False(breath.isPlaying);
 	}
 
 	[Fact]
