@@ -58,7 +58,7 @@ namespace Rewired
 		}
 
 		/// <summary>Forgets players, joysticks, action values and event handlers, for a fresh engine.</summary>
-		public static void ResetState()
+		internal static void ResetState()
 		{
 			sJoysticks.Clear();
 			sNextJoystickId = 0;

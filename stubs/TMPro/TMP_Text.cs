@@ -48,17 +48,15 @@ namespace TMPro
 
 		public virtual string text { get => m_text; set { if (m_text == value) return; m_text = value ?? ""; _LayoutDirty = true; } }
 		public TMP_FontAsset font { get => m_fontAsset; set { m_fontAsset = value; _LayoutDirty = true; } }
-		public float fontSize { get => m_fontSize; set { m_fontSize = value; _LayoutDirty = true; } }
 		public FontStyles fontStyle { get => m_fontStyle; set => m_fontStyle = value; }
 		public TextAlignmentOptions alignment { get => m_textAlignment; set => m_textAlignment = value; }
 		public bool isRightToLeftText { get => m_isRightToLeft; set => m_isRightToLeft = value; }
 		public bool enableWordWrapping { get => m_enableWordWrapping; set { m_enableWordWrapping = value; _LayoutDirty = true; } }
-		public bool richText { get => m_isRichText; set { m_isRichText = value; _LayoutDirty = true; } }
 		public int maxVisibleCharacters { get => m_maxVisibleCharacters; set => m_maxVisibleCharacters = value; }
 		/// <summary>The layout of the last pass: the end of the frame the text changed in, or ForceMeshUpdate.</summary>
 		public TMP_TextInfo textInfo => _TextInfo ??= new TMP_TextInfo();
 
-		public string GetParsedText() => m_isRichText ? sTags.Replace(m_text, "") : m_text;
+		internal string GetParsedText() => m_isRichText ? sTags.Replace(m_text, "") : m_text;
 
 		public void ForceMeshUpdate(bool inIgnoreActiveState = false, bool inForceTextReparsing = false) => Layout();
 

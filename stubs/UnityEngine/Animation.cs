@@ -22,7 +22,7 @@ namespace UnityEngine
 		readonly List<AnimatorStateInfo> _Layers = new List<AnimatorStateInfo>();
 
 		/// <summary>CRC-32 of the UTF-8 name.</summary>
-		public static int StringToHash(string inName)
+		internal static int StringToHash(string inName)
 		{
 			uint crc = 0xFFFFFFFF;
 			foreach (byte b in Encoding.UTF8.GetBytes(inName)) crc = sCrcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
@@ -136,10 +136,10 @@ namespace UnityEngine
 		{
 			m_Time = inTime; m_Value = inValue; m_InTangent = inInTangent; m_OutTangent = inOutTangent;
 		}
-		public float time { get => m_Time; set => m_Time = value; }
-		public float value { get => m_Value; set => m_Value = value; }
-		public float inTangent { get => m_InTangent; set => m_InTangent = value; }
-		public float outTangent { get => m_OutTangent; set => m_OutTangent = value; }
+		internal float time { get => m_Time; set => m_Time = value; }
+		internal float value { get => m_Value; set => m_Value = value; }
+		internal float inTangent { get => m_InTangent; set => m_InTangent = value; }
+		internal float outTangent { get => m_OutTangent; set => m_OutTangent = value; }
 	}
 
 	/// <summary>Keys kept sorted by time; Evaluate is cubic Hermite between keys and clamps outside them.</summary>
@@ -151,7 +151,7 @@ namespace UnityEngine
 		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] inKeys) { keys = inKeys; }
 
-		public Keyframe[] keys
+		internal Keyframe[] keys
 		{
 			get => (Keyframe[])m_Curve.Clone();
 			set
@@ -160,19 +160,7 @@ namespace UnityEngine
 				Array.Sort(m_Curve, (a, b) => a.time.CompareTo(b.time));
 			}
 		}
-		public int length => m_Curve.Length;
-		public Keyframe this[int inIndex] => m_Curve[inIndex];
 
-		public int AddKey(Keyframe inKey)
-		{
-			int i = 0;
-			while (i < m_Curve.Length && m_Curve[i].time < inKey.time) i++;
-			if (i < m_Curve.Length && m_Curve[i].time == inKey.time) return -1;
-			List<Keyframe> list = new List<Keyframe>(m_Curve);
-			list.Insert(i, inKey);
-			m_Curve = list.ToArray();
-			return i;
-		}
 
 		public float Evaluate(float inTime)
 		{
@@ -195,8 +183,6 @@ namespace UnityEngine
 			float tangent = (inValueEnd - inValueStart) / (inTimeEnd - inTimeStart);
 			return new AnimationCurve(new Keyframe(inTimeStart, inValueStart, 0f, tangent), new Keyframe(inTimeEnd, inValueEnd, tangent, 0f));
 		}
-		public static AnimationCurve EaseInOut(float inTimeStart, float inValueStart, float inTimeEnd, float inValueEnd)
-			=> new AnimationCurve(new Keyframe(inTimeStart, inValueStart), new Keyframe(inTimeEnd, inValueEnd));
 		public static AnimationCurve Constant(float inTimeStart, float inTimeEnd, float inValue)
 			=> new AnimationCurve(new Keyframe(inTimeStart, inValue), new Keyframe(inTimeEnd, inValue));
 	}

@@ -72,9 +72,6 @@ namespace UnityEngine
 		[SerializeField] Rect m_Rect;
 		[SerializeField] Vector2 m_Pivot;
 
-		public Texture2D texture => m_Texture;
-		public Rect rect => m_Rect;
-		public Vector2 pivot => m_Pivot;
 		public static Sprite Create(Texture2D inTexture, Rect inRect, Vector2 inPivot)
 			=> new Sprite { m_Texture = inTexture, m_Rect = inRect, m_Pivot = new Vector2(inPivot.x * inRect.width, inPivot.y * inRect.height) };
 	}
@@ -93,7 +90,7 @@ namespace UnityEngine
 			if (!sByName.TryGetValue(inName, out Shader s) || s == null) sByName[inName] = s = new Shader { name = inName };
 			return s;
 		}
-		public static int PropertyToID(string inName)
+		internal static int PropertyToID(string inName)
 		{
 			if (!sPropertyIDs.TryGetValue(inName, out int id))
 			{
@@ -195,14 +192,13 @@ namespace UnityEngine
 		public Vector2 GetTextureOffset(string inName) { PropertySheet.Property p = m_Sheet.Get(inName + "_ST", PropertySheet.Kind.Vector); return p != null ? new Vector2(p.vector.z, p.vector.w) : Vector2.zero; }
 
 		public void EnableKeyword(string inKeyword) { if (!m_Keywords.Contains(inKeyword)) m_Keywords.Add(inKeyword); }
-		public void DisableKeyword(string inKeyword) => m_Keywords.Remove(inKeyword);
 		public bool IsKeywordEnabled(string inKeyword) => m_Keywords.Contains(inKeyword);
 	}
 
 	public sealed class MaterialPropertyBlock
 	{
 		internal readonly PropertySheet _Sheet = new PropertySheet();
-		public void Clear() => _Sheet.m_Properties.Clear();
+		internal void Clear() => _Sheet.m_Properties.Clear();
 		public void SetFloat(string inName, float inValue) => _Sheet.SetFloat(inName, inValue);
 		public float GetFloat(string inName) => _Sheet.GetFloat(inName);
 		public void SetInt(string inName, int inValue) => _Sheet.SetFloat(inName, inValue);
@@ -222,7 +218,6 @@ namespace UnityEngine
 		public TextAsset() { }
 		public TextAsset(string inText) { m_Bytes = Encoding.UTF8.GetBytes(inText ?? ""); }
 		public string text => Encoding.UTF8.GetString(m_Bytes);
-		public byte[] bytes => (byte[])m_Bytes.Clone();
 	}
 
 	public sealed class Mesh : Object
@@ -236,7 +231,7 @@ namespace UnityEngine
 			get => (Vector3[])m_Vertices.Clone();
 			set { m_Vertices = (Vector3[])value.Clone(); RecalculateBounds(); }
 		}
-		public Bounds bounds => m_Bounds;
+		internal Bounds bounds => m_Bounds;
 		void RecalculateBounds()
 		{
 			if (m_Vertices.Length == 0) { m_Bounds = new Bounds(Vector3.zero, Vector3.zero); return; }

@@ -22,9 +22,9 @@ namespace UnityEngine
 		/// <summary>The first enabled camera tagged "MainCamera".</summary>
 		public static Camera main => StubEngine.Find(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
 
-		public int pixelWidth => Mathf.RoundToInt(rect.width * Screen.width);
-		public int pixelHeight => Mathf.RoundToInt(rect.height * Screen.height);
-		public float aspect => pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f;
+		internal int pixelWidth => Mathf.RoundToInt(rect.width * Screen.width);
+		internal int pixelHeight => Mathf.RoundToInt(rect.height * Screen.height);
+		internal float aspect => pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f;
 
 		#region Projection
 		/// <summary>Half the view's size at distance 1 (perspective) or in world units (orthographic).</summary>
@@ -45,7 +45,7 @@ namespace UnityEngine
 			return new Vector3(c.x * scale / half.x * 0.5f + 0.5f, c.y * scale / half.y * 0.5f + 0.5f, c.z);
 		}
 
-		public Vector3 ViewportToWorldPoint(Vector3 inPosition)
+		internal Vector3 ViewportToWorldPoint(Vector3 inPosition)
 		{
 			Vector2 half = HalfExtents;
 			float nx = (inPosition.x - 0.5f) * 2f * half.x, ny = (inPosition.y - 0.5f) * 2f * half.y;
@@ -53,7 +53,7 @@ namespace UnityEngine
 			return transform.position + transform.rotation * c;
 		}
 
-		public Ray ViewportPointToRay(Vector3 inPosition)
+		internal Ray ViewportPointToRay(Vector3 inPosition)
 		{
 			Vector2 half = HalfExtents;
 			float nx = (inPosition.x - 0.5f) * 2f * half.x, ny = (inPosition.y - 0.5f) * 2f * half.y;
@@ -67,7 +67,6 @@ namespace UnityEngine
 		Vector3 ViewportToScreen(Vector3 p) => new Vector3(rect.x * Screen.width + p.x * pixelWidth, rect.y * Screen.height + p.y * pixelHeight, p.z);
 
 		public Vector3 WorldToScreenPoint(Vector3 inPosition) => ViewportToScreen(WorldToViewportPoint(inPosition));
-		public Vector3 ScreenToWorldPoint(Vector3 inPosition) => ViewportToWorldPoint(ScreenToViewport(inPosition));
 		public Ray ScreenPointToRay(Vector3 inPosition) => ViewportPointToRay(ScreenToViewport(inPosition));
 		#endregion
 	}

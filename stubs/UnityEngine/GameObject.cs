@@ -35,7 +35,6 @@ namespace UnityEngine
 		public GameObject gameObject => this;
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 		public Scene scene => _Scene;
 		public bool activeSelf => _ActiveSelf;
 		public bool activeInHierarchy => !_Destroyed && !_IsAsset && _ActiveSelf && (_Transform.parent == null || _Transform.parent.gameObject.activeInHierarchy);
@@ -91,7 +90,7 @@ namespace UnityEngine
 		public Component GetComponent(Type inType) => _Components.FirstOrDefault(c => c.IsAlive && inType.IsInstanceOfType(c));
 		public Component GetComponent(string inTypeName) => _Components.FirstOrDefault(c => c.IsAlive && c.GetType().Name == inTypeName);
 		public T GetComponent<T>() => (T)(object)_Components.FirstOrDefault(c => c.IsAlive && c is T);
-		public bool TryGetComponent<T>(out T outComponent) { outComponent = GetComponent<T>(); return outComponent != null; }
+		internal bool TryGetComponent<T>(out T outComponent) { outComponent = GetComponent<T>(); return outComponent != null; }
 		public bool TryGetComponent(Type inType, out Component outComponent) { outComponent = GetComponent(inType); return outComponent != null; }
 		public T[] GetComponents<T>() => _Components.Where(c => c.IsAlive).OfType<T>().ToArray();
 		public void GetComponents<T>(List<T> outList) { outList.Clear(); outList.AddRange(GetComponents<T>()); }
@@ -135,7 +134,7 @@ namespace UnityEngine
 			}
 			return default;
 		}
-		public T[] GetComponentsInParent<T>(bool inIncludeInactive = false)
+		internal T[] GetComponentsInParent<T>(bool inIncludeInactive = false)
 		{
 			List<T> all = new List<T>();
 			for (Transform t = _Transform; t != null; t = t.parent)
@@ -162,7 +161,7 @@ namespace UnityEngine
 			foreach (GameObject g in SelfAndDescendants(false).ToList()) any |= StubEngine.SendMessageTo(g, inMethod, inValue);
 			if (!any && inOptions == SendMessageOptions.RequireReceiver) Debug.LogError($"BroadcastMessage {inMethod} has no receiver!");
 		}
-		public void SendMessageUpwards(string inMethod, object inValue = null, SendMessageOptions inOptions = SendMessageOptions.RequireReceiver)
+		internal void SendMessageUpwards(string inMethod, object inValue = null, SendMessageOptions inOptions = SendMessageOptions.RequireReceiver)
 		{
 			bool any = false;
 			for (Transform t = _Transform; t != null; t = t.parent) any |= StubEngine.SendMessageTo(t.gameObject, inMethod, inValue);
@@ -205,8 +204,6 @@ namespace UnityEngine
 		public T GetComponent<T>() => _GameObject.GetComponent<T>();
 		public Component GetComponent(Type inType) => _GameObject.GetComponent(inType);
 		public Component GetComponent(string inTypeName) => _GameObject.GetComponent(inTypeName);
-		public bool TryGetComponent<T>(out T outComponent) => _GameObject.TryGetComponent(out outComponent);
-		public bool TryGetComponent(Type inType, out Component outComponent) => _GameObject.TryGetComponent(inType, out outComponent);
 		public T[] GetComponents<T>() => _GameObject.GetComponents<T>();
 		public void GetComponents<T>(List<T> outList) => _GameObject.GetComponents(outList);
 		public Component[] GetComponents(Type inType) => _GameObject.GetComponents(inType);
@@ -219,17 +216,11 @@ namespace UnityEngine
 		public void GetComponentsInChildren<T>(List<T> outList) => _GameObject.GetComponentsInChildren(outList);
 		public T GetComponentInParent<T>() => _GameObject.GetComponentInParent<T>();
 		public T GetComponentInParent<T>(bool inIncludeInactive) => _GameObject.GetComponentInParent<T>(inIncludeInactive);
-		public T[] GetComponentsInParent<T>(bool inIncludeInactive = false) => _GameObject.GetComponentsInParent<T>(inIncludeInactive);
 
 		public void SendMessage(string inMethod) => _GameObject.SendMessage(inMethod);
 		public void SendMessage(string inMethod, object inValue) => _GameObject.SendMessage(inMethod, inValue);
 		public void SendMessage(string inMethod, SendMessageOptions inOptions) => _GameObject.SendMessage(inMethod, inOptions);
 		public void SendMessage(string inMethod, object inValue, SendMessageOptions inOptions) => _GameObject.SendMessage(inMethod, inValue, inOptions);
-		public void BroadcastMessage(string inMethod) => _GameObject.BroadcastMessage(inMethod);
-		public void BroadcastMessage(string inMethod, object inValue) => _GameObject.BroadcastMessage(inMethod, inValue);
-		public void BroadcastMessage(string inMethod, SendMessageOptions inOptions) => _GameObject.BroadcastMessage(inMethod, inOptions);
-		public void BroadcastMessage(string inMethod, object inValue, SendMessageOptions inOptions) => _GameObject.BroadcastMessage(inMethod, inValue, inOptions);
-		public void SendMessageUpwards(string inMethod, object inValue = null, SendMessageOptions inOptions = SendMessageOptions.RequireReceiver) => _GameObject.SendMessageUpwards(inMethod, inValue, inOptions);
 	}
 
 	public class Behaviour : Component
@@ -260,7 +251,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class DefaultExecutionOrder : Attribute
 	{
-		public int order { get; }
+		internal int order { get; }
 		public DefaultExecutionOrder(int inOrder) { order = inOrder; }
 	}
 	#endregion

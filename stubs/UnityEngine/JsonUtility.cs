@@ -23,13 +23,6 @@ namespace UnityEngine
 			return WriteObject(inObj, 0).ToJsonString(new JsonSerializerOptions { WriteIndented = inPrettyPrint });
 		}
 
-		public static T FromJson<T>(string inJson) => (T)FromJson(inJson, typeof(T));
-		public static object FromJson(string inJson, Type inType)
-		{
-			if (typeof(Object).IsAssignableFrom(inType)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + inType.Name + "'.");
-			object target = inType.IsValueType || inType.GetConstructor(Type.EmptyTypes) == null ? RuntimeHelpers.GetUninitializedObject(inType) : Activator.CreateInstance(inType);
-			return Overwrite(inJson, target);
-		}
 
 		public static void FromJsonOverwrite(string inJson, object inObjectToOverwrite) => Overwrite(inJson, inObjectToOverwrite);
 

@@ -10,26 +10,12 @@ namespace UnityEngine
 		public Vector2(float inX, float inY) { x = inX; y = inY; }
 		public static Vector2 zero => new Vector2(0, 0);
 		public static Vector2 one => new Vector2(1, 1);
-		public static Vector2 up => new Vector2(0, 1);
-		public static Vector2 down => new Vector2(0, -1);
-		public static Vector2 left => new Vector2(-1, 0);
-		public static Vector2 right => new Vector2(1, 0);
-		public float this[int i] { get => i == 0 ? x : y; set { if (i == 0) x = value; else y = value; } }
+		internal float this[int i] { get => i == 0 ? x : y; set { if (i == 0) x = value; else y = value; } }
 		public float magnitude => (float)System.Math.Sqrt(x * x + y * y);
-		public float sqrMagnitude => x * x + y * y;
-		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-		public void Normalize() { this = normalized; }
-		public void Set(float inX, float inY) { x = inX; y = inY; }
+		internal float sqrMagnitude => x * x + y * y;
+		internal Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-		public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-		public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => a + (b - a) * t;
-		public static Vector2 MoveTowards(Vector2 a, Vector2 b, float d) { Vector2 v = b - a; float m = v.magnitude; return m <= d || m == 0 ? b : a + v / m * d; }
-		public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
-		public static Vector2 ClampMagnitude(Vector2 v, float m) => v.sqrMagnitude > m * m ? v.normalized * m : v;
-		public static Vector2 Min(Vector2 a, Vector2 b) => new Vector2(System.Math.Min(a.x, b.x), System.Math.Min(a.y, b.y));
-		public static Vector2 Max(Vector2 a, Vector2 b) => new Vector2(System.Math.Max(a.x, b.x), System.Math.Max(a.y, b.y));
-		public static float Angle(Vector2 a, Vector2 b) { float d = (float)System.Math.Sqrt(a.sqrMagnitude * b.sqrMagnitude); return d < 1e-15f ? 0 : (float)System.Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg; }
+		internal static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -49,20 +35,6 @@ namespace UnityEngine
 	}
 
 	[Serializable]
-	public struct Vector2Int : IEquatable<Vector2Int>
-	{
-		public int x, y;
-		public Vector2Int(int inX, int inY) { x = inX; y = inY; }
-		public static Vector2Int zero => new Vector2Int(0, 0);
-		public bool Equals(Vector2Int o) => x == o.x && y == o.y;
-		public override bool Equals(object o) => o is Vector2Int v && Equals(v);
-		public override int GetHashCode() => HashCode.Combine(x, y);
-		public static bool operator ==(Vector2Int a, Vector2Int b) => a.Equals(b);
-		public static bool operator !=(Vector2Int a, Vector2Int b) => !a.Equals(b);
-		public override string ToString() => $"({x}, {y})";
-	}
-
-	[Serializable]
 	public struct Vector3 : IEquatable<Vector3>
 	{
 		public float x, y, z;
@@ -76,8 +48,7 @@ namespace UnityEngine
 		public static Vector3 right => new Vector3(1, 0, 0);
 		public static Vector3 forward => new Vector3(0, 0, 1);
 		public static Vector3 back => new Vector3(0, 0, -1);
-		public static Vector3 positiveInfinity => new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
-		public float this[int i]
+		internal float this[int i]
 		{
 			get => i == 0 ? x : i == 1 ? y : z;
 			set { if (i == 0) x = value; else if (i == 1) y = value; else z = value; }
@@ -88,15 +59,13 @@ namespace UnityEngine
 		public void Normalize() { this = normalized; }
 		public void Set(float inX, float inY, float inZ) { x = inX; y = inY; z = inZ; }
 		public static Vector3 Normalize(Vector3 v) => v.normalized;
-		public static float Magnitude(Vector3 v) => v.magnitude;
 		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-		public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
+		internal static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
+		internal static Vector3 Slerp(Vector3 a, Vector3 b, float t)
 		{
 			t = Mathf.Clamp01(t);
 			float ma = a.magnitude, mb = b.magnitude;
@@ -107,36 +76,15 @@ namespace UnityEngine
 			return Quaternion.AngleAxis(angle * t, axis) * (a / ma) * Mathf.Lerp(ma, mb, t);
 		}
 		public static Vector3 MoveTowards(Vector3 a, Vector3 b, float d) { Vector3 v = b - a; float m = v.magnitude; return m <= d || m == 0 ? b : a + v / m * d; }
-		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadians, float maxMagnitude)
-		{
-			float angle = Angle(current, target) * Mathf.Deg2Rad;
-			float mag = Mathf.MoveTowards(current.magnitude, target.magnitude, maxMagnitude);
-			if (angle < 1e-6f) return target.normalized * mag;
-			float t = System.Math.Min(1f, maxRadians / angle);
-			return Slerp(current.normalized, target.normalized, t).normalized * mag;
-		}
 		public static Vector3 ClampMagnitude(Vector3 v, float m) => v.sqrMagnitude > m * m ? v.normalized * m : v;
-		public static Vector3 Project(Vector3 v, Vector3 n) { float d = Dot(n, n); return d < 1e-15f ? zero : n * (Dot(v, n) / d); }
-		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - Project(v, n);
-		public static Vector3 Reflect(Vector3 d, Vector3 n) => -2f * Dot(n, d) * n + d;
-		public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(System.Math.Min(a.x, b.x), System.Math.Min(a.y, b.y), System.Math.Min(a.z, b.z));
-		public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(System.Math.Max(a.x, b.x), System.Math.Max(a.y, b.y), System.Math.Max(a.z, b.z));
+		internal static Vector3 Project(Vector3 v, Vector3 n) { float d = Dot(n, n); return d < 1e-15f ? zero : n * (Dot(v, n) / d); }
+		internal static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - Project(v, n);
+		internal static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(System.Math.Min(a.x, b.x), System.Math.Min(a.y, b.y), System.Math.Min(a.z, b.z));
+		internal static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(System.Math.Max(a.x, b.x), System.Math.Max(a.y, b.y), System.Math.Max(a.z, b.z));
 		public static float Angle(Vector3 a, Vector3 b)
 		{
 			float d = (float)System.Math.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
 			return d < 1e-15f ? 0 : (float)System.Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg;
-		}
-		public static float SignedAngle(Vector3 a, Vector3 b, Vector3 axis) { float u = Angle(a, b); return Dot(axis, Cross(a, b)) < 0 ? -u : u; }
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime, float maxSpeed = float.PositiveInfinity)
-			=> SmoothDamp(current, target, ref velocity, smoothTime, maxSpeed, Time.deltaTime);
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 velocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			float vx = velocity.x, vy = velocity.y, vz = velocity.z;
-			Vector3 r = new Vector3(Mathf.SmoothDamp(current.x, target.x, ref vx, smoothTime, maxSpeed, deltaTime),
-				Mathf.SmoothDamp(current.y, target.y, ref vy, smoothTime, maxSpeed, deltaTime),
-				Mathf.SmoothDamp(current.z, target.z, ref vz, smoothTime, maxSpeed, deltaTime));
-			velocity = new Vector3(vx, vy, vz);
-			return r;
 		}
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -150,19 +98,6 @@ namespace UnityEngine
 		public override bool Equals(object o) => o is Vector3 v && Equals(v);
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
 		public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
-		public string ToString(string inFormat) => $"({x.ToString(inFormat)}, {y.ToString(inFormat)}, {z.ToString(inFormat)})";
-	}
-
-	[Serializable]
-	public struct Vector3Int : IEquatable<Vector3Int>
-	{
-		public int x, y, z;
-		public Vector3Int(int inX, int inY, int inZ) { x = inX; y = inY; z = inZ; }
-		public bool Equals(Vector3Int o) => x == o.x && y == o.y && z == o.z;
-		public override bool Equals(object o) => o is Vector3Int v && Equals(v);
-		public override int GetHashCode() => HashCode.Combine(x, y, z);
-		public static bool operator ==(Vector3Int a, Vector3Int b) => a.Equals(b);
-		public static bool operator !=(Vector3Int a, Vector3Int b) => !a.Equals(b);
 	}
 
 	[Serializable]
@@ -171,7 +106,6 @@ namespace UnityEngine
 		public float x, y, z, w;
 		public Vector4(float inX, float inY, float inZ, float inW) { x = inX; y = inY; z = inZ; w = inW; }
 		public static Vector4 zero => new Vector4(0, 0, 0, 0);
-		public static Vector4 one => new Vector4(1, 1, 1, 1);
 		public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0);
 		public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
 		public static Vector4 operator *(Vector4 a, float d) => new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
@@ -209,10 +143,9 @@ namespace UnityEngine
 
 		public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
 		public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-		public static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); return n < 1e-12f ? identity : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
-		public Quaternion normalized { get { float m = (float)System.Math.Sqrt(Dot(this, this)); return m < 1e-6f ? identity : new Quaternion(x / m, y / m, z / m, w / m); } }
-		public static Quaternion Normalize(Quaternion q) => q.normalized;
+		internal static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+		internal static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); return n < 1e-12f ? identity : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
+		internal Quaternion normalized { get { float m = (float)System.Math.Sqrt(Dot(this, this)); return m < 1e-6f ? identity : new Quaternion(x / m, y / m, z / m, w / m); } }
 
 		public static Quaternion AngleAxis(float inAngle, Vector3 inAxis)
 		{
@@ -291,7 +224,7 @@ namespace UnityEngine
 			return q.normalized;
 		}
 
-		public static Quaternion FromToRotation(Vector3 from, Vector3 to)
+		internal static Quaternion FromToRotation(Vector3 from, Vector3 to)
 		{
 			Vector3 axis = Vector3.Cross(from, to);
 			float angle = Vector3.Angle(from, to);
@@ -309,7 +242,7 @@ namespace UnityEngine
 			return d > 0.999999f ? 0 : (float)System.Math.Acos(d) * 2f * Mathf.Rad2Deg;
 		}
 
-		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
+		internal static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
 		{
 			float d = Dot(a, b);
 			if (d < 0) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); d = -d; }
@@ -318,8 +251,7 @@ namespace UnityEngine
 			float wa = (float)(System.Math.Sin((1 - t) * th) / s), wb = (float)(System.Math.Sin(t * th) / s);
 			return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb).normalized;
 		}
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-		public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+		internal static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
 		{
 			if (Dot(a, b) < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
 			return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
@@ -340,17 +272,12 @@ namespace UnityEngine
 	{
 		public const float PI = (float)System.Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public static readonly float Epsilon = float.Epsilon;
 		public static float Sin(float f) => (float)System.Math.Sin(f);
 		public static float Cos(float f) => (float)System.Math.Cos(f);
-		public static float Tan(float f) => (float)System.Math.Tan(f);
-		public static float Asin(float f) => (float)System.Math.Asin(f);
-		public static float Acos(float f) => (float)System.Math.Acos(f);
-		public static float Atan(float f) => (float)System.Math.Atan(f);
-		public static float Atan2(float y, float x) => (float)System.Math.Atan2(y, x);
+		internal static float Tan(float f) => (float)System.Math.Tan(f);
 		public static float Sqrt(float f) => (float)System.Math.Sqrt(f);
 		public static float Abs(float f) => System.Math.Abs(f);
 		public static int Abs(int f) => System.Math.Abs(f);
@@ -361,14 +288,9 @@ namespace UnityEngine
 		public static float Max(params float[] v) { float m = v[0]; foreach (float f in v) if (f > m) m = f; return m; }
 		public static int Max(int a, int b) => a > b ? a : b;
 		public static float Pow(float f, float p) => (float)System.Math.Pow(f, p);
-		public static float Exp(float p) => (float)System.Math.Exp(p);
-		public static float Log(float f) => (float)System.Math.Log(f);
-		public static float Log(float f, float p) => (float)System.Math.Log(f, p);
-		public static float Log10(float f) => (float)System.Math.Log10(f);
 		public static float Ceil(float f) => (float)System.Math.Ceiling(f);
-		public static float Floor(float f) => (float)System.Math.Floor(f);
+		internal static float Floor(float f) => (float)System.Math.Floor(f);
 		public static float Round(float f) => (float)System.Math.Round(f, MidpointRounding.ToEven);
-		public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);
 		public static int FloorToInt(float f) => (int)System.Math.Floor(f);
 		public static int RoundToInt(float f) => (int)System.Math.Round(f, MidpointRounding.ToEven);
 		public static float Sign(float f) => f >= 0 ? 1f : -1f;
@@ -377,47 +299,14 @@ namespace UnityEngine
 		public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-		public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
-		public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
+		internal static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
+		internal static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
 		public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
 		public static float DeltaAngle(float current, float target) { float d = Repeat(target - current, 360f); if (d > 180f) d -= 360f; return d; }
 		public static float LerpAngle(float a, float b, float t) { float d = Repeat(b - a, 360); if (d > 180) d -= 360; return a + d * Clamp01(t); }
 		public static float MoveTowards(float current, float target, float maxDelta) => Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float d = DeltaAngle(current, target);
-			if (-maxDelta < d && d < maxDelta) return target;
-			return MoveTowards(current, current + d, maxDelta);
-		}
-		public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2f * t * t * t + 3f * t * t; return to * t + from * (1f - t); }
 		public static bool Approximately(float a, float b) => Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-		public static float SmoothDamp(float current, float target, ref float velocity, float smoothTime, float maxSpeed = Infinity)
-			=> SmoothDamp(current, target, ref velocity, smoothTime, maxSpeed, Time.deltaTime);
-		public static float SmoothDamp(float current, float target, ref float velocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			smoothTime = Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime, x = omega * deltaTime;
-			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			float change = current - target, original = target, maxChange = maxSpeed * smoothTime;
-			change = Clamp(change, -maxChange, maxChange);
-			target = current - change;
-			float temp = (velocity + omega * change) * deltaTime;
-			velocity = (velocity - omega * temp) * exp;
-			float output = target + (change + temp) * exp;
-			if (original - current > 0f == output > original) { output = original; velocity = (output - original) / deltaTime; }
-			return output;
-		}
-		public static float PerlinNoise(float x, float y)
-		{
-			// Plain value noise in [0,1]: smooth interpolation of hashed lattice values.
-			int xi = FloorToInt(x), yi = FloorToInt(y);
-			float xf = x - xi, yf = y - yi;
-			float u = xf * xf * (3 - 2 * xf), v = yf * yf * (3 - 2 * yf);
-			float a = Hash(xi, yi), b = Hash(xi + 1, yi), c = Hash(xi, yi + 1), d = Hash(xi + 1, yi + 1);
-			return LerpUnclamped(LerpUnclamped(a, b, u), LerpUnclamped(c, d, u), v);
-		}
 		static float Hash(int x, int y) { unchecked { uint h = (uint)(x * 374761393 + y * 668265263); h = (h ^ (h >> 13)) * 1274126177; return (h & 0xFFFFFF) / (float)0xFFFFFF; } }
-		public static int NextPowerOfTwo(int v) { int p = 1; while (p < v) p <<= 1; return p; }
 	}
 
 	public static class Random
@@ -430,10 +319,7 @@ namespace UnityEngine
 		/// <summary>Max exclusive, as Unity's int Range.</summary>
 		public static int Range(int min, int max) => max <= min ? min : sRandom.Next(min, max);
 		public static Vector3 insideUnitSphere { get { Vector3 v; do { v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); } while (v.sqrMagnitude > 1f); return v; } }
-		public static Vector3 onUnitSphere { get { Vector3 v; do { v = insideUnitSphere; } while (v.sqrMagnitude < 1e-6f); return v.normalized; } }
-		public static Vector2 insideUnitCircle { get { Vector2 v; do { v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); } while (v.sqrMagnitude > 1f); return v; } }
 		public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
-		public static Color ColorHSV() => Color.HSVToRGB(value, value, value);
 	}
 
 	[Serializable]
@@ -447,11 +333,7 @@ namespace UnityEngine
 		public static Color green => new Color(0, 1, 0, 1);
 		public static Color blue => new Color(0, 0, 1, 1);
 		public static Color yellow => new Color(1, 0.921568632f, 0.0156862754f, 1);
-		public static Color cyan => new Color(0, 1, 1, 1);
-		public static Color magenta => new Color(1, 0, 1, 1);
 		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
-		public static Color grey => gray;
-		public static Color clear => new Color(0, 0, 0, 0);
 		public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
 		public static Color operator *(Color c, float f) => new Color(c.r * f, c.g * f, c.b * f, c.a * f);
 		public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
@@ -459,21 +341,6 @@ namespace UnityEngine
 		public static bool operator ==(Color x, Color y) => x.Equals(y);
 		public static bool operator !=(Color x, Color y) => !x.Equals(y);
 		public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
-		public static Color HSVToRGB(float H, float S, float V)
-		{
-			float h = (H - Mathf.Floor(H)) * 6f; int i = (int)h; float f = h - i;
-			float p = V * (1 - S), q = V * (1 - S * f), t = V * (1 - S * (1 - f));
-			switch (i % 6) { case 0: return new Color(V, t, p); case 1: return new Color(q, V, p); case 2: return new Color(p, V, t); case 3: return new Color(p, q, V); case 4: return new Color(t, p, V); default: return new Color(V, p, q); }
-		}
-		public static void RGBToHSV(Color c, out float H, out float S, out float V)
-		{
-			float max = Mathf.Max(c.r, Mathf.Max(c.g, c.b)), min = Mathf.Min(c.r, Mathf.Min(c.g, c.b)), d = max - min;
-			V = max; S = max > 0 ? d / max : 0;
-			if (d == 0) H = 0;
-			else if (max == c.r) H = ((c.g - c.b) / d + 6) % 6 / 6f;
-			else if (max == c.g) H = ((c.b - c.r) / d + 2) / 6f;
-			else H = ((c.r - c.g) / d + 4) / 6f;
-		}
 		public bool Equals(Color o) => r == o.r && g == o.g && b == o.b && a == o.a;
 		public override bool Equals(object o) => o is Color c && Equals(c);
 		public override int GetHashCode() => HashCode.Combine(r, g, b, a);
@@ -496,16 +363,13 @@ namespace UnityEngine
 		public Vector3 extents;
 		public Bounds(Vector3 inCenter, Vector3 inSize) { center = inCenter; extents = inSize * 0.5f; }
 		public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
-		public Vector3 min => center - extents;
-		public Vector3 max => center + extents;
-		public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
-		public bool Intersects(Bounds o) => min.x <= o.max.x && max.x >= o.min.x && min.y <= o.max.y && max.y >= o.min.y && min.z <= o.max.z && max.z >= o.min.z;
-		public Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
-		public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
-		public void Encapsulate(Vector3 p) { Vector3 lo = Vector3.Min(min, p), hi = Vector3.Max(max, p); center = (lo + hi) * 0.5f; extents = (hi - lo) * 0.5f; }
-		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-		public void Expand(float amount) { extents += Vector3.one * (amount * 0.5f); }
-		public bool IntersectRay(Ray ray, out float distance)
+		internal Vector3 min => center - extents;
+		internal Vector3 max => center + extents;
+		internal bool Intersects(Bounds o) => min.x <= o.max.x && max.x >= o.min.x && min.y <= o.max.y && max.y >= o.min.y && min.z <= o.max.z && max.z >= o.min.z;
+		internal Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
+		internal void Encapsulate(Vector3 p) { Vector3 lo = Vector3.Min(min, p), hi = Vector3.Max(max, p); center = (lo + hi) * 0.5f; extents = (hi - lo) * 0.5f; }
+		internal void Expand(float amount) { extents += Vector3.one * (amount * 0.5f); }
+		internal bool IntersectRay(Ray ray, out float distance)
 		{
 			float tmin = 0f, tmax = float.PositiveInfinity;
 			for (int i = 0; i < 3; i++)
@@ -520,7 +384,6 @@ namespace UnityEngine
 			distance = tmin;
 			return true;
 		}
-		public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
 	}
 
 	[Serializable]
@@ -530,10 +393,8 @@ namespace UnityEngine
 		public Rect(float inX, float inY, float inW, float inH) { x = inX; y = inY; width = inW; height = inH; }
 		public Rect(Vector2 inPos, Vector2 inSize) { x = inPos.x; y = inPos.y; width = inSize.x; height = inSize.y; }
 		public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
-		public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
-		public Vector2 center => new Vector2(x + width / 2, y + height / 2);
-		public float xMin => x; public float yMin => y; public float xMax => x + width; public float yMax => y + height;
-		public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
+		internal Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
+		internal float xMin => x; public float yMin => y; public float xMax => x + width; public float yMax => y + height;
 	}
 
 	public struct Ray
@@ -542,7 +403,7 @@ namespace UnityEngine
 		public Vector3 origin;
 		public Ray(Vector3 inOrigin, Vector3 inDirection) { origin = inOrigin; _Direction = inDirection.normalized; }
 		public Vector3 direction { get => _Direction; set => _Direction = value.normalized; }
-		public Vector3 GetPoint(float d) => origin + _Direction * d;
+		internal Vector3 GetPoint(float d) => origin + _Direction * d;
 	}
 
 	public struct Plane
@@ -550,27 +411,25 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
-		public bool Raycast(Ray ray, out float enter)
+		internal bool Raycast(Ray ray, out float enter)
 		{
 			float vdot = Vector3.Dot(ray.direction, normal), ndot = -Vector3.Dot(ray.origin, normal) - distance;
 			if (Mathf.Approximately(vdot, 0f)) { enter = 0f; return false; }
 			enter = ndot / vdot;
 			return enter > 0f;
 		}
-		public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(normal, p) + distance;
 	}
 
 	[Serializable]
 	public struct Matrix4x4
 	{
 		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
-		public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
-		public static Matrix4x4 TRS(Vector3 t, Quaternion r, Vector3 s)
+		internal static Matrix4x4 TRS(Vector3 t, Quaternion r, Vector3 s)
 		{
 			Vector3 x = r * new Vector3(s.x, 0, 0), y = r * new Vector3(0, s.y, 0), z = r * new Vector3(0, 0, s.z);
 			return new Matrix4x4 { m00 = x.x, m10 = x.y, m20 = x.z, m01 = y.x, m11 = y.y, m21 = y.z, m02 = z.x, m12 = z.y, m22 = z.z, m03 = t.x, m13 = t.y, m23 = t.z, m33 = 1 };
 		}
-		public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
+		internal Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
 		public Vector3 MultiplyPoint(Vector3 p) => MultiplyPoint3x4(p);
 		public Vector3 MultiplyVector(Vector3 v) => new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
 	}

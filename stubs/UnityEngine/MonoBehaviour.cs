@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout { get; set; } = true;
 
 		#region Coroutines
 		public Coroutine StartCoroutine(IEnumerator inRoutine)
@@ -28,10 +27,7 @@ namespace UnityEngine
 			object[] args = m.GetParameters().Length == 1 ? new[] { inValue } : Array.Empty<object>();
 			return StartCoroutine((IEnumerator)m.Invoke(this, args));
 		}
-		public void StopCoroutine(Coroutine inRoutine) { if (inRoutine != null) StubEngine.StopCoroutine(this, inRoutine, null, null); }
-		public void StopCoroutine(IEnumerator inRoutine) { if (inRoutine != null) StubEngine.StopCoroutine(this, null, inRoutine, null); }
-		public void StopCoroutine(string inMethodName) => StubEngine.StopCoroutine(this, null, null, inMethodName);
-		public void StopAllCoroutines() => StubEngine.StopAllCoroutines(this);
+		internal void StopCoroutine(Coroutine inRoutine) { if (inRoutine != null) StubEngine.StopCoroutine(this, inRoutine, null, null); }
 		#endregion
 
 		#region Invoke
@@ -39,11 +35,8 @@ namespace UnityEngine
 		public void InvokeRepeating(string inMethodName, float inTime, float inRepeatRate) => StubEngine.AddInvoke(this, inMethodName, inTime, inRepeatRate);
 		public void CancelInvoke() => StubEngine.CancelInvoke(this, null);
 		public void CancelInvoke(string inMethodName) => StubEngine.CancelInvoke(this, inMethodName);
-		public bool IsInvoking() => StubEngine.IsInvoking(this, null);
-		public bool IsInvoking(string inMethodName) => StubEngine.IsInvoking(this, inMethodName);
 		#endregion
 
-		public static void print(object inMessage) => Debug.Log(inMessage);
 	}
 
 	public class YieldInstruction { }
@@ -80,7 +73,7 @@ namespace UnityEngine
 	public class WaitForSecondsRealtime : CustomYieldInstruction
 	{
 		float _WaitUntil = -1f;
-		public float waitTime { get; set; }
+		internal float waitTime { get; set; }
 		public WaitForSecondsRealtime(float inTime) { waitTime = inTime; }
 		public override bool keepWaiting
 		{
@@ -116,7 +109,6 @@ namespace UnityEngine
 		public bool isDone => _IsDone;
 		public float progress => _Progress;
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 		public event Action<AsyncOperation> completed;
 		internal void Complete() { _IsDone = true; _Progress = 1f; completed?.Invoke(this); }
 	}

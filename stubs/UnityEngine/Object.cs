@@ -8,7 +8,6 @@ using System.Reflection;
 namespace UnityEngine
 {
 	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 	public enum FindObjectsSortMode { None, InstanceID }
 	public enum FindObjectsInactive { Exclude, Include }
 
@@ -26,7 +25,6 @@ namespace UnityEngine
 			get => this is Component c && c.gameObject != null ? c.gameObject.name : _Name;
 			set { if (this is Component c && c.gameObject != null) c.gameObject.name = value; else _Name = value ?? ""; }
 		}
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() => _InstanceID;
 		public override string ToString() => $"{name} ({GetType().Name})";
 		public override int GetHashCode() => _InstanceID;

@@ -40,8 +40,6 @@ namespace UnityEngine
 		public bool isPlaying => _Playing;
 		public bool isEmitting => _Playing && _Emitting;
 		public bool isStopped => !_Playing;
-		public int particleCount => _Ages.Count;
-		public float time => _Time;
 
 		public void Play() => Play(true);
 		public void Play(bool withChildren)

@@ -36,7 +36,6 @@ namespace UnityEngine
 		internal float m_Distance;
 		internal Collider m_Collider;
 		public Vector3 point { get => m_Point; }
-		public Vector3 normal { get => m_Normal; }
 		public float distance { get => m_Distance; }
 		public Collider collider => m_Collider;
 		public int colliderInstanceID => m_Collider != null ? m_Collider.GetInstanceID() : 0;
@@ -53,10 +52,10 @@ namespace UnityEngine
 		public Quaternion Rot;
 		public float Radius;
 
-		public static PhysicsShape Box(Vector3 inCenter, Quaternion inRot, Vector3 inHalf) => new PhysicsShape { IsBox = true, A = inCenter, B = inCenter, Rot = inRot, Half = inHalf };
-		public static PhysicsShape Capsule(Vector3 inA, Vector3 inB, float inRadius) => new PhysicsShape { A = inA, B = inB, Rot = Quaternion.identity, Radius = inRadius };
+		internal static PhysicsShape Box(Vector3 inCenter, Quaternion inRot, Vector3 inHalf) => new PhysicsShape { IsBox = true, A = inCenter, B = inCenter, Rot = inRot, Half = inHalf };
+		internal static PhysicsShape Capsule(Vector3 inA, Vector3 inB, float inRadius) => new PhysicsShape { A = inA, B = inB, Rot = Quaternion.identity, Radius = inRadius };
 
-		public Vector3 ClosestOnCore(Vector3 p)
+		internal Vector3 ClosestOnCore(Vector3 p)
 		{
 			if (IsBox)
 			{
@@ -69,14 +68,14 @@ namespace UnityEngine
 			return len < 1e-12f ? A : A + ab * Mathf.Clamp01(Vector3.Dot(p - A, ab) / len);
 		}
 
-		public Vector3 ClosestPoint(Vector3 p)
+		internal Vector3 ClosestPoint(Vector3 p)
 		{
 			Vector3 c = ClosestOnCore(p), d = p - c;
 			float m = d.magnitude;
 			return m <= Radius ? p : c + d * (Radius / m);
 		}
 
-		public Bounds Bounds
+		internal Bounds Bounds
 		{
 			get
 			{
@@ -88,7 +87,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>First hit of a ray (unit direction) with this shape grown by inGrow; a ray starting inside finds nothing.</summary>
-		public bool Cast(Vector3 o, Vector3 d, float inGrow, out float outT, out Vector3 outNormal)
+		internal bool Cast(Vector3 o, Vector3 d, float inGrow, out float outT, out Vector3 outNormal)
 		{
 			outT = 0; outNormal = Vector3.zero;
 			if (IsBox)
@@ -136,7 +135,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Whether two shapes touch within inSkin; outNormal points from inB towards inA, outDepth is the overlap.</summary>
-		public static bool Contact(PhysicsShape inA, PhysicsShape inB, float inSkin, out Vector3 outNormal, out float outDepth)
+		internal static bool Contact(PhysicsShape inA, PhysicsShape inB, float inSkin, out Vector3 outNormal, out float outDepth)
 		{
 			Vector3 p = (inA.A + inA.B) * 0.5f, q = p;
 			for (int i = 0; i < 8; i++) { q = inB.ClosestOnCore(p); p = inA.ClosestOnCore(q); }

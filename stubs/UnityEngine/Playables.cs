@@ -27,8 +27,7 @@ namespace UnityEngine.Playables
 		public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
 		public DirectorWrapMode extrapolationMode { get => m_WrapMode; set => m_WrapMode = value; }
 		public PlayState state => _State;
-		public double duration => m_PlayableAsset != null ? m_PlayableAsset.duration : 0d;
-		public double time { get => _Time; set => _Time = value; }
+		internal double duration => m_PlayableAsset != null ? m_PlayableAsset.duration : 0d;
 
 		/// <summary>Starts from 0 after a stop, or continues from the current time after a pause.</summary>
 		public void Play()

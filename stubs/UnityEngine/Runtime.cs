@@ -7,23 +7,19 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static float sTime, sUnscaledTime, sDeltaTime, sUnscaledDeltaTime, sFixedTime, sLevelLoadTime, sFrameTime;
+		static float sTime, sUnscaledTime, sDeltaTime, sUnscaledDeltaTime, sFixedTime, sLevelLoadTime;
 		static bool sInFixed;
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
+		internal static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static float time => sInFixed ? sFixedTime : sTime;
 		public static float deltaTime => sInFixed ? fixedDeltaTime * timeScale : sDeltaTime;
 		public static float unscaledTime => sUnscaledTime;
 		public static float unscaledDeltaTime => sUnscaledDeltaTime;
-		public static float fixedTime => sFixedTime;
-		public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-		public static float smoothDeltaTime => sDeltaTime;
+		internal static float fixedTime => sFixedTime;
 		public static float realtimeSinceStartup => sUnscaledTime;
-		public static double realtimeSinceStartupAsDouble => sUnscaledTime;
 		public static float timeSinceLevelLoad => sTime - sLevelLoadTime;
 		public static int frameCount { get; private set; }
-		public static bool inFixedTimeStep => sInFixed;
 
 		internal static void BeginFrame(float inStep)
 		{
@@ -32,14 +28,13 @@ namespace UnityEngine
 			sUnscaledTime += inStep;
 			sDeltaTime = Math.Min(inStep, maximumDeltaTime) * timeScale;
 			sTime += sDeltaTime;
-			sFrameTime = sTime;
 		}
 		internal static void BeginFixed() { sFixedTime += fixedDeltaTime; sInFixed = true; }
 		internal static void EndFixed() { sInFixed = false; }
 		internal static void LevelLoaded() { sLevelLoadTime = sTime; }
 		internal static void ResetState()
 		{
-			sTime = sUnscaledTime = sDeltaTime = sUnscaledDeltaTime = sFixedTime = sLevelLoadTime = sFrameTime = 0;
+			sTime = sUnscaledTime = sDeltaTime = sUnscaledDeltaTime = sFixedTime = sLevelLoadTime = 0;
 			sInFixed = false; timeScale = 1f; fixedDeltaTime = 0.02f; frameCount = 0;
 		}
 	}
@@ -51,23 +46,14 @@ namespace UnityEngine
 		public static bool isDebugBuild => Application.sIsDevelopmentBuild;
 		public static void Log(object inMessage) => Write(LogType.Log, inMessage);
 		public static void Log(object inMessage, Object inContext) => Write(LogType.Log, inMessage);
-		public static void LogFormat(string inFormat, params object[] inArgs) => Write(LogType.Log, string.Format(inFormat, inArgs));
 		public static void LogWarning(object inMessage) => Write(LogType.Warning, inMessage);
 		public static void LogWarning(object inMessage, Object inContext) => Write(LogType.Warning, inMessage);
-		public static void LogWarningFormat(string inFormat, params object[] inArgs) => Write(LogType.Warning, string.Format(inFormat, inArgs));
 		public static void LogError(object inMessage) => Write(LogType.Error, inMessage);
 		public static void LogError(object inMessage, Object inContext) => Write(LogType.Error, inMessage);
-		public static void LogErrorFormat(string inFormat, params object[] inArgs) => Write(LogType.Error, string.Format(inFormat, inArgs));
-		public static void LogException(Exception inException) => Write(LogType.Exception, inException);
-		public static void LogException(Exception inException, Object inContext) => Write(LogType.Exception, inException);
-		public static void Assert(bool inCondition) { if (!inCondition) Write(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool inCondition, object inMessage) { if (!inCondition) Write(LogType.Assert, inMessage); }
-		public static void Break() { }
+		internal static void LogException(Exception inException) => Write(LogType.Exception, inException);
 		// Lines and rays are drawn only in the editor's scene view; there is no renderer here.
 		public static void DrawLine(Vector3 inStart, Vector3 inEnd) { }
 		public static void DrawLine(Vector3 inStart, Vector3 inEnd, Color inColor, float inDuration = 0f, bool inDepthTest = true) { }
-		public static void DrawRay(Vector3 inStart, Vector3 inDir) { }
-		public static void DrawRay(Vector3 inStart, Vector3 inDir, Color inColor, float inDuration = 0f, bool inDepthTest = true) { }
 
 		static void Write(LogType inType, object inMessage)
 		{
@@ -118,13 +104,8 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static string version { get; set; } = "1.0";
 		public static string unityVersion => "stub";
-		public static string productName { get; set; } = "Game";
-		public static string companyName { get; set; } = "";
+		internal static string productName { get; set; } = "Game";
 		public static bool isPlaying => true;
-		public static bool isEditor => false;
-		public static bool isFocused => true;
-		public static bool isMobilePlatform => false;
-		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; } = -1;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		/// <summary>A development build runs with the debug tools; the host sets this.</summary>
@@ -133,11 +114,11 @@ namespace UnityEngine
 		internal static void ResetState()
 		{
 			platform = RuntimePlatform.LinuxPlayer; targetFrameRate = -1; version = "1.0"; Stub.FrameRate = 60;
-			streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); ScalableBufferManager.ResizeBuffers(1f, 1f); systemLanguage = SystemLanguage.English; sIsDevelopmentBuild = false;
+			dataPath = AppContext.BaseDirectory; streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); ScalableBufferManager.ResizeBuffers(1f, 1f); systemLanguage = SystemLanguage.English; sIsDevelopmentBuild = false;
 			logMessageReceived = null; onBeforeRender = null; quitting = null;
-			Screen.SetResolution(1920, 1080, true); Screen.fullScreenMode = FullScreenMode.FullScreenWindow;
+			Screen.SetResolution(1920, 1080, true);
 			QualitySettings.SetQualityLevel(QualitySettings.count - 1);
-			Cursor.lockState = CursorLockMode.None; Cursor.visible = true;
+			Cursor.lockState = CursorLockMode.None;
 		}
 		public static void Quit(int inExitCode) => Quit();
 		public static void OpenURL(string inURL) => Debug.Log("[Application] OpenURL " + inURL);
@@ -163,7 +144,6 @@ namespace UnityEngine
 		static readonly Dictionary<KeyCode, int> sUpFrame = new Dictionary<KeyCode, int>();
 		static readonly Dictionary<string, float> sAxes = new Dictionary<string, float>();
 		public static Vector3 mousePosition { get; set; }
-		public static string inputString { get; set; } = "";
 
 		/// <summary>Presses or releases a key; the change is seen in the next frame.</summary>
 		public static void SetKey(KeyCode inKey, bool inDown)
@@ -174,14 +154,11 @@ namespace UnityEngine
 		public static void SetAxis(string inAxis, float inValue) => sAxes[inAxis] = inValue;
 		internal static void ResetState() { sHeld.Clear(); sDownFrame.Clear(); sUpFrame.Clear(); sAxes.Clear(); mousePosition = Vector3.zero; }
 
-		public static bool GetKey(KeyCode inKey) => sHeld.Contains(inKey);
 		public static bool GetKeyDown(KeyCode inKey) => sDownFrame.TryGetValue(inKey, out int f) && f == Time.frameCount;
 		public static bool GetKeyUp(KeyCode inKey) => sUpFrame.TryGetValue(inKey, out int f) && f == Time.frameCount;
-		public static bool GetMouseButton(int inButton) => GetKey(KeyCode.Mouse0 + inButton);
 		public static bool GetMouseButtonDown(int inButton) => GetKeyDown(KeyCode.Mouse0 + inButton);
 		public static bool GetMouseButtonUp(int inButton) => GetKeyUp(KeyCode.Mouse0 + inButton);
 		public static float GetAxis(string inAxis) => sAxes.TryGetValue(inAxis, out float v) ? v : 0f;
-		public static float GetAxisRaw(string inAxis) => GetAxis(inAxis);
 		public static bool anyKey => sHeld.Count > 0;
 		public static bool anyKeyDown { get { foreach (KeyValuePair<KeyCode, int> kv in sDownFrame) if (kv.Value == Time.frameCount) return true; return false; } }
 	}
@@ -190,10 +167,7 @@ namespace UnityEngine
 	public static class Cursor
 	{
 		public static CursorLockMode lockState { get; set; }
-		public static bool visible { get; set; } = true;
 	}
-
-	public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
 
 	public struct Resolution
 	{
@@ -206,7 +180,7 @@ namespace UnityEngine
 	public struct RefreshRate
 	{
 		public uint numerator, denominator;
-		public double value => denominator == 0 ? 0 : (double)numerator / denominator;
+		internal double value => denominator == 0 ? 0 : (double)numerator / denominator;
 		public override string ToString() => value.ToString("0.##");
 	}
 
@@ -223,28 +197,22 @@ namespace UnityEngine
 		public static Resolution currentResolution => sCurrent;
 		public static int width => sCurrent.width;
 		public static int height => sCurrent.height;
-		public static float dpi => 96f;
 		public static bool fullScreen { get; set; } = true;
-		public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
 		public static void SetResolution(int inWidth, int inHeight, bool inFullscreen)
 		{
 			sCurrent = new Resolution { width = inWidth, height = inHeight, refreshRate = sCurrent.refreshRate };
 			fullScreen = inFullscreen;
 		}
-		public static void SetResolution(int inWidth, int inHeight, FullScreenMode inMode) { SetResolution(inWidth, inHeight, inMode != FullScreenMode.Windowed); fullScreenMode = inMode; }
 	}
 
 	public static class QualitySettings
 	{
 		static int sLevel = 2;
-		public static string[] names { get; set; } = { "Low", "Medium", "High" };
+		internal static string[] names { get; set; } = { "Low", "Medium", "High" };
 		public static int count => names.Length;
 		public static int GetQualityLevel() => sLevel;
 		public static void SetQualityLevel(int inIndex) => SetQualityLevel(inIndex, true);
 		public static void SetQualityLevel(int inIndex, bool inApplyExpensiveChanges) => sLevel = Mathf.Clamp(inIndex, 0, count - 1);
-		public static int vSyncCount { get; set; } = 1;
-		public static float shadowDistance { get; set; } = 50f;
-		public static float lodBias { get; set; } = 1f;
 	}
 
 	#region Inspector and serialization attributes

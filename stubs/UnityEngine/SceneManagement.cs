@@ -15,18 +15,13 @@ namespace UnityEngine.SceneManagement
 		internal static readonly Scene DontDestroyOnLoadScene = new Scene { _Handle = -1, _Name = "DontDestroyOnLoad", _BuildIndex = -1 };
 
 		public string name => _Name;
-		public string path => _Name == null ? null : "Assets/Scenes/" + _Name + ".unity";
-		public int buildIndex => _BuildIndex;
-		public int handle => _Handle;
-		public bool isLoaded => _Handle != 0 && (_Handle == -1 || SceneManager.LoadedScenes.Contains(this));
-		public bool IsValid() => _Handle != 0;
+		internal int buildIndex => _BuildIndex;
 		internal bool IsDontDestroyOnLoad => _Handle == -1;
-		public GameObject[] GetRootGameObjects()
+		internal GameObject[] GetRootGameObjects()
 		{
 			Scene self = this;
 			return StubEngine.LiveGameObjects().Where(g => g.transform.parent == null && g.scene == self).ToArray();
 		}
-		public int rootCount => GetRootGameObjects().Length;
 		public bool Equals(Scene o) => _Handle == o._Handle;
 		public override bool Equals(object o) => o is Scene s && Equals(s);
 		public override int GetHashCode() => _Handle;
@@ -44,12 +39,7 @@ namespace UnityEngine.SceneManagement
 		public static event Action<Scene> sceneUnloaded;
 		public static event Action<Scene, Scene> activeSceneChanged;
 
-		public static int sceneCount => LoadedScenes.Count;
-		public static int sceneCountInBuildSettings => StubEngine.SceneCountInBuild;
 		public static Scene GetActiveScene() => sActive;
-		public static Scene GetSceneAt(int inIndex) => LoadedScenes[inIndex];
-		public static Scene GetSceneByName(string inName) => LoadedScenes.FirstOrDefault(s => s.name == inName);
-		public static bool SetActiveScene(Scene inScene) { if (!LoadedScenes.Contains(inScene)) return false; SetActive(inScene); return true; }
 
 		public static void LoadScene(string inName) => LoadScene(inName, LoadSceneMode.Single);
 		public static void LoadScene(string inName, LoadSceneMode inMode) => StubEngine.QueueLoad(inName, inMode, false);

@@ -15,25 +15,20 @@ namespace UnityEngine
 		[SerializeField] Quaternion m_LocalRotation = Quaternion.identity;
 		[SerializeField] Vector3 m_LocalScale = Vector3.one;
 
-		public bool hasChanged { get; set; }
-
 		#region Hierarchy
 		public Transform parent { get => _Parent; set => SetParent(value, true); }
 		public Transform root { get { Transform t = this; while (t._Parent != null) t = t._Parent; return t; } }
 		public int childCount => Children.Count;
 		public Transform GetChild(int inIndex) => Children[inIndex];
 		public IEnumerator GetEnumerator() => new List<Transform>(Children).GetEnumerator();
-		public int GetSiblingIndex() => _Parent != null ? _Parent.Children.IndexOf(this) : 0;
-		public void SetSiblingIndex(int inIndex)
+		internal void SetSiblingIndex(int inIndex)
 		{
 			if (_Parent == null) return;
 			_Parent.Children.Remove(this);
 			_Parent.Children.Insert(Mathf.Clamp(inIndex, 0, _Parent.Children.Count), this);
 		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 		public bool IsChildOf(Transform inParent) { for (Transform t = this; t != null; t = t._Parent) if (t == inParent) return true; return false; }
-		public void DetachChildren() { foreach (Transform c in Children.ToArray()) c.SetParent(null); }
 
 		public void SetParent(Transform inParent) => SetParent(inParent, true);
 		public void SetParent(Transform inParent, bool inWorldPositionStays)
@@ -77,13 +72,12 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string inName) => Find(inName);
 		#endregion
 
 		#region Local space
-		public Vector3 localPosition { get => m_LocalPosition; set { m_LocalPosition = value; hasChanged = true; } }
-		public Quaternion localRotation { get => m_LocalRotation; set { m_LocalRotation = value.normalized; hasChanged = true; } }
-		public Vector3 localScale { get => m_LocalScale; set { m_LocalScale = value; hasChanged = true; } }
+		public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
+		public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value.normalized; }
+		public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
 		public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		#endregion
 
@@ -121,28 +115,21 @@ namespace UnityEngine
 		}
 
 		public void SetPositionAndRotation(Vector3 inPos, Quaternion inRot) { position = inPos; rotation = inRot; }
-		public void GetPositionAndRotation(out Vector3 outPos, out Quaternion outRot) { outPos = position; outRot = rotation; }
 		public void SetLocalPositionAndRotation(Vector3 inPos, Quaternion inRot) { localPosition = inPos; localRotation = inRot; }
 
-		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
-		public Vector3 InverseTransformPoint(Vector3 p)
+		internal Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+		internal Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 local = Quaternion.Inverse(rotation) * (p - position);
 			Vector3 s = lossyScale;
 			return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-		public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
-		public Vector3 InverseTransformVector(Vector3 v) { Vector3 l = Quaternion.Inverse(rotation) * v, s = lossyScale; return new Vector3(Div(l.x, s.x), Div(l.y, s.y), Div(l.z, s.z)); }
+		internal Vector3 TransformDirection(Vector3 d) => rotation * d;
 		#endregion
 
 		#region Movement
-		public void Translate(Vector3 inDelta) => Translate(inDelta, Space.Self);
-		public void Translate(Vector3 inDelta, Space inSpace) => position += inSpace == Space.World ? inDelta : TransformDirection(inDelta);
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-		public void Translate(Vector3 inDelta, Transform inRelativeTo) => position += inRelativeTo != null ? inRelativeTo.TransformDirection(inDelta) : inDelta;
+		internal void Translate(Vector3 inDelta) => Translate(inDelta, Space.Self);
+		internal void Translate(Vector3 inDelta, Space inSpace) => position += inSpace == Space.World ? inDelta : TransformDirection(inDelta);
 		public void Rotate(Vector3 inEulers) => Rotate(inEulers, Space.Self);
 		public void Rotate(Vector3 inEulers, Space inSpace)
 		{
@@ -157,12 +144,6 @@ namespace UnityEngine
 		{
 			if (inSpace == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(inAngle, inAxis);
 			else rotation = Quaternion.AngleAxis(inAngle, inAxis) * rotation;
-		}
-		public void RotateAround(Vector3 inPoint, Vector3 inAxis, float inAngle)
-		{
-			Quaternion q = Quaternion.AngleAxis(inAngle, inAxis);
-			position = inPoint + q * (position - inPoint);
-			rotation = q * rotation;
 		}
 		public void LookAt(Transform inTarget) => LookAt(inTarget.position, Vector3.up);
 		public void LookAt(Transform inTarget, Vector3 inUp) => LookAt(inTarget.position, inUp);
@@ -181,34 +162,19 @@ namespace UnityEngine
 		public enum Axis { Horizontal, Vertical }
 		[SerializeField] Vector2 m_AnchoredPosition;
 		[SerializeField] Vector2 m_SizeDelta = new Vector2(100, 100);
-		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+		internal Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 offsetMin { get; set; }
-		public Vector2 offsetMax { get; set; }
+		internal Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 anchoredPosition
 		{
 			get => m_AnchoredPosition;
 			set { m_AnchoredPosition = value; localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		}
-		public Vector3 anchoredPosition3D
-		{
-			get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, localPosition.z);
-			set { m_AnchoredPosition = value; localPosition = value; }
 		}
 		public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
 		public Rect rect => new Rect(-m_SizeDelta.x * pivot.x, -m_SizeDelta.y * pivot.y, m_SizeDelta.x, m_SizeDelta.y);
 		public void SetSizeWithCurrentAnchors(Axis inAxis, float inSize)
 		{
 			if (inAxis == Axis.Horizontal) m_SizeDelta.x = inSize; else m_SizeDelta.y = inSize;
-		}
-		public void GetWorldCorners(Vector3[] outCorners)
-		{
-			Rect r = rect;
-			outCorners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-			outCorners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-			outCorners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-			outCorners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
 		}
 	}
 }

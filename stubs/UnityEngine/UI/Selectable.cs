@@ -11,7 +11,6 @@ namespace UnityEngine.UI
 		[SerializeField] bool m_Interactable = true;
 		[SerializeField] Graphic m_TargetGraphic;
 
-		public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
 		public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
 		public bool interactable
 		{
@@ -25,14 +24,14 @@ namespace UnityEngine.UI
 			}
 		}
 		/// <summary>Interactable itself and not blocked by a non-interactable CanvasGroup above it.</summary>
-		public bool IsInteractable() => m_Interactable && CanvasGroup.AllowsInteraction(gameObject);
+		internal bool IsInteractable() => m_Interactable && CanvasGroup.AllowsInteraction(gameObject);
 
 		void Awake() { if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>(); }
 	}
 	#endregion
 
 	#region Button
-	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Button : Selectable, IPointerClickHandler
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 
@@ -41,12 +40,11 @@ namespace UnityEngine.UI
 
 		void Press() { if (isActiveAndEnabled && IsInteractable()) m_OnClick.Invoke(); }
 		public virtual void OnPointerClick(PointerEventData inEventData) => Press();
-		public virtual void OnSubmit(BaseEventData inEventData) => Press();
 	}
 	#endregion
 
 	#region Toggle
-	public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Toggle : Selectable, IPointerClickHandler
 	{
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
@@ -66,7 +64,6 @@ namespace UnityEngine.UI
 
 		void Flip() { if (isActiveAndEnabled && IsInteractable()) isOn = !isOn; }
 		public virtual void OnPointerClick(PointerEventData inEventData) => Flip();
-		public virtual void OnSubmit(BaseEventData inEventData) => Flip();
 	}
 	#endregion
 
@@ -85,7 +82,6 @@ namespace UnityEngine.UI
 		public RectTransform handleRect { get => m_HandleRect; set { m_HandleRect = value; UpdateVisuals(); } }
 		public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
-		public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
 		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 		public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
 
@@ -131,7 +127,6 @@ namespace UnityEngine.UI
 		[SerializeField] RectTransform m_Viewport;
 
 		public RectTransform content { get => m_Content; set => m_Content = value; }
-		public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
 		RectTransform ViewRect => m_Viewport != null ? m_Viewport : (RectTransform)transform;
 
 		/// <summary>Per axis, 0 shows the content's left/bottom edge in the view and 1 its right/top edge.</summary>
@@ -140,7 +135,6 @@ namespace UnityEngine.UI
 			get => new Vector2(GetNormalized(0), GetNormalized(1));
 			set { SetNormalized(0, value.x); SetNormalized(1, value.y); }
 		}
-		public float horizontalNormalizedPosition { get => GetNormalized(0); set => SetNormalized(0, value); }
 		public float verticalNormalizedPosition { get => GetNormalized(1); set => SetNormalized(1, value); }
 
 		float GetNormalized(int inAxis)
