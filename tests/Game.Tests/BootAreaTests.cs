@@ -15,24 +15,6 @@ using Xunit;
 
 public class BootAreaTests : EngineTest
 {
-	readonly List<string> _Errors = new List<string>();
-	readonly string _Version = Application.version;
-
-	public BootAreaTests() => Application.logMessageReceived += OnLog;
-
-	public override void Dispose()
-	{
-		Application.logMessageReceived -= OnLog;
-		Application.version = _Version;
-		Application.targetFrameRate = -1;
-		base.Dispose();
-	}
-
-	void OnLog(string inText, string inStack, LogType inType)
-	{
-		if (inType != LogType.Log && inType != LogType.Warning) _Errors.Add(inText);
-	}
-
 	/// <summary>The persistent engine object with the boot scene's managers, as Scenes.BuildBoot adds them.</summary>
 	static GameObject Engine()
 	{
@@ -75,7 +57,7 @@ public class BootAreaTests : EngineTest
 			Stub.Step();
 
 		Assert.Equal(new[] { "pcBoot", "pcSplashScreens", "pcSceneLoader", "pcMainMenu" }, scenes);
-		Assert.Empty(_Errors);
+		Assert.Empty(Errors);
 		Assert.Equal("pcBoot", pcEngineObject.Instance.BootSceneName);
 		Assert.True(pcSaveGameManager.Instance && pcPersistentData.Instance && pcLocalizer.IsReady());
 	}
@@ -106,7 +88,7 @@ public class BootAreaTests : EngineTest
 			fader._UseSceneLoader = false;
 		});
 		Stub.Step(190);
-		Assert.Contains("No fading screens!", _Errors);
+		Assert.Contains("No fading screens!", Errors);
 		Assert.Equal("pcMainMenu", ActiveScene);
 	}
 
@@ -132,7 +114,7 @@ public class BootAreaTests : EngineTest
 		pcSceneLoader.LoadScene("pcAirport");
 		Stub.Step();
 		Assert.Equal("pcAirport", ActiveScene);
-		Assert.Empty(_Errors);
+		Assert.Empty(Errors);
 	}
 
 	[Fact]
@@ -244,7 +226,7 @@ public class BootAreaTests : EngineTest
 		Stub.Step(15);
 		Assert.Equal("pcBoot", ActiveScene);
 		Assert.True(pcEngineObject.Instance);
-		Assert.Empty(_Errors);
+		Assert.Empty(Errors);
 	}
 
 	[Fact]
@@ -483,6 +465,6 @@ public class BootAreaTests : EngineTest
 			Assert.False(screen.gameObject.activeSelf);
 			Assert.True(mover.enabled);
 		}
-		Assert.Empty(_Errors);
+		Assert.Empty(Errors);
 	}
 }

@@ -12,23 +12,8 @@ using Xunit;
 public class ConfigTests : EngineTest
 {
 	readonly List<string> _Log = new List<string>();
-	readonly bool _FullScreen = Screen.fullScreen;
-	readonly int _Quality = QualitySettings.GetQualityLevel();
-	readonly Resolution _Resolution = Screen.currentResolution;
-	readonly RuntimePlatform _Platform = Application.platform;
 
-	public ConfigTests() { Application.logMessageReceived += OnLog; }
-	void OnLog(string inText, string inStack, LogType inType) => _Log.Add(inText);
-
-	public override void Dispose()
-	{
-		Application.logMessageReceived -= OnLog;
-		Screen.SetResolution(_Resolution.width, _Resolution.height, _FullScreen);
-		QualitySettings.SetQualityLevel(_Quality);
-		Cursor.lockState = CursorLockMode.None;
-		Application.platform = _Platform;
-		base.Dispose();
-	}
+	public ConfigTests() { Application.logMessageReceived += (t, s, l) => _Log.Add(t); }
 
 	/// <summary>Receives the config change event as the game's listeners do.</summary>
 	class Watcher : MonoBehaviour, IConfigSettingChanged

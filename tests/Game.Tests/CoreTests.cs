@@ -11,20 +11,6 @@ using Object = UnityEngine.Object;
 
 public class CoreTests : EngineTest
 {
-	readonly List<string> _Errors = new List<string>();
-
-	public CoreTests() { Application.logMessageReceived += OnLog; }
-
-	public override void Dispose()
-	{
-		Application.logMessageReceived -= OnLog;
-		Application.platform = RuntimePlatform.LinuxPlayer;
-		pcEngineObject.sIsSandboxMode = false;
-		base.Dispose();
-	}
-
-	void OnLog(string inText, string inStack, LogType inType) { if (inType != LogType.Log && inType != LogType.Warning) _Errors.Add(inText); }
-
 	class EndHandler : ILevelEndingEvent { public int N; public void OnLevelEnding() => N++; }
 	public class Counter : pcMonoBehaviour { public int N; public override void pcUpdate() => N++; }
 	public class LevelCounter : pcLevelMonoBehavior
@@ -58,7 +44,7 @@ public class CoreTests : EngineTest
 	{
 		EndHandler h = new EndHandler();
 		pcEventSystem.Execute<ILevelEndingEvent>(null, (i, d) => i.OnLevelEnding());
-		Assert.Equal(2, _Errors.Count);
+		Assert.Equal(2, Errors.Count);
 		Assert.Throws<NullReferenceException>(() => pcEventSystem.Execute<ILevelEndingEvent>((i, d) => i.OnLevelEnding()));
 
 		pcEventSystem second = null;
@@ -95,7 +81,6 @@ public class CoreTests : EngineTest
 		{
 			Go("EventSystem").AddComponent<EventSystem>();
 			pcLevelPauseMenu menu = Go("PauseMenu").AddComponent<pcLevelPauseMenu>();
-			menu._ShowSFX = new CAudioClipList(); menu._HideSFX = new CAudioClipList();
 			Go("Canvas", default, menu.transform).AddComponent<Canvas>();
 			c = Go("Counter").AddComponent<LevelCounter>();
 		});
@@ -162,7 +147,7 @@ public class CoreTests : EngineTest
 		});
 		Stub.Step(2);
 		Assert.True(!on.activeSelf && light.enabled && off.activeSelf && calls == 1);
-		Assert.Contains(_Errors, e => e.Contains("can BREAK"));
+		Assert.Contains(Errors, e => e.Contains("can BREAK"));
 		Stub.Step(5);
 		Assert.True(on.activeSelf && calls == 1);
 		Assert.False(off.activeSelf || act.enabled || now.enabled);

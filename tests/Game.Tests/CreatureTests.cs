@@ -17,7 +17,7 @@ public class CreatureTests : EngineTest
 			new GameObject("Events", typeof(pcEventSystem));
 			new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
 			GameObject level = new GameObject("Level", typeof(pcLevelLogic_CU));
-			Ser(level.AddComponent<pcLevelPenaltySystem>());
+			level.AddComponent<pcLevelPenaltySystem>();
 			level.AddComponent<pcLevelSettings>()._LevelDefinition = ScriptableObject.CreateInstance<pcLevelDefinition>();
 			pcLevelSettings.Instance._LevelDefinition._SavePersistentState = false;
 			go = Point("Player", inPlayerPos).gameObject;
@@ -26,7 +26,7 @@ public class CreatureTests : EngineTest
 			go.AddComponent<Character>();
 			go.AddComponent<pcPlayer_ToolManager>();
 			go.AddComponent<CapsuleCollider>().center = Vector3.up;
-			Ser(go.AddComponent<pcPlayer>())._PlayerDamagedVFX = Add<ParticleSystem>("HurtVFX");
+			go.AddComponent<pcPlayer>()._PlayerDamagedVFX = Add<ParticleSystem>("HurtVFX");
 			pcPlayer_Mover_ECM2 mover = go.AddComponent<pcPlayer_Mover_ECM2>();
 			mover._AimCursor = Point("AimCursor");
 			mover._VacuumHitbox = Add<pcVacuum_Hitbox>("Hitbox", default, Point("Vacuum"));
@@ -34,14 +34,6 @@ public class CreatureTests : EngineTest
 			inBuild();
 		});
 		return go;
-	}
-
-	// Gives the unset sound lists a value, as a scene file holds every serialized field.
-	internal static T Ser<T>(T inC) where T : Component
-	{
-		foreach (System.Reflection.FieldInfo f in inC.GetType().GetFields())
-			if (f.FieldType == typeof(CAudioClipList) && f.GetValue(inC) == null) f.SetValue(inC, new CAudioClipList());
-		return inC;
 	}
 
 	static Transform Point(string inName, Vector3 inPos = default, Transform inParent = null)
@@ -52,8 +44,8 @@ public class CreatureTests : EngineTest
 		return t;
 	}
 
-	static T Add<T>(string inName, Vector3 inPos = default, Transform inParent = null) where T : Component => Ser(Point(inName, inPos, inParent).gameObject.AddComponent<T>());
-	static T Add<T>(Component inTo) where T : Component => Ser(inTo.gameObject.AddComponent<T>());
+	static T Add<T>(string inName, Vector3 inPos = default, Transform inParent = null) where T : Component => Point(inName, inPos, inParent).gameObject.AddComponent<T>();
+	static T Add<T>(Component inTo) where T : Component => inTo.gameObject.AddComponent<T>();
 
 	// A walking creature (agent, walker, animated model) with the behaviour T.
 	static T Critter<T>(string inName, Vector3 inPos, Transform inParent = null) where T : Component

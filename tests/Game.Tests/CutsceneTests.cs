@@ -23,21 +23,7 @@ public class CutsceneTests : EngineTest
 	internal static void Listen() { Log.Clear(); Application.logMessageReceived += (t, s, l) => Log.Add(l + ": " + t); }
 	public CutsceneTests() => Listen();
 
-	/// <summary>Fills unset serialized fields as a scene file or asset holds them.</summary>
-	internal static T Ser<T>(T inObj) where T : UnityEngine.Object
-	{
-		for (Type t = inObj.GetType(); t.Assembly != typeof(UnityEngine.Object).Assembly; t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-			{
-				Type ft = f.FieldType;
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute)) || f.GetValue(inObj) != null || typeof(UnityEngine.Object).IsAssignableFrom(ft)) continue;
-				if (ft == typeof(string)) f.SetValue(inObj, "");
-				else if (ft.IsArray) f.SetValue(inObj, Array.CreateInstance(ft.GetElementType(), 0));
-				else if (ft.IsClass && (ft.IsDefined(typeof(SerializableAttribute), false) || typeof(IList).IsAssignableFrom(ft)) && ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(inObj, Activator.CreateInstance(ft));
-			}
-		return inObj;
-	}
-	internal static T Add<T>(GameObject inGO) where T : Component => Ser(inGO.AddComponent<T>());
+	internal static T Add<T>(GameObject inGO) where T : Component => inGO.AddComponent<T>();
 	internal static GameObject Child(GameObject inParent, string inName, params Type[] inTypes)
 	{
 		GameObject go = new GameObject(inName, inTypes);
@@ -80,7 +66,7 @@ public class CutsceneTests : EngineTest
 	internal static pcCutscene Cutscene(string inName, string inLinesID = "", Type inPlayer = null)
 	{
 		GameObject go = new GameObject(inName);
-		Ser((Component)go.AddComponent(inPlayer ?? typeof(pcCutscenePlayer_Base)));
+		go.AddComponent(inPlayer ?? typeof(pcCutscenePlayer_Base));
 		pcCutscene c = Add<pcCutscene>(go);
 		c._CutsceneLinesID = inLinesID;
 		return c;
@@ -198,7 +184,7 @@ public class CutsceneTests : EngineTest
 	{
 		pcCutscene cs = null;
 		pcCutscenePlayer_SingleSpeaker player = null;
-		pcCutscene_CharacterDefinition granny = Ser(ScriptableObject.CreateInstance<pcCutscene_CharacterDefinition>());
+		pcCutscene_CharacterDefinition granny = ScriptableObject.CreateInstance<pcCutscene_CharacterDefinition>();
 		granny.name = "Granny";
 		granny._Portrait = Sprite.Create(new Texture2D(2, 2, TextureFormat.RGBA32, false), new Rect(0, 0, 2, 2), Vector2.zero);
 		Begin("pcDiner", () =>

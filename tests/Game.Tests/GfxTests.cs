@@ -18,13 +18,6 @@ public class GfxTests : EngineTest
 		sLog.Clear();
 	}
 
-	public override void Dispose()
-	{
-		Stub.FrameRate = 60;
-		ScalableBufferManager.ResizeBuffers(1f, 1f);
-		base.Dispose();
-	}
-
 	/// <summary>Writes config.cfg as the settings menu saves it, then loads a scene holding the engine object with its event system and what inBuild adds.</summary>
 	static void Scene(string inConfig, Action inBuild)
 	{

@@ -20,7 +20,7 @@ public class HoomanTests : EngineTest
 		go.AddComponent<pcCreatureWalker>();
 		go.AddComponent<pcAIStateMachine>()._DefaultState = go.AddComponent<pcAIState_Idle>();
 		go.AddComponent<pcAIState_Panic>();
-		CreatureTests.Ser(go.AddComponent<pcAIState_ShakeFistAtPlayer>());
+		go.AddComponent<pcAIState_ShakeFistAtPlayer>();
 		pcHooman hooman = go.AddComponent<pcHooman>();
 		GameObject mesh = new GameObject("HumanMesh (Mixamo)", typeof(Animator), typeof(SkinnedMeshRenderer));
 		mesh.transform.SetParent(go.transform, false);
@@ -176,7 +176,6 @@ public class HoomanTests : EngineTest
 			pcExplosionScriptableObject boom = ScriptableObject.CreateInstance<pcExplosionScriptableObject>();
 			boom._ParticleSystemPrefab = Stub.Prefab("BoomVFX");
 			boom._ParticleSystemPrefab.AddComponent<ParticleSystem>();
-			boom._SFX = new PC.CAudioClipList();
 			new GameObject("Explosions").AddComponent<pcExplosionSystem>()._ExplosionDefinitions = new[] { boom };
 		});
 		pcExplosionSystem.SpawnExplosion(null, new Vector3(1, 0.5f, 0), 4f, 5f);

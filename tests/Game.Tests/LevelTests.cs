@@ -34,7 +34,7 @@ public class LevelTests : EngineTest
 
 	static pcLevelDefinition Def(Action<pcLevelDefinition> inSet = null)
 	{
-		pcLevelDefinition d = Ser(ScriptableObject.CreateInstance<pcLevelDefinition>());
+		pcLevelDefinition d = ScriptableObject.CreateInstance<pcLevelDefinition>();
 		d._LevelID = "pcDiner";
 		inSet?.Invoke(d);
 		return d;
@@ -253,7 +253,7 @@ public class LevelTests : EngineTest
 	[Fact]
 	public void SummaryShowsStarsCashLinesPlayTimeAndQuoteAndRetryReloadsTheLevel()
 	{
-		pcCutscene_CharacterDefinition_CU granny = Ser(ScriptableObject.CreateInstance<pcCutscene_CharacterDefinition_CU>());
+		pcCutscene_CharacterDefinition_CU granny = ScriptableObject.CreateInstance<pcCutscene_CharacterDefinition_CU>();
 		granny._WinCutsceneID = "granny_win";
 		GameObject end = null;
 		pcLevelLogic_CU logic = Level(Def(d => (d._OnLevelEnd, d._Character) = (pcLevelDefinition.ELevelEndBehavior.Nothing, granny)), "granny_win,Spotless!\n", l => end = EndPrefab(l));

@@ -17,20 +17,6 @@ public class LocTests : EngineTest
 		"PauseMenu,Quit,,,,,\n";
 	const string cLines = "Key,english,french,spanish,japanese,arabic\n Tools_Broom ,Broom,Balai,Escoba,,\ntools_broom,Brush,Brosse,Cepillo,,\n";
 
-	readonly List<string> _Errors = new List<string>();
-	readonly string _DataPath = Application.dataPath;
-
-	public LocTests() { Application.logMessageReceived += OnLog; }
-
-	public override void Dispose()
-	{
-		Application.logMessageReceived -= OnLog;
-		Application.dataPath = _DataPath;
-		base.Dispose();
-	}
-
-	void OnLog(string inText, string inStack, LogType inType) { if (inType != LogType.Log && inType != LogType.Warning) _Errors.Add(inText); }
-
 	static pcLocalizer.CLanguageEntry Lang(string inLang, string inName) => new pcLocalizer.CLanguageEntry { _Language = inLang, _DisplayName = inName };
 
 	/// <summary>The engine object with the text managers, as the boot scene holds them; inLanguage is the saved choice.</summary>
@@ -78,7 +64,7 @@ public class LocTests : EngineTest
 		Assert.Equal("french", pcLocalizer.Instance.CurrentLanguage);
 		Assert.Equal("Temps : {0}", pcLocalizer.GetLine("LevelEndCanvas", "Play time: {0}"));
 		Assert.Equal("Continuer", pcLocalizer.GetLine(" PauseMenu(Clone)", "CONTINUE "));
-		Assert.Empty(_Errors);
+		Assert.Empty(Errors);
 	}
 
 	[Fact]
@@ -88,7 +74,7 @@ public class LocTests : EngineTest
 		Assert.Equal("Quit", pcLocalizer.GetLine("PauseMenu", "Quit"));
 		Assert.Equal("Exit", pcLocalizer.GetLine("PauseMenu", "Exit"));
 		Assert.Equal("Continue", pcLocalizer.GetLine("MainMenu", "Continue"));
-		Assert.Equal(3, _Errors.Count);
+		Assert.Equal(3, Errors.Count);
 	}
 
 	[Fact]
@@ -98,7 +84,7 @@ public class LocTests : EngineTest
 		Assert.Equal("english", pcLocalizer.Instance.CurrentLanguage);
 		Assert.True(pcLocalizer.Instance.IsEnglish());
 		Assert.Equal("Exit", pcLocalizer.GetLine("PauseMenu", "Exit"));
-		Assert.Single(_Errors);
+		Assert.Single(Errors);
 	}
 
 	[Fact]
@@ -127,7 +113,7 @@ public class LocTests : EngineTest
 
 		pcLocalizer.Instance.ChangeLanguage("klingon");
 		Assert.Equal("spanish", pcLocalizer.Instance.CurrentLanguage);
-		Assert.Single(_Errors);
+		Assert.Single(Errors);
 	}
 
 	[Fact]
@@ -148,7 +134,7 @@ public class LocTests : EngineTest
 	{
 		Begin("pcBoot", () => { Scenes.BuildEngineObject().AddComponent<pcTextPreparer>(); });
 		Assert.Equal("Hi " + System.Environment.UserName, pcTextPreparer.Get().Prepare("Hi {PlayerUserName}", "PauseMenu"));
-		Assert.Single(_Errors);
+		Assert.Single(Errors);
 	}
 
 	[Fact]
@@ -245,11 +231,11 @@ public class LocTests : EngineTest
 		Assert.Equal(new List<string> { "Broom", "Brush" }, lib.GetLines("tools_broom"));
 		Assert.Contains(lib.GetRandomLine("tools_broom"), new[] { "Broom", "Brush" });
 		Assert.Null(lib.GetFirstLine("tools_mop"));
-		Assert.Single(_Errors);
+		Assert.Single(Errors);
 
 		pcLocalizer.Instance.ChangeLanguage("japanese");
 		Assert.Equal(new List<string> { "Broom", "Brush" }, lib.GetLines("tools_broom"));
-		Assert.Equal(3, _Errors.Count);
+		Assert.Equal(3, Errors.Count);
 	}
 
 	[Fact]

@@ -9,7 +9,6 @@ using Xunit;
 public class PlatformTests : EngineTest
 {
 	static readonly List<string> sLog = new List<string>();
-	readonly string _StreamingAssets = Application.streamingAssetsPath;
 
 	public PlatformTests() => Listen();
 
@@ -17,12 +16,6 @@ public class PlatformTests : EngineTest
 	{
 		sLog.Clear();
 		Application.logMessageReceived += (t, s, l) => sLog.Add(l + ": " + t);
-	}
-
-	public override void Dispose()
-	{
-		Application.streamingAssetsPath = _StreamingAssets;
-		base.Dispose();
 	}
 
 	static int Logged(string inLine) => sLog.Count(l => l == inLine);

@@ -27,7 +27,6 @@ public class PlayerTests : EngineTest
 		CapsuleCollider col = go.AddComponent<CapsuleCollider>();
 		col.height = 2f; col.center = Vector3.up;
 		pcPlayer player = go.AddComponent<pcPlayer>();
-		player._PlayerDamagedSFX = new CAudioClipList();
 		player._PlayerDamagedVFX = new GameObject("HurtVFX", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 		go.AddComponent<pcPlayer_ToolManager>();
 		go.AddComponent<MsgLog>();
@@ -206,7 +205,6 @@ public class PlayerTests : EngineTest
 			pcPlayer_MoverSFX sfx = go.AddComponent<pcPlayer_MoverSFX>();
 			sfx._WalkSFX = walk; sfx._SprintSFX = sprint;
 			sfx._SprintBreathingSFX = new CAudioSourceChild { _Clip = AudioClip.Create("Breath", 44100, 1, 44100, false), _Loop = true };
-			sfx._SprintExhaustReached = new CAudioClipList(); sfx._JumpSFX = new CAudioClipList(); sfx._LandSFX = new CAudioClipList();
 			pcPlayer_MeshDeforms deforms = go.AddComponent<pcPlayer_MeshDeforms>();
 			deforms._Mesh = mesh; deforms._Breathe = false;
 			noise = go.AddComponent<pcPlayer_NoiseIndicator>();

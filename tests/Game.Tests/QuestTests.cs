@@ -30,11 +30,10 @@ public class QuestTests : EngineTest
 	static T Quest<T>(string inScene, string inQuest, string inTask, System.Action<T> inSetup = null, string inLines = "") where T : pcQuestTask
 	{
 		T task = null;
-		pcEngineObject.sIsSandboxMode = false;
 		Begin(inScene, () =>
 		{
 			new GameObject("EventSystem", typeof(pcEventSystem), typeof(Events));
-			CreatureTests.Ser(new GameObject("PrefabLibrary").AddComponent<pcPrefabLibrary>());
+			new GameObject("PrefabLibrary").AddComponent<pcPrefabLibrary>();
 			if (!pcEngineObject.Instance)
 			{
 				GameObject engine = Scenes.BuildEngineObject();

@@ -444,7 +444,7 @@ public class SetpieceTests : EngineTest
 		{
 			talk = Talk("fin", "fin,The end\n");
 			GameObject level = new GameObject("Level", typeof(pcLevelSettings_CU));
-			pcLevelDefinition def = level.GetComponent<pcLevelSettings_CU>()._LevelDefinition = CutsceneTests.Ser(ScriptableObject.CreateInstance<pcLevelDefinition>());
+			pcLevelDefinition def = level.GetComponent<pcLevelSettings_CU>()._LevelDefinition = ScriptableObject.CreateInstance<pcLevelDefinition>();
 			(def._LevelID, level.AddComponent<pcLevelLogic_CU>().enabled) = ("pcFinale", true);
 			pcEndLevel_Logic end = new GameObject("EndLogic").AddComponent<pcEndLevel_Logic>();
 			(end._SpotlightContainer, end._Cutscene) = (new GameObject("Spotlight"), talk.GetComponent<pcCutscene>());

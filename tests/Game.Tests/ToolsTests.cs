@@ -41,15 +41,12 @@ public class ToolsTests : EngineTest
 		return built;
 	}
 
-	/// <summary>Adds a component with its serializable fields made, as a scene file holds them; each sound gets a clip named after its field.</summary>
+	/// <summary>Adds a component whose sounds each get a clip named after their field.</summary>
 	internal static T Add<T>(GameObject inGO) where T : Component
 	{
 		T c = inGO.AddComponent<T>();
 		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 		{
-			Type t = f.FieldType;
-			if (f.GetValue(c) == null && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
-				f.SetValue(c, Activator.CreateInstance(t));
 			if (f.GetValue(c) is CAudioClipList l) l._Clips = new[] { AudioClip.Create(f.Name, 44100, 1, 44100, false) };
 			if (f.GetValue(c) is CAudioSourceChild s) s._Clip = AudioClip.Create(f.Name, 44100, 1, 44100, false);
 		}

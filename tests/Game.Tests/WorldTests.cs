@@ -13,7 +13,7 @@ using static CutsceneTests;
 public class WorldTests : EngineTest
 {
 	static pcPersistentData Save => pcPersistentData.Instance;
-	public override void Dispose() { pcEngineObject.sIsSandboxMode = false; pcAppScene_PanelManager.sLastLoadWasRequestsPlus = false; base.Dispose(); }
+	public override void Dispose() { pcAppScene_PanelManager.sLastLoadWasRequestsPlus = false; base.Dispose(); }
 
 	static GameObject Go(GameObject inParent, string inName, params Type[] inTypes) => DecorTests.Child(inParent, inName, inTypes);
 	static T Ct<T>(GameObject inParent, string inName) where T : Component => Go(inParent, inName).AddComponent<T>();
