@@ -16,7 +16,7 @@ namespace UnityEngine
 		/// <summary>Registers the code that builds a scene, as the scene file would. Its order is the build index.</summary>
 		public static void RegisterScene(string inName, Action inBuild) => StubEngine.RegisterScene(inName, inBuild);
 		/// <summary>Loads a scene now, as the player does with the first scene of the build.</summary>
-		public static void Begin(string inScene) => StubEngine.LoadSceneNow(inScene, LoadSceneMode.Single);
+		public static void Begin(string inScene) => StubEngine.LoadSceneNow(inScene);
 		/// <summary>Runs one frame of deltaTime 1/FrameRate.</summary>
 		public static void Step() => StubEngine.Step();
 		public static void Step(int inFrames) { for (int i = 0; i < inFrames; i++) StubEngine.Step(); }
@@ -434,7 +434,7 @@ namespace UnityEngine
 		#region Scenes
 		static readonly List<string> sScenes = new List<string>();
 		static readonly Dictionary<string, Action> sBuilders = new Dictionary<string, Action>();
-		sealed class PendingLoad { public string Name; public LoadSceneMode Mode; public AsyncOperation Op; public int Frame; }
+		sealed class PendingLoad { public string Name; public AsyncOperation Op; }
 		static readonly List<PendingLoad> sPendingLoads = new List<PendingLoad>();
 
 		internal static void RegisterScene(string inName, Action inBuild)
@@ -443,12 +443,10 @@ namespace UnityEngine
 			sBuilders[inName] = inBuild;
 		}
 		internal static int BuildIndexOf(string inName) => sScenes.IndexOf(inName);
-		internal static string SceneNameAt(int inIndex) => inIndex >= 0 && inIndex < sScenes.Count ? sScenes[inIndex] : null;
-		internal static int SceneCountInBuild => sScenes.Count;
 
-		internal static AsyncOperation QueueLoad(string inName, LoadSceneMode inMode, bool inAsync)
+		internal static AsyncOperation QueueLoad(string inName, bool inAsync)
 		{
-			PendingLoad p = new PendingLoad { Name = inName, Mode = inMode, Op = inAsync ? new AsyncOperation() : null, Frame = Time.frameCount };
+			PendingLoad p = new PendingLoad { Name = inName, Op = inAsync ? new AsyncOperation() : null };
 			sPendingLoads.Add(p);
 			return p.Op;
 		}
@@ -463,32 +461,23 @@ namespace UnityEngine
 					if (!p.Op.allowSceneActivation) continue;
 				}
 				sPendingLoads.Remove(p);
-				LoadSceneNow(p.Name, p.Mode);
+				LoadSceneNow(p.Name);
 				// Unity's legacy message: after a scene replaces the others, every active script hears OnLevelWasLoaded(buildIndex), before Start.
-				if (p.Mode == LoadSceneMode.Single)
-					foreach (Behaviour b in sBehaviours.ToArray())
-						if (!b._Destroyed && StateOf(b).Awoken && b.gameObject.activeInHierarchy) Call(b, "OnLevelWasLoaded", SceneManager.GetActiveScene().buildIndex, true);
+				foreach (Behaviour b in sBehaviours.ToArray())
+					if (!b._Destroyed && StateOf(b).Awoken && b.gameObject.activeInHierarchy) Call(b, "OnLevelWasLoaded", SceneManager.GetActiveScene().buildIndex, true);
 				p.Op?.Complete();
 			}
 		}
 
-		internal static void LoadSceneNow(string inName, LoadSceneMode inMode)
+		internal static void LoadSceneNow(string inName)
 		{
-			if (inMode == LoadSceneMode.Single)
-			{
-				foreach (GameObject g in LiveGameObjects().Where(g => g.transform.parent == null && !g.scene.IsDontDestroyOnLoad).ToList())
-					DestroyNow(g);
-				foreach (Scene old in SceneManager.LoadedScenes.ToList()) SceneManager.Unloaded(old);
-			}
+			foreach (GameObject g in LiveGameObjects().Where(g => g.transform.parent == null && !g.scene.IsDontDestroyOnLoad).ToList())
+				DestroyNow(g);
 			Scene s = SceneManager.Loaded(inName, BuildIndexOf(inName));
-			if (inMode == LoadSceneMode.Single) SceneManager.SetActive(s);
 			Debug.Log($"[Scene] Loading '{inName}'" + (sBuilders.ContainsKey(inName) ? "" : " (no builder: empty scene)"));
-			Scene before = SceneManager.GetActiveScene();
-			SceneManager.SetActive(s);
 			using (Defer())
 				if (sBuilders.TryGetValue(inName, out Action build)) build();
-			if (inMode != LoadSceneMode.Single) SceneManager.SetActive(before);
-			SceneManager.RaiseLoaded(s, inMode);
+			SceneManager.RaiseLoaded(s);
 		}
 		#endregion
 
