@@ -17,7 +17,6 @@ namespace PC
 		}
 
 		public GameObject _Prefab;
-		public int _Count;
 		public EFullBehvior _FullBehavior = EFullBehvior.ReUseSpawned;
 
 		private GameObject[] _Clones;
@@ -31,7 +30,6 @@ namespace PC
 		{
 			CGameObjectStaticPool lPool = inHost.AddComponent<CGameObjectStaticPool>();
 			lPool._Prefab = inPrefab;
-			lPool._Count = inCount;
 			lPool._FullBehavior = inFullBehavior;
 			lPool._Clones = new GameObject[inCount];
 			if (prespawnObjects)
