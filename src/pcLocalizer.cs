@@ -264,10 +264,15 @@ public class pcLocalizer : MonoBehaviour
         // Reloads every CSV, so each language change costs a full parse.
         LoadLanguageFile();
 
-        // let the cutscene lines library know the language changed
+        // let the line libraries know the language changed
         if ( pcCutsceneLinesLibrary.Instance )
         {
             pcCutsceneLinesLibrary.Instance.HandleLanguageChanged();
+        }
+
+        if ( pcSubtitleLinesLibrary.Instance )
+        {
+            pcSubtitleLinesLibrary.Instance.HandleLanguageChanged();
         }
     }
 

@@ -97,7 +97,7 @@ public class pcSubtitleLinesLibrary : MonoBehaviour
             }
 
             // Fallback to English by default
-            if (string.IsNullOrEmpty(line) && string.IsNullOrEmpty(timeStr))
+            if (string.IsNullOrEmpty(line))
             {
                 Debug.LogError("> pcSubtitleLinesLibrary: Empty Line for key " + key + " in language " + language);
                 line = row["english"];

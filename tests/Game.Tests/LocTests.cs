@@ -242,13 +242,18 @@ public class LocTests : EngineTest
 	public void SubtitleLibraryReadsTimedLinesInTheCurrentLanguage()
 	{
 		BuildLoc("french", e => e.AddComponent<pcSubtitleLinesLibrary>()._DefaultSourceAsset =
-			new TextAsset("Key,Time,english,french\nIntro,1.5,Hello {PlayerUserName},Salut {PlayerUserName}\nintro,x,Bye,Salut\nOutro,,End,\n"));
+			new TextAsset("Key,Time,english,french\nIntro,1.5,Hello {PlayerUserName},Salut {PlayerUserName}\nintro,x,Bye,Salut\nOutro,,End,\nhi,1.5,Hello,\n"));
 		List<pcSubtitleLinesLibrary.CLine> lines = pcSubtitleLinesLibrary.Instance.GetLines(" INTRO");
 		Assert.Equal(new[] { "Salut " + System.Environment.UserName, "Salut" }, lines.Select(l => l._Line));
 		Assert.Equal(new[] { 1.5f, 0f }, lines.Select(l => l._Time));
 		Assert.Equal("End", pcSubtitleLinesLibrary.Instance.GetFirstLineStr("outro"));
+		Assert.Equal("Hello", pcSubtitleLinesLibrary.Instance.GetFirstLineStr("hi"));
+		Assert.Equal(4, Errors.Count);
 		Assert.Null(pcSubtitleLinesLibrary.Instance.GetLines("credits"));
 		Assert.True(pcSubtitleLinesLibrary.IsReady());
+
+		pcLocalizer.Instance.ChangeLanguage("english");
+		Assert.Equal("Hello " + System.Environment.UserName, pcSubtitleLinesLibrary.Instance.GetFirstLineStr("intro"));
 	}
 
 	[Fact]
