@@ -48,7 +48,7 @@ public class pcBoot_TrailerRecording_Logic : MonoBehaviour
 
             GameObject ButtonGO = Instantiate(_LevelButtonTemplate, ButtonContaner);
             Button Button = ButtonGO.GetComponent<Button>();
-            Button.GetComponentInChildren<TextMeshProUGUI>().text = LevelName;
+            Button.GetComponentInChildren<TextMeshProUGUI>(true).text = LevelName;
 
             // LevelName is declared inside the loop, so each button loads its own scene.
             Button.onClick.AddListener(() => GoToLovel(LevelName));

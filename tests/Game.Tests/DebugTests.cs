@@ -451,8 +451,7 @@ public class DebugTests : EngineTest
 			Scenes.BuildEngineObject().AddComponent<pcPersistentData>();
 			Transform list = new GameObject("Levels").transform;
 			menu = Child<pcBoot_TrailerRecording_Logic>("Trailer");
-			menu._LevelButtonTemplate = Child<TextMeshProUGUI>("Template", list).gameObject;
-			menu._LevelButtonTemplate.AddComponent<Button>();
+			menu._LevelButtonTemplate = LabelledButton("Template", "", list).gameObject;
 			menu._PlayerTools.Add(broom);
 			menu._UnlockAllTools = true;
 		});
