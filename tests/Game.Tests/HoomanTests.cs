@@ -207,7 +207,7 @@ public class HoomanTests : EngineTest
 	{
 		List<pcHooman> crowd = new List<pcHooman>();
 		pcHooman calm = null, rigid = null;
-		Street(-30, () =>
+		GameObject player = Street(-30, () =>
 		{
 			for (int i = 0; i < 7; i++) crowd.Add(Hooman(i, 0));
 			calm = Hooman(0, 3, go => go.GetComponent<pcHooman>()._CanPanic = false);
@@ -228,8 +228,17 @@ public class HoomanTests : EngineTest
 		Assert.False(calm.IsPanicking);
 		Assert.Equal(5, pcHooman.sCurrentScreamerCount);
 		Assert.True(!rigid.myRigidBody.isKinematic && rigid.myRigidBody.drag == 0.5f);
+		Vector3 v = rigid.myRigidBody.velocity;
+		Assert.Equal(rigid.myWalker._RunSpeed, new Vector3(v.x, 0f, v.z).magnitude, 1);
 		Stub.Step(90);
 		Assert.True(!rigid.IsPanicking && rigid.myRigidBody.isKinematic && rigid.myRigidBody.drag == 1f);
+		Assert.True(Vector3.Distance(rigid.transform.position, new Vector3(0, 0, 20)) > 1.5f);
+
+		rigid.GetComponent<pcAIState_Panic>()._RunFromCloudIfCloudWithinDistance = -1f;
+		float startZ = rigid.transform.position.z;
+		rigid.StartPanic(false);
+		Stub.Step(30);
+		Assert.True(rigid.transform.position.z - startZ > 2f && Vector3.Angle(rigid.myRigidBody.velocity, rigid.transform.position - player.transform.position) < 2f);
 	}
 
 	[Fact]

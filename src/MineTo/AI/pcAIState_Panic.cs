@@ -243,6 +243,8 @@ namespace MineTo.AI
 						if(_DebugLog)
 							Debug.Log("> New path recalc!");
 					}
+					if(_RunMode == ERunMode.RigidBodyMove)
+						_myRigidbody.velocity = new Vector3(cloudDir.x * _myWalker._RunSpeed, _myRigidbody.velocity.y, cloudDir.z * _myWalker._RunSpeed);
 				}
 			}
 			
@@ -288,6 +290,7 @@ namespace MineTo.AI
 						dir = (_FreakoutDest) - transform.position;
 					}
 					dir.Normalize();
+					_myRigidbody.velocity = new Vector3(dir.x * _myWalker._RunSpeed, _myRigidbody.velocity.y, dir.z * _myWalker._RunSpeed);
 				}
 			}
 			
