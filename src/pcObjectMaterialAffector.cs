@@ -84,9 +84,9 @@ public class pcObjectMaterialAffector : pcMonoBehaviour
         if (_MeshInfo == null || _MeshInfo.Count <= 0)
             return;
 
-        // Applies only on a later frame than the change, so several changes in one frame are
-        // applied once.
-        if (_NeedsUdateFrame > 0 && Time.frameCount > _NeedsUdateFrame)
+        // Applies pending changes at most once per frame, including those made earlier in this
+        // frame, so several changes in one frame are applied once.
+        if (_NeedsUdateFrame > 0 && Time.frameCount >= _NeedsUdateFrame)
         {
             _NeedsUdateFrame = -1;
 

@@ -83,6 +83,7 @@ public class HazardTests : EngineTest
 		{
 			Room();
 			first = On<pcFlammable>("First", Vector3.zero);
+			first.gameObject.AddComponent<pcObjectMaterialAffector>(); // below the flammable, so level updates run first in a frame
 			first._FireDuration = 3f;
 			probe = first.gameObject.AddComponent<Probe>();
 			second = On<pcFlammable>("Second", Vector3.right);
@@ -94,7 +95,7 @@ public class HazardTests : EngineTest
 		Assert.True(Playing(whoosh) && flame.GetComponent<ParticleSystem>().isPlaying);
 		Stub.Step(60);
 		Assert.True(flame.GetComponentInChildren<Light>().intensity > 1.5f);
-		Assert.True(Tint(first).r < 0.6f);
+		Assert.InRange(Tint(first).r, 0.1f, 0.6f);
 		Assert.True(pcFireSystem.Instance.GetComponentInChildren<pcAudioSourceController>().BaseVolume > 0.9f);
 		Assert.False(second.IsInflamed);
 		Stub.Step(90);
