@@ -5,7 +5,8 @@ namespace PC
 {
 	/// <summary>
 	/// A fixed number of clones of a prefab, kept inactive under a host object. SpawnInactive hands out a free
-	/// clone, still inactive, for the caller to place and activate; ReturnToPoolAndDeactivate takes it back.
+	/// clone, still inactive and out of the host (so it stays where it is put when the host moves), for the
+	/// caller to place and activate; ReturnToPoolAndDeactivate takes it back under the host.
 	/// Each clone gets MsgObjectPoolInitialized(pool) when made and MsgObjectPoolReturn(prefab) when returned.
 	/// </summary>
 	public class CGameObjectStaticPool : MonoBehaviour
@@ -51,6 +52,7 @@ namespace PC
 				if (!_Spawned.Contains(_Clones[i]))
 				{
 					_Spawned.Add(_Clones[i]);
+					_Clones[i].transform.SetParent(null, true);
 					return _Clones[i];
 				}
 			}
@@ -61,6 +63,7 @@ namespace PC
 			GameObject lOldest = _Spawned[0];
 			ReturnToPoolAndDeactivate(lOldest);
 			_Spawned.Add(lOldest);
+			lOldest.transform.SetParent(null, true);
 			return lOldest;
 		}
 

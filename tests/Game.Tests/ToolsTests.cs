@@ -493,7 +493,7 @@ public class ToolsTests : EngineTest
 		Mop(patches[0]);
 		Mop(patches[1]);
 		Assert.Equal(2f / 3f, system.CleanedAmount, 4);
-		Assert.Equal(new[] { 0.5f }, system.GetComponentsInChildren<ParticleSystem>().Select(p => p.transform.position.y).Distinct());
+		Assert.Equal(new[] { 0.5f }, All<ParticleSystem>().Where(p => p.name.StartsWith("VFX_")).Select(p => p.transform.position.y).Distinct());
 		Assert.True(Playing(system._CleanedSparkleSFX));
 
 		patches[3].gameObject.SetActive(true);
@@ -605,7 +605,7 @@ public class ToolsTests : EngineTest
 		Assert.True(system.AvailabelThisLevel);
 		dirt[0].OnHitByCleaningBlob(null);
 		Assert.Equal(1f / 3f / 0.6f, system.CleanedAmount, 4);
-		Assert.Equal(dirt[0].transform.position, system.GetComponentsInChildren<ParticleSystem>().Single().transform.position);
+		Assert.Equal(dirt[0].transform.position, All<ParticleSystem>().Single(p => p.name.StartsWith("VFX_")).transform.position);
 		Assert.True(Playing(system._CleanedSparkleSFX) && !system.IsCleanedFully);
 		dirt[1].OnHitByCleaningBlob(null);
 		Assert.True(system.IsCleanedFully && system.CleanedAmount == 1f);
@@ -664,6 +664,9 @@ public class ToolsTests : EngineTest
 		Assert.Equal(2, All<pcPlayer_Tool_AirFreshener_Cloud>().Length);
 		Step(60);
 		Assert.True(near.transform.localScale == Vector3.one && far.transform.localScale == Vector3.zero);
+		spray.transform.parent.position = V(4f, 0f, 0f);
+		Step();
+		Assert.All(All<pcPlayer_Tool_AirFreshener_Cloud>(), c => Assert.Equal(V(0f, 1f, 1f), c.transform.position));
 	}
 
 	[Fact]
@@ -757,6 +760,6 @@ public class ToolsTests : EngineTest
 		pistol.GetComponentInParent<pcPlayer_ToolManager>().ChangeTool(rock);
 		Assert.False(rock._RockPrefab.activeSelf);
 		Press("Action");
-		Assert.Equal(3f, rock.GetComponentsInChildren<Rigidbody>().Single().velocity.z, 3);
+		Assert.Equal(3f, All<Rigidbody>().Single(b => b.name.StartsWith("RockTemplate_")).velocity.z, 3);
 	}
 }
