@@ -43,7 +43,7 @@ public class pcAppScene_Avatar_DecorSelector : MonoBehaviour
     private IDecorDefinition _CurrentSelected;
 
     [Header("Texts")]
-    public string _DefaultDecorLocKey = "Decor_Defualt_Name";
+    public string _DefaultDecorLocKey = "Decor_Default_Name";
     public string _AvailbleDecorsKey = "AppScene_Avatar_Available";
     private string _AvailableDecorsText = "";
 

@@ -90,6 +90,9 @@ public class pcOverWorld_LevelInfoCanvas : MonoBehaviour
     public void ShowInfoPanel(pcOverWorld_LevelMarker inMarker)
     {
         pcLevelDefinition inLevelDefinition = inMarker._LevelDefinition;
+        _txtName.text = inLevelDefinition.GetNameLocalized();
+        _txtDesc.text = inLevelDefinition.GetDescriptionLocalized();
+        _BeatenIcon.SetActive(inMarker._IsBeaten);
         IsShowing = true;
     }
 

@@ -36,8 +36,8 @@ public class WorldTests : EngineTest
 	/// <summary>The boot scene's engine object with the level data given as (id, stars, beaten).</summary>
 	static void Engine(params (string, int, bool)[] inLevels) => Begin("pcBoot", () =>
 	{
-		GameObject engine = DecorTests.Engine(DecorTests.Skin("Gold"), DecorTests.cLines + "pcDiner_Name,Diner\npcMuseum_Name,Museum\nTools_Broom,Broom\n"
-			+ "Diner_Request,Clean my diner\nChef_Name,Chef\nAppScene_Avatar_Available,{0} of {1}\nDecor_Defualt_Name,None\nTools_Broom_Size,Broom size\n");
+		GameObject engine = DecorTests.Engine(DecorTests.Skin("Gold"), DecorTests.cLines + "pcDiner_Name,Diner\npcDiner_Desc,Greasy spoon\npcMuseum_Name,Museum\nTools_Broom,Broom\n"
+			+ "Diner_Request,Clean my diner\nChef_Name,Chef\nAppScene_Avatar_Available,{0} of {1}\nTools_Broom_Size,Broom size\n");
 		foreach (Type t in new[] { typeof(pcSoundManager), typeof(pcQuestPersistentData), typeof(pcSaveGameManager), typeof(pcFontSwapLibrary), typeof(pcTextPreparer) })
 			engine.AddComponent(t);
 		Stub.RegisterScene("pcSceneLoader", Scenes.BuildSceneLoader);
@@ -75,6 +75,7 @@ public class WorldTests : EngineTest
 		(player.tag, player.isKinematic, player.transform.position) = ("Player", true, new Vector3(-10f, 0f, 0f));
 		pcOverWorld_LevelInfoCanvas info = Go(null, "LevelInfo", typeof(Canvas), typeof(CanvasGroup)).AddComponent<pcOverWorld_LevelInfoCanvas>();
 		(info._InfoPanel, info._BeatenIcon) = (Img(info.gameObject, "Panel"), Go(info.gameObject, "Beaten"));
+		(info._txtName, info._txtDesc) = (Txt(info.gameObject, "Name"), Txt(info.gameObject, "Desc"));
 		foreach (pcOverWorld_LevelInfoCanvas.CIconPanel panel in new[] { info._pnlQuestIconsPanel, info._pnlRaceIconsPanel, info._pnlDecorIconsPanel })
 			Img((panel._Panel = Img(info.gameObject, "Icons")).gameObject, "Icon");
 		pcOverWorld_Logic logic = Ct<pcOverWorld_Logic>(null, "Logic");
@@ -129,6 +130,8 @@ public class WorldTests : EngineTest
 		CanvasGroup confirm = logic._DeleteLevelProgressConfirmCanvas;
 		AudioSource music = GameObject.Find("Music").GetComponent<AudioSource>();
 		Stand(0f);
+		pcOverWorld_LevelInfoCanvas info = Find<pcOverWorld_LevelInfoCanvas>();
+		Assert.Equal(("Diner", "Greasy spoon", true), (info._txtName.text, info._txtDesc.text, info._BeatenIcon.activeSelf));
 		Press("Cancel");
 		Assert.True(confirm.gameObject.activeSelf && Playing(logic._DeleteLevelProgressConfirmCanvasShowSFX));
 		Stub.Step(70);
@@ -381,7 +384,7 @@ public class WorldTests : EngineTest
 		Assert.True(panel._ButtonNotificationIcon.activeSelf && Save._App._LastAvailableDecors == 1);
 		panel._ActivationButton.OnPointerClick(null);
 		Assert.False(panel._ButtonNotificationIcon.activeSelf);
-		Assert.Equal(("1 of 2", "None"), (hats._txtAvailableDecors.text, hats._txtDecorName.text));
+		Assert.Equal(("1 of 2", "Nothing"), (hats._txtAvailableDecors.text, hats._txtDecorName.text));
 
 		hats._BtnNext.OnPointerClick(null);
 		Assert.Equal(("1. Top Hat", "50", ""), (hats._txtDecorName.text, hats._txtCost.text, Save._PlayerAvatar._CurrentHat));
@@ -397,7 +400,7 @@ public class WorldTests : EngineTest
 		Assert.True(Playing(avatar._PurchaseSFX) && hats._AlreadyPurchasedNotice.activeSelf && !avatar._PurchaseReminderNotice.activeSelf);
 
 		hats._BtnNext.OnPointerClick(null);
-		Assert.Equal(("None", ""), (hats._txtDecorName.text, Save._PlayerAvatar._CurrentHat));
+		Assert.Equal(("Nothing", ""), (hats._txtDecorName.text, Save._PlayerAvatar._CurrentHat));
 		Stub.Step();
 		avatar.OnRotateButtonLeft();
 		Assert.True(Mathf.Approximately(45f, avatar._RotateTarget.eulerAngles.y) && Playing(avatar._RotateLeftSFX));
