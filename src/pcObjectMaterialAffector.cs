@@ -85,8 +85,9 @@ public class pcObjectMaterialAffector : pcMonoBehaviour
             return;
 
         // Applies pending changes at most once per frame, including those made earlier in this
-        // frame, so several changes in one frame are applied once.
-        if (_NeedsUdateFrame > 0 && Time.frameCount >= _NeedsUdateFrame)
+        // frame, so several changes in one frame are applied once. The change frame is never
+        // later than the current one, so only its being set matters here.
+        if (_NeedsUdateFrame > 0)
         {
             _NeedsUdateFrame = -1;
 
