@@ -7,6 +7,7 @@ public class CControlModeSpecificObject : MonoBehaviour
 
 	UnityEngine.UI.Graphic[]	_Graphics;
 	bool	_LastWasSimple;
+	bool	_GraphicsApplied;
 
 	[System.Serializable]
 	public	enum EType
@@ -40,10 +41,10 @@ public class CControlModeSpecificObject : MonoBehaviour
 			// Defaulting to the last value means a missing setting never counts as a change.
 			bool	isSimpleSetup = pcConfig.Instance.GetBool( "GAME.SimpleControls", _LastWasSimple );
 
-			// Graphics are only touched when the setting changes, so the first frame keeps them as
-			// they are unless the setting starts true.
-			if( isSimpleSetup != _LastWasSimple )
+			// Graphics are set on the first frame and then only touched when the setting changes.
+			if( !_GraphicsApplied || isSimpleSetup != _LastWasSimple )
 			{
+				_GraphicsApplied = true;
 				_LastWasSimple = isSimpleSetup;
 				
 				bool	isShow = ( _ShowFor == EType.Simple && isSimpleSetup ) || ( _ShowFor == EType.TwinStick && !isSimpleSetup );
