@@ -133,6 +133,7 @@ public class CEditorStripComponentsFromChildren : MonoBehaviour
 			for ( int i = 0; i < allcomps.Length; ++i )
 			{
 				Component c = allcomps[i];
+				if ( c == null ) continue;
 
 				bool keepit = false;
 
