@@ -48,12 +48,20 @@ public class CGlobalCanvasToggler : MonoBehaviour
         if (Input.GetKeyUp(_ToggleKey))
         {
             IsOn = !IsOn;
-        }
 
-        // Turning back on restores only canvases that were enabled at start; others stay off.
-        for(int i = 0; i < _Canvases.Count; ++i)
-        {
-            _Canvases[i]._Canvas.enabled = IsOn && _Canvases[i]._WasOn;
+            // Turning back on restores only canvases that were enabled when turned off; others stay off.
+            for(int i = 0; i < _Canvases.Count; ++i)
+            {
+                if (_Canvases[i]._Canvas == null)
+                {
+                    continue;
+                }
+                if (!IsOn)
+                {
+                    _Canvases[i]._WasOn = _Canvases[i]._Canvas.enabled;
+                }
+                _Canvases[i]._Canvas.enabled = IsOn && _Canvases[i]._WasOn;
+            }
         }
     }
 
