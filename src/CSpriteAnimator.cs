@@ -113,7 +113,7 @@ public class CSpriteAnimator : MonoBehaviour
     void DoUpdate()
     {
         // InvokeRepeating keeps running while disabled, so inactive objects skip here.
-        if (_CurrentAnimationInfo == null || !isActiveAndEnabled)
+        if (_CurrentAnimationInfo == null || !isActiveAndEnabled || !_IsPlaying)
         {
             return;
         }
