@@ -47,6 +47,7 @@ namespace K
 			string[][] grid = CsvParser2.Parse(inText);
 
 			// First grab the headers!
+			_Headers.Clear();
 			for (int i = 0; i < grid[0].Length; i++)
 			{
 				_Headers.Add(grid[0][i]);
