@@ -31,6 +31,7 @@ public class pcAppScene_TutorialManager : MonoBehaviour
         _DarkenerCanvas.gameObject.SetActive(false);
 
         _IntroTutorial.gameObject.SetActive(false);
+        _StarsExplanationTutorial.gameObject.SetActive(false);
         _SpendReminderTutorial.gameObject.SetActive(false);
     }
 
