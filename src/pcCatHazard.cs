@@ -208,7 +208,10 @@ public class pcCatHazard : MonoBehaviour
             {
                 _Jumping = true;
                 _JumpClock = 0f;
-                _OriginPoint = _JumpPoints[_CurrentJumpPoint].position;
+                if (_CurrentJumpPoint > 0)
+                {
+                    _OriginPoint = _JumpPoints[_CurrentJumpPoint].position;
+                }
                 _TargetPoint = _JumpPoints[pointIndex].position;
                 _CurrentJumpPoint = pointIndex;
                 LookInDirection(_TargetPoint - _OriginPoint);
