@@ -165,12 +165,12 @@ public class pcConfig : MonoBehaviour
 					// Find section
 					if (_DebugLog) Debug.Log("> Getting [" + lKVP.Key + "] => " + lKVP.Value);
 
-					// Every key must hold a dot; a key without one gives IndexOf -1, Substring
-					// throws, and the catch reports the save as failed.
+					// A key without a dot is written under an empty section header, which
+					// parses back to a key with no section prefix.
 					int lFirstDot = lKVP.Key.IndexOf(".");
 					// Section names are written upper-case; parsing lower-cases them again, so
 					// "opt.x" round-trips as [OPT] then "opt.x".
-					string lSectionName = lKVP.Key.Substring(0, lFirstDot).ToUpper();
+					string lSectionName = lFirstDot < 0 ? "" : lKVP.Key.Substring(0, lFirstDot).ToUpper();
 					string lVarKey = lKVP.Key.Substring(lFirstDot + 1);
 					
 					if (!lSections.ContainsKey(lSectionName))
@@ -188,7 +188,7 @@ public class pcConfig : MonoBehaviour
 
 					foreach (var lVar in lSection.Value)
 					{
-						string lVarValue = lVar.Value; // handle wrapping spaces
+						string lVarValue = lVar.Value ?? ""; // handle wrapping spaces
 						// Values with spaces are quoted; the parser trims spaces and quotes from
 						// both ends, so inner spaces survive but leading or trailing ones do not.
 						if (lVarValue.Contains(" ")) lVarValue = Strings.WrapDoubleQuotes(lVarValue);
@@ -262,8 +262,8 @@ public class pcConfig : MonoBehaviour
 						continue;
 					}
 
-					// Keys before any header get no section prefix, and such keys cannot be saved
-					// because they hold no dot.
+					// Keys before any header get no section prefix; Save writes such keys under
+					// an empty section header.
 					string lVarKey = (string.IsNullOrEmpty(lSection) ? "" : lSection + ".") + lLine.Substring(0, lSepIndex).Trim(lTrimChars);
 					string lVarVal = lLine.Substring(lSepIndex + 1).Trim(lTrimChars);
 					if (_Values.ContainsKey(lVarKey))

@@ -94,6 +94,12 @@ public class ConfigTests : EngineTest
 		Cfg.Load();
 		Assert.True(Cfg.GetBool("game.simplecontrols", false));
 		Assert.Equal("two words", Cfg.GetStr("OPT.Name", null));
+
+		Cfg.Define("opt.Later");
+		Cfg.SetInt("Plain", 5);
+		Assert.True(Cfg.Save());
+		Cfg.Load();
+		Assert.Equal(5, Cfg.GetInt("Plain", 0));
 	}
 
 	[Fact]
