@@ -156,6 +156,13 @@ public class pcCutscene : pcLevelMonoBehavior {
 			return;
 		}
 
+		//No cutscene player to play on
+		if (myPlayer == null)
+		{
+			Debug.LogError("pcCutscene [" + K.Unity.GetHierarchicalName(gameObject) + "] can't start, no pcCutscenePlayer found.");
+			return;
+		}
+
 		//Cutscene is now active!
 		sActiveCutscene = this;
 

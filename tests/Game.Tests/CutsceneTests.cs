@@ -120,6 +120,13 @@ public class CutsceneTests : EngineTest
 		Assert.False(next.IsPlaying);
 		Stub.Step(20);
 		Assert.True(next.IsPlaying);
+		next.CutsceneEnd();
+
+		pcCutscene lone = null;
+		Begin("pcDiner", () => { Managers(); lone = new GameObject("Lone").AddComponent<pcCutscene>(); });
+		Stub.Step();
+		lone.CutsceneStart();
+		Assert.False(lone.IsPlaying || pcCutscene.IsCutscenePlayingAndFreezePlayer);
 	}
 
 	[Fact]
