@@ -171,6 +171,7 @@ public class pcCutscenePlayer_MultiSpeaker : pcCutscenePlayer_Base {
 
 			else if (_CanSkip && pcEngineObject.DefaultRewiredPlayer.GetButtonUp(pcCutsceneManager.Instance._SkipButton))
 			{
+				CancelInvoke("AdvanceLine");
 				myCutscene.CutsceneEnd();
 			}
 		}
@@ -266,8 +267,7 @@ public class pcCutscenePlayer_MultiSpeaker : pcCutscenePlayer_Base {
 				if (string.IsNullOrEmpty(line)) 
 					line = " ";
 
-				// With no valid speaker, the line is dropped and nothing advances until the player
-				// presses input.
+				// With no valid speaker, the line is dropped and playback moves on to the next line.
 				if (_CurrentCharacter != null)
 				{
 					//Main line precede
@@ -282,6 +282,10 @@ public class pcCutscenePlayer_MultiSpeaker : pcCutscenePlayer_Base {
 					//Have this character animate?
 					if (_CurrentCharacter._CharacterAnimator)
 						_CurrentCharacter._CharacterAnimator.CrossFade("Speak", 0.1f);
+				}
+				else
+				{
+					AdvanceLine();
 				}
 			}
 		}

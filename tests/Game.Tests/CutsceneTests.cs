@@ -163,7 +163,7 @@ public class CutsceneTests : EngineTest
 		pcCutsceneSpeaker_CanvasTextAnimator bob = null;
 		Begin("pcDiner", () =>
 		{
-			Managers("talk,#speaker Bob\ntalk,Hello\ntalk,#camera close\ntalk,#wait 0.5\ntalk,Bye\n");
+			Managers("talk,#speaker Bob\ntalk,Hello\ntalk,#camera close\ntalk,#wait 0.5\ntalk,Bye\ntalk,#speaker Nobody\ntalk,Lost\n");
 			cs = Cutscene("Talk", "talk", typeof(pcCutscenePlayer_MultiSpeaker));
 			player = cs.GetComponent<pcCutscenePlayer_MultiSpeaker>();
 			bob = Speaker(cs.gameObject);
