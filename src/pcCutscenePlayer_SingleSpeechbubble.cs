@@ -348,6 +348,10 @@ public class pcCutscenePlayer_SingleSpeechbubble : pcCutscenePlayer_Base
 			// After the last line the cutscene zooms out instead of ending directly.
 			_Stage = EStage.ZoomOut;
 			_StageTime = 0f;
+
+			if (_VirtualCamera != null) {
+				_VirtualCamera.Priority = 0;
+			}
 		}
 
 		if (_OnLineStartedEvent != null) {
