@@ -126,7 +126,7 @@ public class pcCutsceneTrigger_PlayerAndRequiredItem : pcLevelMonoBehavior
         if (_AmountOfTimeBeforeTriggering > 0.0f)
         {
             // If we have our items...
-            if (_ClassInTrigger || _ObjectInTrigger)
+            if ((_RequiredGameObject != null && _RequiredClassName != null && _RequiredClassName != "") ? (_ClassInTrigger && _ObjectInTrigger) : (_ClassInTrigger || _ObjectInTrigger))
             {
                 // Ensure reference still exists in case buzkill happens...
                 if (_ReferenceToRequiredRigidbody != null)
@@ -266,9 +266,10 @@ public class pcCutsceneTrigger_PlayerAndRequiredItem : pcLevelMonoBehavior
                         // Flags are only set here, never cleared, so a found item stays counted
                         // after it leaves the sphere.
                         _ObjectInTrigger = true;
-                        // The rigidbody reference is not set on this path, so a delayed trigger
-                        // cannot count down in player mode.
+                        // The rigidbody reference is kept so a delayed trigger can count down in
+                        // player mode.
                         _ReferenceToRequiredObject = c.attachedRigidbody.gameObject;
+                        _ReferenceToRequiredRigidbody = c.attachedRigidbody;
                     }
 
                     // Check for class 
@@ -276,6 +277,7 @@ public class pcCutsceneTrigger_PlayerAndRequiredItem : pcLevelMonoBehavior
                     {
                         _ClassInTrigger = true;
                         _ReferenceToRequiredObject = c.attachedRigidbody.gameObject;
+                        _ReferenceToRequiredRigidbody = c.attachedRigidbody;
                     }
                 }
             }

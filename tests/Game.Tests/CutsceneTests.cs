@@ -358,7 +358,7 @@ public class CutsceneTests : EngineTest
 	[Fact]
 	public void TriggersStartTheirCutsceneOnceWhenThePlayerOrTheItemComesIn()
 	{
-		pcCutscene enter = null, item = null, delayed = null;
+		pcCutscene enter = null, item = null, delayed = null, late = null;
 		GameObject player = null, key = null;
 		Begin("pcDiner", () =>
 		{
@@ -375,6 +375,11 @@ public class CutsceneTests : EngineTest
 			key.GetComponent<Rigidbody>().useGravity = false;
 			delayed = Cutscene("Delayed");
 			Add<pcCutscene_StartAfterDelay>(delayed.gameObject)._Delay = 5f;
+			late = Cutscene("Late");
+			pcCutsceneTrigger_PlayerAndRequiredItem lt = C<pcCutsceneTrigger_PlayerAndRequiredItem>(late.gameObject, "Zone", typeof(BoxCollider));
+			lt.GetComponent<BoxCollider>().isTrigger = true;
+			(lt._RequiredGameObject, lt._AmountOfTimeBeforeTriggering) = (key, 1f);
+			late.transform.position = new Vector3(30f, 0f, 0f);
 			player = new GameObject("Player", typeof(Rigidbody), typeof(CapsuleCollider)) { tag = "Player" };
 			player.GetComponent<Rigidbody>().useGravity = false;
 		});
@@ -393,6 +398,10 @@ public class CutsceneTests : EngineTest
 		Assert.False(delayed.IsPlaying);
 		Stub.Step(300);
 		Assert.True(delayed.IsPlaying);
+		delayed.CutsceneEnd();
+		key.transform.position = player.transform.position = new Vector3(30f, 0f, 0f);
+		Stub.Step(90);
+		Assert.True(late.IsPlaying);
 	}
 
 	[Fact]
