@@ -76,14 +76,14 @@ public class pcDeformMeshOnCollision : MonoBehaviour
 				Vector3 vertexToMove = vertices[i];
 				if (!_InsideOnly)
 				{
-					// The push grows with distance: with a radius of 1 and a force of 1, a vertex
-					// 0.5 away moves 0.5 and one at the edge moves 1.
-					vertexToMove += fromImpactToVertex.normalized * _ForceMul * Mathf.Clamp01(distSqr / _ImpactRadius);
+					// The push shrinks with distance: with a radius of 1 and a force of 1, a vertex
+					// 0.5 away moves 0.5 and one at the edge moves 0.
+					vertexToMove += fromImpactToVertex.normalized * _ForceMul * (1.0f - Mathf.Clamp01(distSqr / _ImpactRadius));
 				}
 				else
 				{
 					Vector3 trunkCenterToMovingVertex = _MeshCenter - vertices[i];
-					Vector3 movementDirection = fromImpactToVertex.normalized * _ForceMul * Mathf.Clamp01(distSqr / _ImpactRadius);
+					Vector3 movementDirection = fromImpactToVertex.normalized * _ForceMul * (1.0f - Mathf.Clamp01(distSqr / _ImpactRadius));
 					// The move is kept only when it points within 90 degrees of the direction
 					// toward the centre, which pulls vertices inward.
 					if (Vector3.Angle(trunkCenterToMovingVertex, movementDirection) < 90f)
