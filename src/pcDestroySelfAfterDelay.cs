@@ -45,6 +45,7 @@ public class pcDestroySelfAfterDelay : pcLevelMonoBehavior
 		destroyer._Delay = inDelay;
 		destroyer._ShrinkDuration = inDelay;
 		destroyer._ShrinkScaleToZero = true;
+		destroyer._DisableInsteadOfDestroy = true;
 	}
 
 	public void MsgObjectPoolInitialized(PC.CGameObjectStaticPool inPool)
