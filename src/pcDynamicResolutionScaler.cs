@@ -164,8 +164,9 @@ public class pcDynamicResolutionScaler : MonoBehaviour, IDynamicResolutionConfig
 
 		if (!_IsEnabled)
 		{
-			// Reapplies the held scale on disable, so rendering stays at the last chosen size
-			// rather than resetting.
+			// Resets the scale on disable, so rendering returns to full size.
+			m_widthScale = 1f;
+			m_heightScale = 1f;
 			ScalableBufferManager.ResizeBuffers(m_widthScale, m_heightScale);
 
 			if (_StatsText)

@@ -234,7 +234,7 @@ public class GfxTests : EngineTest
 		pcConfig.Instance.SetBool("GRAPHICS.EnableDynamicResolution", false);
 		Assert.False(stats.canvas.gameObject.activeSelf);
 		Stub.Step(130);
-		Assert.Equal(0.6f, ScalableBufferManager.widthScaleFactor, 3);
+		Assert.Equal(1f, ScalableBufferManager.widthScaleFactor, 3);
 		UnityEngine.Object.Destroy(scaler.gameObject);
 		Stub.Step();
 		Assert.Contains("Log: pcDynamicResolutionScaler Destroying", sLog);
