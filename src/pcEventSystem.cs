@@ -148,12 +148,17 @@ public class pcEventSystem : MonoBehaviour
 		}
         
 		// Count is read again on every pass, so a handler that registers during dispatch is called
-		// in the same pass, and one that unregisters can make the loop skip the next handler.
+		// in the same pass, and the index steps back when an unregister shifts the list down.
 		for (int i = 0; i < handlers.Count; i++)
 		{
+			IEventSystemHandler handler = handlers[i];
 			// The cast succeeds only if the handler registered under T implements T; Register
 			// accepts any IEventSystemHandler, so a mismatch throws here.
-			functor((T)handlers[i], eventData);
+			functor((T)handler, eventData);
+			if (i < handlers.Count && !ReferenceEquals(handlers[i], handler))
+			{
+				i--;
+			}
 		}
 	}
 

@@ -12,6 +12,7 @@ using Object = UnityEngine.Object;
 public class CoreTests : EngineTest
 {
 	class EndHandler : ILevelEndingEvent { public int N; public void OnLevelEnding() => N++; }
+	class OneShotHandler : ILevelEndingEvent { public int N; public void OnLevelEnding() { N++; pcEventSystem.Unregister<ILevelEndingEvent>(this); } }
 	public class Counter : pcMonoBehaviour { public int N; public override void pcUpdate() => N++; }
 	public class LevelCounter : pcLevelMonoBehavior
 	{
@@ -59,6 +60,13 @@ public class CoreTests : EngineTest
 		pcEventSystem.Unregister<ILevelEndingEvent>(h);
 		pcEventSystem.Execute<ILevelEndingEvent>(null, (i, d) => i.OnLevelEnding());
 		Assert.Equal(3, h.N);
+
+		OneShotHandler once = new OneShotHandler();
+		EndHandler after = new EndHandler();
+		pcEventSystem.Register<ILevelEndingEvent>(once);
+		pcEventSystem.Register<ILevelEndingEvent>(after);
+		pcEventSystem.Execute<ILevelEndingEvent>(null, (i, d) => i.OnLevelEnding());
+		Assert.Equal((1, 1), (once.N, after.N));
 	}
 
 	[Fact]
