@@ -219,6 +219,7 @@ public class pcFlammable : pcLevelMonoBehavior
         {
             _Inflamation = 1f;
             _IsInflamed = true;
+            _FireDurationCounter = 0f;
 
             // override fire lifetime
             if (pcFireSystem.Instance._FireDurationOverride > 0f)
