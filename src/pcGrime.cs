@@ -128,6 +128,10 @@ public class pcGrime : pcLevelMonoBehavior
     public void OnHitByGrimeBuster(float bustAmount, Vector3 velocityDirection)
     {
         // shake I'm getting hit!!
+        if (_CurrentShakeTimer <= 0.0f)
+        {
+            _BasePos = transform.position;
+        }
         _CurrentShakeTimer = _ShakeDuration;
 
         _GrimeHealth -= bustAmount;
