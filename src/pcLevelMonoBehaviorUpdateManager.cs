@@ -134,9 +134,10 @@ public class pcLevelMonoBehaviorUpdateManager : MonoBehaviour, ILevelEndingEvent
         // Set before the loop so no update runs after any behaviour has ended.
         _HasLevelEnded = true;
 
-        for( int x = 0; x < _Behaviors.Count; x++ )
+        List<pcLevelMonoBehavior> behaviors = new List<pcLevelMonoBehavior>( _Behaviors );
+        for( int x = 0; x < behaviors.Count; x++ )
         {
-            pcLevelMonoBehavior b = _Behaviors[ x ];
+            pcLevelMonoBehavior b = behaviors[ x ];
             // Behaviours that never started get no OnLevelEnd.
             if( b && b.HasLevelStarted && b.isActiveAndEnabled )
             {

@@ -21,6 +21,7 @@ public class CoreTests : EngineTest
 		public override void OnLevelUpdate() => Updates++;
 		public override void OnLevelEnd() => Ends++;
 	}
+	public class QuittingCounter : LevelCounter { public override void OnLevelEnd() { base.OnLevelEnd(); gameObject.SetActive(false); } }
 	public class Receiver : MonoBehaviour { public int N; public void MsgGone(GameObject inGO) => N++; }
 
 	/// <summary>A level scene: the event system and whatever inBuild adds.</summary>
@@ -84,12 +85,13 @@ public class CoreTests : EngineTest
 	[Fact]
 	public void LevelUpdateStartsOncePausesWithTheMenuAndEndsWithTheLevel()
 	{
-		LevelCounter c = null;
+		LevelCounter c = null, quitter = null;
 		Level(() =>
 		{
 			Go("EventSystem").AddComponent<EventSystem>();
 			pcLevelPauseMenu menu = Go("PauseMenu").AddComponent<pcLevelPauseMenu>();
 			Go("Canvas", default, menu.transform).AddComponent<Canvas>();
+			quitter = Go("Quitter").AddComponent<QuittingCounter>();
 			c = Go("Counter").AddComponent<LevelCounter>();
 		});
 		Stub.Step(3);
@@ -104,6 +106,7 @@ public class CoreTests : EngineTest
 		pcEventSystem.Execute<ILevelEndingEvent>((i, d) => i.OnLevelEnding());
 		Stub.Step(3);
 		Assert.Equal((1, 4, 1), (c.Starts, c.Updates, c.Ends));
+		Assert.Equal(1, quitter.Ends);
 		Assert.False(pcLevelMonoBehaviorUpdateManager.CanLevelLogicUpdate());
 	}
 
