@@ -289,7 +289,8 @@ public class pcLocalizer : MonoBehaviour
         if ( sInstance.CurrentLanguage == "japanese" ||
             sInstance.CurrentLanguage == "korean" ||
             sInstance.CurrentLanguage == "chinese" ||
-            sInstance.CurrentLanguage == "chinese_simplified" )
+            sInstance.CurrentLanguage == "chinese_simplified" ||
+            sInstance.CurrentLanguage == "simplifiedchinese" )
         {
             return true;
         }
