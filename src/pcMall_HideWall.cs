@@ -23,15 +23,14 @@ public class pcMall_HideWall : MonoBehaviour
             wantedScale = new Vector3(_OriginalScale.x, _OriginalScale.y * _ShrinkSize, _OriginalScale.z);
         }
 
-        // 1 - pow(speed, dt) with speed > 1 gives a negative factor that Lerp clamps to 0, so the
-        // default 2 never changes the scale; values between 0 and 1 give frame-rate independent
-        // smoothing.
+        // With speed below 1, e.g. 0.1, about 90% of the remaining gap closes per second,
+        // independent of frame rate.
         transform.localScale = Vector3.Lerp(transform.localScale, wantedScale, 1.0f - Mathf.Pow(_ScaleSpeed, Time.deltaTime));
     }
 
     private pcPlayer _Player;
     private Vector3 _OriginalScale;
 
-    public float _ScaleSpeed = 2;
+    public float _ScaleSpeed = 0.1f;
     public float _ShrinkSize = 0.2f;
 }
