@@ -164,6 +164,7 @@ public class pcMoppyCow : pcLevelMonoBehavior
 					{
 						//return to wander area
 						_myCreatureWalker.RunTo ( _SpawnPos );
+						_MoveTimeout		= _myCreatureWalker.GetEstimateTimeToDestination () * 1.1f;	//10% buffer to prevent stalling
 					}
 					//still within area
 					else
