@@ -27,7 +27,7 @@ public class pcMusicPlayer_MusicZoneManager : MonoBehaviour
 
     private void Start()
     {
-        _MusicPlayer = UnityEngine.Object.FindObjectOfType<pcMusicPlayer>();
+        _MusicPlayer = UnityEngine.Object.FindObjectOfType<pcMusicPlayer>(true);
         // The player's starting clip is kept as the default to restore; this reads pcMusicPlayer
         // after its Awake has run.
         _DefaultMusic = _MusicPlayer._AudioClip;
