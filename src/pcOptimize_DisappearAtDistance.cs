@@ -32,9 +32,9 @@ public class pcOptimize_DisappearAtDistance : pcMonoBehaviour, IConfigSettingCha
 
 	private void Start()
 	{
-		// The component disables itself at Start and has no registration here, so pcUpdate only
-		// runs if something else re-enables it.
-		this.enabled = false;
+		// The component registers for setting changes at Start and reads the current value.
+		pcEventSystem.Register<IConfigSettingChanged>(this);
+		_IsOn = pcConfig.Instance.GetBool(cConfigKey, cConfigDefault);
 	}
 	private void OnDestroy()
 	{
@@ -43,10 +43,7 @@ public class pcOptimize_DisappearAtDistance : pcMonoBehaviour, IConfigSettingCha
 
 	public void OnConfigSettingChanged(string inSetting)
 	{
-		// Setting changes are ignored while disabled, so _IsOn stays as it was.
-		if (!isActiveAndEnabled)
-			return;
-
+		// Setting changes are applied even while disabled, so _IsOn stays current.
 		if (inSetting.ToLower() == cConfigKey)
 		{
 			_IsOn = pcConfig.Instance.GetBool(cConfigKey, cConfigDefault);

@@ -187,11 +187,11 @@ public class GfxTests : EngineTest
 	}
 
 	[Fact]
-	public void DistanceDisappearAndHoomanShadowOptionsDoNothing()
+	public void DistanceDisappearHidesFarObjectsOnceTurnedOnAndHoomanShadowOptionDoesNothing()
 	{
 		MeshRenderer vase = null;
 		Camera cam = null;
-		Scene("[OPT]\nobjdistancedisappear = true\n", () =>
+		Scene("", () =>
 		{
 			cam = Put("Main Camera", Vector3.zero, null, typeof(Camera)).GetComponent<Camera>();
 			cam.tag = "MainCamera";
@@ -199,13 +199,18 @@ public class GfxTests : EngineTest
 			vase.gameObject.AddComponent<pcOptimize_DisappearAtDistance>();
 			vase.gameObject.AddComponent<pcOptimize_Hooman_SimpleShadows>();
 		});
-		Stub.Step();
-		cam.transform.position = new Vector3(0f, 0f, -10f);
-		pcConfig.Instance.SetBool(pcOptimize_DisappearAtDistance.cConfigKey, true);
 		Stub.Step(30);
 		Assert.True(vase.enabled);
-		Assert.False(vase.GetComponent<pcOptimize_DisappearAtDistance>().enabled);
 		Assert.Equal(0, vase.transform.childCount);
+		pcConfig.Instance.SetBool(pcOptimize_DisappearAtDistance.cConfigKey, true);
+		cam.transform.position = new Vector3(0f, 0f, -10f);
+		Stub.Step(60);
+		MeshRenderer copy = vase.transform.GetChild(0).GetComponent<MeshRenderer>();
+		Assert.False(vase.enabled || copy.enabled);
+		cam.transform.position = Vector3.zero;
+		Stub.Step(60);
+		Assert.True(copy.enabled);
+		Assert.Equal(1f, copy.transform.localScale.x, 3);
 	}
 
 	[Fact]
