@@ -242,7 +242,7 @@ public class pcOverWorld_LevelMarker : pcMonoBehaviour
 			}
 			
 			// Enter/exit are only sent when the state changes, not every frame.
-			if(showSelect != IsSelected)
+			if(showSelect != IsSelected && (showSelect || _PlayerCount <= 0))
 			{
 				IsSelected = showSelect;
 				
