@@ -177,7 +177,7 @@ public class pcPlayer_Interactor : MonoBehaviour
             }
         }
 
-        if (_ShowInteractHighlight)
+        if (_ShowInteractHighlight && _InteractHighlight_Object)
         {
             if (HighlightedInteractable)
                 _InteractHighlight_Object.SetActive(true);
@@ -188,7 +188,7 @@ public class pcPlayer_Interactor : MonoBehaviour
 
     private void LateUpdate()
     {
-        if( _ShowInteractHighlight && HighlightedInteractable)
+        if( _ShowInteractHighlight && _InteractHighlight_Object && HighlightedInteractable)
         {
             Vector3 pos = HighlightedInteractable.transform.position;
 
