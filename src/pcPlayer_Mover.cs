@@ -343,8 +343,7 @@ public class pcPlayer_Mover : pcPlayer_MoverBase
         }
 
         Vector3 _moveVel = Vector3.ClampMagnitude(_DesiredMoveDir, 1) * _moveSpeed;
-        // Desired direction is consumed each physics step; Update rebuilds it every frame.
-        _DesiredMoveDir = Vector3.zero;
+        // Desired direction is kept for every physics step of a frame; Update rebuilds it every frame.
 
         // MovePosition moves the body kinematically each step, so horizontal speed does not come
         // from rigidbody velocity.
