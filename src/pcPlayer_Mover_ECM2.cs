@@ -396,7 +396,7 @@ public class pcPlayer_Mover_ECM2 : pcPlayer_MoverBase, IConfigSettingChanged, IP
 
         // Jump is held rather than edge-triggered; ECM2 handles hold-to-jump and release via
         // StopJumping.
-        if (_RewiredPlayer.GetButton("Jump"))
+        if (_JumpEnabled && _RewiredPlayer.GetButton("Jump"))
         {
             _CharacterECM2.Jump();
         }
