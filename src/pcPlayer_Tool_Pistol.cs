@@ -40,9 +40,9 @@ public class pcPlayer_Tool_Pistol : pcPlayer_Tool_Base
 		RaycastHit hitInfo;
 		if( Physics.Raycast( new Ray( Camera.main.transform.position, Camera.main.transform.forward ), out hitInfo, _MaxDistance ) )
 		{
-			// Without a rigidbody the message goes to the pistol's own object, so static surfaces
+			// Without a rigidbody the message goes to the hit collider's object, so static surfaces
 			// still report a hit without a missing-reference error.
-			GameObject hitObject = hitInfo.rigidbody ? hitInfo.rigidbody.gameObject : this.gameObject;
+			GameObject hitObject = hitInfo.rigidbody ? hitInfo.rigidbody.gameObject : hitInfo.collider.gameObject;
 
 			Debug.Log( "Pistol bullet hit: " + hitObject.gameObject.name );
 			hitObject.SendMessage( "MsgHitByBullet", SendMessageOptions.DontRequireReceiver );
