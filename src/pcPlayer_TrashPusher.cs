@@ -93,7 +93,7 @@ public class pcPlayer_TrashPusher : MonoBehaviour
             // Iterates backwards so RemoveAt does not skip entries.
             for (int i = c - 1; i >= 0; i--)
             {
-                if (!_Rigidbodies[i].gameObject.activeInHierarchy)
+                if (_Rigidbodies[i] == null || !_Rigidbodies[i].gameObject.activeInHierarchy)
                 {
                     _Rigidbodies.RemoveAt(i);
                     if (_Rigidbodies.Count <= 0)
