@@ -9,7 +9,7 @@ public class pcSpaceStation_GoKart : MonoBehaviour
         Respawn();
     }
 
-    void Update()
+    void FixedUpdate()
     {
         // The initial delay staggers karts sharing one spawn point before their first run.
         if(_InitialDelay > 0.0f)
@@ -25,9 +25,10 @@ public class pcSpaceStation_GoKart : MonoBehaviour
         }
 
         // Moves along the kart's own forward axis, so the spawn rotation sets the lane direction.
-        _myRB.MovePosition(transform.position + transform.forward * _CurrentSpeed * Time.deltaTime);
+        Vector3 nextPos = _myRB.position + transform.forward * _CurrentSpeed * Time.deltaTime;
+        _myRB.MovePosition(nextPos);
 
-        Vector3 toDestination = transform.position - _SpawnPos;
+        Vector3 toDestination = nextPos - _SpawnPos;
         // Squared distances avoid a square root; default 100 means a respawn after travelling 100
         // units.
         if (toDestination.sqrMagnitude >= _MoveDistance * _MoveDistance)
@@ -41,7 +42,10 @@ public class pcSpaceStation_GoKart : MonoBehaviour
     {
         // Respawn offsets sideways by up to _RespawnHorizontalRange so runs don't repeat the same
         // line exactly.
-        transform.position = _SpawnPos + transform.right * Random.Range(-_RespawnHorizontalRange, _RespawnHorizontalRange);
+        Vector3 respawnPos = _SpawnPos + transform.right * Random.Range(-_RespawnHorizontalRange, _RespawnHorizontalRange);
+        transform.position = respawnPos;
+        _myRB.position = respawnPos;
+        _myRB.MovePosition(respawnPos);
         _CurrentSpeed = Random.Range(_SpeedMin, _SpeedMax);
         // Resetting here allows one hit per run.
         _AlreadyHitPlayer = false;
