@@ -132,14 +132,14 @@ public class pcStatue_Generator : MonoBehaviour
     }
 
     /// <summary>
-    /// A cube is inner only if rays in all six directions hit a neighbour within _CubeSize.
+    /// A cube is inner only if rays in all six directions hit a neighbour within the grid spacing.
     /// </summary>
     private bool IsCubeOuter(GameObject inCube)
     {
         Vector3 pos = inCube.transform.position;
-        // Uses the unscaled _CubeSize, so neighbours spaced farther apart by _ScaleCube above 1
-        // are not detected and every cube counts as outer.
-        float checkDist = _CubeSize;
+        // Uses the grid spacing, _CubeSize scaled by _ScaleCube, so adjacent neighbours are
+        // reached.
+        float checkDist = _CubeSize * _ScaleCube;
         LayerMask layer = _OuterCheckLayerMask;
 
         bool isInside = true;
