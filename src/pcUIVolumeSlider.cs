@@ -44,15 +44,15 @@ public class pcUIVolumeSlider : MonoBehaviour
         _Slider.value = (float)pcSoundManager.Instance.GlobalVolumeInt;
         break;
       case EVolumeType.Music:
-        // The read value is 0 while the music toggle key is off, so enabling the slider then
-        // stores 0 as music volume.
-        _Slider.value = (float)pcSoundManager.Instance.MusicVolumeInt;
+        // The read value is 0 while the music toggle key is off, so it is shown without
+        // notifying, to avoid storing 0 as music volume.
+        _Slider.SetValueWithoutNotify((float)pcSoundManager.Instance.MusicVolumeInt);
         break;
       case EVolumeType.SFX:
         _Slider.value = (float)pcSoundManager.Instance.SfxVolumeInt;
         break;
       case EVolumeType.Ambiance:
-        _Slider.value = (float)pcSoundManager.Instance.AmbianceVolumeInt;
+        _Slider.SetValueWithoutNotify((float)pcSoundManager.Instance.AmbianceVolumeInt);
         break;
 
     }

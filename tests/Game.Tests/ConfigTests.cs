@@ -214,6 +214,11 @@ public class ConfigTests : EngineTest
 		sfx.value = 2f;
 		Assert.Equal(2, pcSoundManager.Instance.AmbianceVolumeInt);
 		Assert.Contains("AmbianceVolume = 2", CfgText);
+
+		music.gameObject.SetActive(false);
+		Input.SetKey(KeyCode.F10, true); Stub.Step(); Input.SetKey(KeyCode.F10, false); Stub.Step();
+		music.gameObject.SetActive(true);
+		Assert.Equal(7, Cfg.GetInt("AUDIO.MusicVolume", 0));
 	}
 
 	[Fact]

@@ -84,6 +84,7 @@ namespace UnityEngine.UI
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
 		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 		public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
+		public virtual void SetValueWithoutNotify(float inValue) => Set(inValue, false);
 
 		float Clamp(float inValue)
 		{
