@@ -34,7 +34,7 @@ public class pcUI_ResolutionSwitcher_Button : MonoBehaviour
         _btnApply.interactable = false;
         if (pcConfig.Instance.HasKey("QUALITY.ResolutionIndex"))
         {
-            // The saved index is not checked against the length of the resolution list.
+            // The saved index is brought within the length of the resolution list below.
             _ResolutionIndex = pcConfig.Instance.GetInt("QUALITY.ResolutionIndex", 7);
         }
         else
@@ -52,6 +52,7 @@ public class pcUI_ResolutionSwitcher_Button : MonoBehaviour
             }
         }
         
+        _ResolutionIndex = Mathf.Clamp(_ResolutionIndex, 0, Screen.resolutions.Length - 1);
         UpdateLabel();
     }
 
