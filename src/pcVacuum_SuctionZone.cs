@@ -110,13 +110,13 @@ public class pcVacuum_SuctionZone : MonoBehaviour
             if (otherRb.gameObject.CompareTag("Player"))
                 return;
             
-            // Bodies made dynamic by this zone are only untracked on exit. Other tracked bodies
-            // get their gravity and saved layer restored.
+            // Bodies made dynamic by this zone stay dynamic on exit. All tracked bodies get their
+            // gravity and saved layer restored.
             if (_RBsUnKinematiced.Contains(otherRb))
             {
                 _RBsUnKinematiced.Remove(otherRb);
             }
-            else if (_Rigidbodies.Contains(otherRb))
+            if (_Rigidbodies.Contains(otherRb))
             {
                 otherRb.useGravity = true;
                 otherRb.gameObject.layer = _RigidbodiesAndLayer[otherRb];
