@@ -54,6 +54,11 @@ public class pcWater : MonoBehaviour
         for (int i = 0; i < _Floatables.Count; ++i)
         {
             var rb = _Floatables[i];
+            if (!rb)
+            {
+                _Floatables.RemoveAt(i--);
+                continue;
+            }
             // Bodies with gravity off are dropped from floating, and this frame's forces still
             // apply to them.
             if (!rb.useGravity)
