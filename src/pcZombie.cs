@@ -158,7 +158,7 @@ public class pcZombie : pcLevelMonoBehavior
 		}
 		// With no player found, the distance becomes 99999, which is over any sane _ChaseRange, so
 		// a chase ends at once.
-		Vector3 vector = (_PlayerGO ? (_PlayerGO.transform.position - _myVisionCone.transform.position) : Vector3.zero);
+		Vector3 vector = (_PlayerGO ? (_PlayerGO.transform.position - (_myVisionCone ? _myVisionCone.transform.position : base.transform.position)) : Vector3.zero);
 		float y = (_PlayerGO ? vector.magnitude : 99999f);
 		if (_Behavior == pcZombie.EBehavior.Idle)
 		{
