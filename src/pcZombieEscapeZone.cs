@@ -43,7 +43,17 @@ public class pcZombieEscapeZone : MonoBehaviour
 
     private IEnumerator CountdownToZombieDeactivate(pcZombie zombie)
     {
-        yield return new WaitForSeconds(15.0f);
+        float remaining = 15.0f;
+        while (remaining > 0.0f)
+        {
+            // A zombie despawned during the countdown may be reused by the pool, so stop here.
+            if (!zombie.gameObject.activeSelf)
+            {
+                yield break;
+            }
+            remaining -= Time.deltaTime;
+            yield return null;
+        }
 
         zombie.ResetWalkerVelocity();
         zombie.gameObject.SetActive(false);
