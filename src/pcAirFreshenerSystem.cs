@@ -48,7 +48,7 @@ public class pcAirFreshenerSystem : pcCleaningSystemBase
 		{
 			if (!pcDebugSettings_CU.EditorUnlockAllTools)
 			{
-				if ((bool)pcPersistentData.Instance)
+				if (pcPersistentData.Instance)
 				{
 					return pcPersistentData.Instance._Tools._AirFreshenerUnlocked;
 				}
@@ -60,7 +60,7 @@ public class pcAirFreshenerSystem : pcCleaningSystemBase
 
 	private void Start()
 	{
-		if ((bool)pcLevelSettings.Instance && (bool)pcLevelSettings.Instance._LevelDefinition && pcLevelSettings.Instance._LevelDefinition._AirFreshCleanedTresholdOverride)
+		if (pcLevelSettings.Instance && pcLevelSettings.Instance._LevelDefinition && pcLevelSettings.Instance._LevelDefinition._AirFreshCleanedTresholdOverride)
 		{
 			_CompletedTreshold = pcLevelSettings.Instance._LevelDefinition._AirFreshCleanedTreshold;
 		}
@@ -77,26 +77,26 @@ public class pcAirFreshenerSystem : pcCleaningSystemBase
 		{
 			return;
 		}
-		int num = 0;
+		int coveredCount = 0;
 		for (int i = 0; i < _Points.Count; i++)
 		{
-			Vector3 a = _Points[i];
+			Vector3 point = _Points[i];
 			for (int j = 0; j < _Clouds.Count; j++)
 			{
-				pcPlayer_Tool_AirFreshener_Cloud pcPlayer_Tool_AirFreshener_Cloud = _Clouds[j];
-				float num2 = (_CheckIgnoreY ? K.Math.DistanceXZ(pcPlayer_Tool_AirFreshener_Cloud.transform.position, a) : (pcPlayer_Tool_AirFreshener_Cloud.transform.position - a).magnitude);
+				pcPlayer_Tool_AirFreshener_Cloud cloud = _Clouds[j];
+				float distance = (_CheckIgnoreY ? K.Math.DistanceXZ(cloud.transform.position, point) : (cloud.transform.position - point).magnitude);
 				// Cloud range is scaled by the cloud's X scale, so upgraded larger clouds cover
 				// more points. Each point counts once, at its first covering cloud.
-				if (!(num2 > pcPlayer_Tool_AirFreshener_Cloud._Range * pcPlayer_Tool_AirFreshener_Cloud.transform.localScale.x))
+				if (!(distance > cloud._Range * cloud.transform.localScale.x))
 				{
-					num++;
+					coveredCount++;
 					break;
 				}
 			}
 		}
 		// Dividing by the threshold makes the threshold itself read as full; with threshold 0.95,
 		// 95 of 100 points covered gives 0.95/0.95 = 1. A threshold of zero would divide by zero.
-		CleanedAmount = Mathf.Clamp01((float)num / (float)_Points.Count / _CompletedTreshold);
+		CleanedAmount = Mathf.Clamp01((float)coveredCount / _Points.Count / _CompletedTreshold);
 		// Latched: stays true even after clouds disappear.
 		IsCleanedFully = IsCleanedFully || CleanedAmount >= 1f;
 		if (IsCleanedFully)
@@ -122,43 +122,42 @@ public class pcAirFreshenerSystem : pcCleaningSystemBase
 	private void GeneratePoints()
 	{
 		_Points.Clear();
-		pcAirFreshener_Zone[] array = UnityEngine.Object.FindObjectsOfType<pcAirFreshener_Zone>();
+		pcAirFreshener_Zone[] zones = UnityEngine.Object.FindObjectsOfType<pcAirFreshener_Zone>();
 		pcAirFreshener_Zone_Blocker[] inBlockers = UnityEngine.Object.FindObjectsOfType<pcAirFreshener_Zone_Blocker>();
-		pcAirFreshener_Zone[] array2 = array;
-		foreach (pcAirFreshener_Zone pcAirFreshener_Zone in array2)
+		foreach (pcAirFreshener_Zone zone in zones)
 		{
-			Debug.Log("Checking Zone: " + K.Unity.GetHierarchicalName(pcAirFreshener_Zone.gameObject));
-			float num = pcAirFreshener_Zone._Size.x * pcAirFreshener_Zone.transform.localScale.x;
-			float num2 = pcAirFreshener_Zone._Size.z * pcAirFreshener_Zone.transform.localScale.z;
+			Debug.Log("Checking Zone: " + K.Unity.GetHierarchicalName(zone.gameObject));
+			float zoneWidth = zone._Size.x * zone.transform.localScale.x;
+			float zoneDepth = zone._Size.z * zone.transform.localScale.z;
 			// Zone 5 wide at density 0.5 gives RoundToInt(10) = 10 columns, starting at the zone's
 			// left edge.
-			for (int j = 0; j < Mathf.RoundToInt(num / _PointDensity); j++)
+			for (int j = 0; j < Mathf.RoundToInt(zoneWidth / _PointDensity); j++)
 			{
-				for (int k = 0; k < Mathf.RoundToInt(num2 / _PointDensity); k++)
+				for (int k = 0; k < Mathf.RoundToInt(zoneDepth / _PointDensity); k++)
 				{
-					Vector3 vector = new Vector3(pcAirFreshener_Zone.transform.position.x - num / 2f + (float)j * _PointDensity, 1000f, pcAirFreshener_Zone.transform.position.z - num2 / 2f + (float)k * _PointDensity);
+					Vector3 point = new Vector3(zone.transform.position.x - zoneWidth / 2f + j * _PointDensity, 1000f, zone.transform.position.z - zoneDepth / 2f + k * _PointDensity);
 					if (_GenerateDebugLog)
 					{
-						Debug.Log("Shooting ray from: " + vector);
+						Debug.Log("Shooting ray from: " + point);
 					}
-					if (!Physics.Raycast(new Ray(vector, Vector3.down), out var hitInfo, 1100f, _PointRaycastMask, QueryTriggerInteraction.Ignore))
+					if (!Physics.Raycast(new Ray(point, Vector3.down), out var hitInfo, 1100f, _PointRaycastMask, QueryTriggerInteraction.Ignore))
 					{
 						continue;
 					}
-					GameObject gameObject = (hitInfo.collider.attachedRigidbody ? hitInfo.collider.attachedRigidbody.gameObject : hitInfo.collider.gameObject);
+					GameObject hitObject = (hitInfo.collider.attachedRigidbody ? hitInfo.collider.attachedRigidbody.gameObject : hitInfo.collider.gameObject);
 					if (_GenerateDebugLog)
 					{
-						Debug.Log("> Hit: " + K.Unity.GetHierarchicalName(gameObject));
+						Debug.Log("> Hit: " + K.Unity.GetHierarchicalName(hitObject));
 					}
 					// Points landing on the Boundary layer are skipped entirely.
-					if (gameObject.layer != LayerMask.NameToLayer("Boundary"))
+					if (hitObject.layer != LayerMask.NameToLayer("Boundary"))
 					{
-						vector = hitInfo.point + Vector3.up * _PointGroundOffset;
+						point = hitInfo.point + Vector3.up * _PointGroundOffset;
 						// Points above the zone's top face (centre y plus half its height) or
 						// inside a blocker are dropped.
-						if (!(vector.y > pcAirFreshener_Zone.transform.position.y + pcAirFreshener_Zone._Size.y / 2f) && !IsInsideForbiddenZone(vector, inBlockers))
+						if (!(point.y > zone.transform.position.y + zone._Size.y / 2f) && !IsInsideForbiddenZone(point, inBlockers))
 						{
-							_Points.Add(vector);
+							_Points.Add(point);
 						}
 					}
 				}
@@ -173,11 +172,11 @@ public class pcAirFreshenerSystem : pcCleaningSystemBase
 	{
 		for (int i = 0; i < inBlockers.Length; i++)
 		{
-			pcAirFreshener_Zone_Blocker pcAirFreshener_Zone_Blocker = inBlockers[i];
-			Vector3 vector = inPoint - pcAirFreshener_Zone_Blocker.transform.position;
-			float num = pcAirFreshener_Zone_Blocker._Size.x * pcAirFreshener_Zone_Blocker.transform.localScale.x;
-			float num2 = pcAirFreshener_Zone_Blocker._Size.z * pcAirFreshener_Zone_Blocker.transform.localScale.z;
-			if (vector.x >= (0f - num) / 2f && vector.x <= num / 2f && vector.z >= (0f - num2) / 2f && vector.z <= num2 / 2f)
+			pcAirFreshener_Zone_Blocker blocker = inBlockers[i];
+			Vector3 offset = inPoint - blocker.transform.position;
+			float blockerWidth = blocker._Size.x * blocker.transform.localScale.x;
+			float blockerDepth = blocker._Size.z * blocker.transform.localScale.z;
+			if (offset.x >= (0f - blockerWidth) / 2f && offset.x <= blockerWidth / 2f && offset.z >= (0f - blockerDepth) / 2f && offset.z <= blockerDepth / 2f)
 			{
 				return true;
 			}
