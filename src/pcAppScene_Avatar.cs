@@ -44,39 +44,39 @@ public class pcAppScene_Avatar : pcAppScene_PanelLogicBase
 	{
 		base.Awake();
 		_DecorManager = Object.FindAnyObjectByType<pcDecorManager>();
-		_Selectors = base.gameObject.GetComponentsInChildren<pcAppScene_Avatar_DecorSelector>();
+		_Selectors = gameObject.GetComponentsInChildren<pcAppScene_Avatar_DecorSelector>();
 		int levelBeatenCount_ExcludeTutorial = pcPersistentData.Instance.GetLevelBeatenCount_ExcludeTutorial();
 		int totalEarnedStars = pcPersistentData.Instance.GetTotalEarnedStars(false);
 		bool hasBeatenGame = pcPersistentData.Instance._HasBeatenGame;
 		// E.g. 3 initial + 4 levels × 1 + 1 for beating the game = 8.
-		int num = _InitialAvailableDecors + levelBeatenCount_ExcludeTutorial * _NewDecorsUnlockedPerLevel + (hasBeatenGame ? _NewDecorsUnlockedPerGameBeaten : 0);
+		int decorCount = _InitialAvailableDecors + levelBeatenCount_ExcludeTutorial * _NewDecorsUnlockedPerLevel + (hasBeatenGame ? _NewDecorsUnlockedPerGameBeaten : 0);
 		// The unlock-all config and debug view do nothing in demo builds.
 		if (!pcEngineObject.IsDemoBuild && (pcConfig.Instance.GetBool("GAME.UnlockAllDecors", false) || pcDebugSettings_CU.EditorViewAllDecors))
 		{
-			num = 999999;
+			decorCount = 999999;
 		}
-		Debug.Log($"pcAppScene_Avatar: Awaking with decor count [{num}], levels beaten [{levelBeatenCount_ExcludeTutorial}], stars [{totalEarnedStars}] and game beaten [{hasBeatenGame}]. Decor ");
+		Debug.Log($"pcAppScene_Avatar: Awaking with decor count [{decorCount}], levels beaten [{levelBeatenCount_ExcludeTutorial}], stars [{totalEarnedStars}] and game beaten [{hasBeatenGame}]. Decor ");
 		for (int i = 0; i < _Selectors.Length; i++)
 		{
-			_Selectors[i].SetDecorCountToShow(num);
+			_Selectors[i].SetDecorCountToShow(decorCount);
 		}
 		// The notification icon shows only when the count grows past the last stored count. Under
 		// EditorNewGamePlus the count is stored only if EditorViewAllDecors is also set.
-		if (num > pcPersistentData.Instance._App._LastAvailableDecors)
+		if (decorCount > pcPersistentData.Instance._App._LastAvailableDecors)
 		{
 			_myPanel._ButtonNotificationIcon.gameObject.SetActive(value: true);
 			if (!pcDebugSettings_CU.EditorNewGamePlus || pcDebugSettings_CU.EditorViewAllDecors)
 			{
-				pcPersistentData.Instance._App._LastAvailableDecors = num;
+				pcPersistentData.Instance._App._LastAvailableDecors = decorCount;
 			}
 		}
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(value: false);
 	}
 
 	protected override void OnEnable()
 	{
 		base.OnEnable();
-		if ((bool)_DecorConfigurator)
+		if (_DecorConfigurator)
 		{
 			_DecorConfigurator.RefreshDecor(true, true);
 		}
@@ -92,7 +92,7 @@ public class pcAppScene_Avatar : pcAppScene_PanelLogicBase
 	protected override void Update()
 	{
 		base.Update();
-		if ((bool)_PetPreviewToggle && (bool)_PetPreview)
+		if (_PetPreviewToggle && _PetPreview)
 		{
 			// The preview is shown only while the toggle is both active and on.
 			_PetPreview.gameObject.SetActive(_PetPreviewToggle.isActiveAndEnabled && _PetPreviewToggle.isOn);
@@ -120,7 +120,7 @@ public class pcAppScene_Avatar : pcAppScene_PanelLogicBase
 		RefreshPurchaseNotice();
 		// Keeps the current selection and only picks the activation button when nothing is
 		// selected.
-		if ((bool)EventSystem.current && EventSystem.current.currentSelectedGameObject == null)
+		if (EventSystem.current && EventSystem.current.currentSelectedGameObject == null)
 		{
 			SelectMyActivationButton();
 		}
