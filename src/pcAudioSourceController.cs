@@ -82,7 +82,7 @@ public class pcAudioSourceController : MonoBehaviour
         }
         set
         {
-            if ((bool)_myAudioSource)
+            if (_myAudioSource)
             {
                 _myAudioSource.clip = value;
             }
@@ -91,7 +91,7 @@ public class pcAudioSourceController : MonoBehaviour
 
     public void Play()
     {
-        if ((bool)_myAudioSource)
+        if (_myAudioSource)
         {
             _myAudioSource.Play();
         }
@@ -99,7 +99,7 @@ public class pcAudioSourceController : MonoBehaviour
 
     public void Stop()
     {
-        if ((bool)_myAudioSource)
+        if (_myAudioSource)
         {
             _myAudioSource.Stop();
         }
@@ -107,7 +107,7 @@ public class pcAudioSourceController : MonoBehaviour
 
     public void Pause()
     {
-        if ((bool)_myAudioSource)
+        if (_myAudioSource)
         {
             _myAudioSource.Pause();
         }
@@ -115,7 +115,7 @@ public class pcAudioSourceController : MonoBehaviour
 
     public void UnPause()
     {
-        if ((bool)_myAudioSource)
+        if (_myAudioSource)
         {
             _myAudioSource.UnPause();
         }
@@ -130,22 +130,22 @@ public class pcAudioSourceController : MonoBehaviour
         _myAudioSource = GetComponent<AudioSource>();
         _BaseVolume = _myAudioSource.volume;
         _MaxVolume = _BaseVolume;
-        float num = 1f;
+        float volumeMul = 1f;
         switch (_AudioType)
         {
             case EAudioType.SFX:
-                num = pcSoundManager.Instance.SfxVolumeFloat;
+                volumeMul = pcSoundManager.Instance.SfxVolumeFloat;
                 break;
             case EAudioType.Music:
-                num = pcSoundManager.Instance.MusicVolumeFloat;
+                volumeMul = pcSoundManager.Instance.MusicVolumeFloat;
                 break;
             // Ambiance follows the music setting, not the SFX one.
             case EAudioType.Ambiance:
-                num = pcSoundManager.Instance.MusicVolumeFloat;
+                volumeMul = pcSoundManager.Instance.MusicVolumeFloat;
                 break;
         }
         // For example, an authored 0.8 with music volume 0.5 plays at 0.4.
-        _myAudioSource.volume = _BaseVolume * num;
+        _myAudioSource.volume = _BaseVolume * volumeMul;
     }
 
     private void Start()
@@ -169,7 +169,7 @@ public class pcAudioSourceController : MonoBehaviour
             _myAudioSource.volume -= 1f / FadeOutDurationAdjusted * Time.unscaledDeltaTime;
             if (_myAudioSource.volume <= 0f)
             {
-                Object.Destroy(base.gameObject);
+                Object.Destroy(gameObject);
             }
             return;
         }
@@ -194,20 +194,20 @@ public class pcAudioSourceController : MonoBehaviour
                 }
             }
         }
-        float num = 1f;
+        float volumeMul = 1f;
         switch (_AudioType)
         {
             case EAudioType.SFX:
-                num = pcSoundManager.Instance.SfxVolumeFloat;
+                volumeMul = pcSoundManager.Instance.SfxVolumeFloat;
                 break;
             case EAudioType.Music:
-                num = pcSoundManager.Instance.MusicVolumeFloat;
+                volumeMul = pcSoundManager.Instance.MusicVolumeFloat;
                 break;
             case EAudioType.Ambiance:
-                num = pcSoundManager.Instance.MusicVolumeFloat;
+                volumeMul = pcSoundManager.Instance.MusicVolumeFloat;
                 break;
         }
-        _myAudioSource.volume = _BaseVolume * num;
+        _myAudioSource.volume = _BaseVolume * volumeMul;
     }
 
     public void FadeOutAndDestroy()
