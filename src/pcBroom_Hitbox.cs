@@ -82,23 +82,23 @@ public class pcBroom_Hitbox : MonoBehaviour
 	{
 		_Player = UnityEngine.Object.FindObjectOfType<pcPlayer>();
 		_myRigidbody = GetComponent<Rigidbody>();
-		base.transform.position = _TransformToFollow.position;
+		transform.position = _TransformToFollow.position;
 		_myCollider = GetComponent<Collider>();
 		_RewiredPlayer = pcEngineObject.DefaultRewiredPlayer;
 		_myCollider.enabled = false;
 		_Mesh.localPosition = _DefaultPosition;
 		_BroomVisuals.gameObject.SetActive(value: false);
 		// Unparented so it moves only through its rigidbody, then hidden until the broom is drawn.
-		base.transform.parent = null;
-		base.gameObject.SetActive(value: false);
+		transform.parent = null;
+		gameObject.SetActive(value: false);
 	}
 
 	private void OnTriggerEnter(Collider other)
 	{
-		pcGrime component = other.GetComponent<pcGrime>();
-		if ((bool)component && !_Grimes.Contains(component))
+		pcGrime grime = other.GetComponent<pcGrime>();
+		if (grime && !_Grimes.Contains(grime))
 		{
-			_Grimes.Add(component);
+			_Grimes.Add(grime);
 		}
 		Rigidbody attachedRigidbody = other.attachedRigidbody;
 		if (!(attachedRigidbody != null))
@@ -127,10 +127,10 @@ public class pcBroom_Hitbox : MonoBehaviour
 
 	private void OnTriggerExit(Collider other)
 	{
-		pcGrime component = other.GetComponent<pcGrime>();
-		if ((bool)component && _Grimes.Contains(component))
+		pcGrime grime = other.GetComponent<pcGrime>();
+		if (grime && _Grimes.Contains(grime))
 		{
-			_Grimes.Remove(component);
+			_Grimes.Remove(grime);
 		}
 		Rigidbody attachedRigidbody = other.attachedRigidbody;
 		if (attachedRigidbody != null && !attachedRigidbody.gameObject.CompareTag("Player") && _Rigidbodies.Contains(attachedRigidbody))
@@ -141,7 +141,7 @@ public class pcBroom_Hitbox : MonoBehaviour
 
 	private void ApplyRigidbodyForces()
 	{
-		float num = 0.5f;
+		float maxHeightAbovePlayer = 0.5f;
 		// Near-zero sweep stops pushing, so objects are not given a zero-direction velocity.
 		if (_VelocityDirection.magnitude < 0.005)
 		{
@@ -151,7 +151,7 @@ public class pcBroom_Hitbox : MonoBehaviour
 		for (int i = 0; i < _Rigidbodies.Count; i++)
 		{
 			// Only bodies at most 0.5 above the player are pushed, at a fixed speed of 4.
-			if (!(_Rigidbodies[i].position.y - _Player.transform.position.y > num))
+			if (!(_Rigidbodies[i].position.y - _Player.transform.position.y > maxHeightAbovePlayer))
 			{
 				_Rigidbodies[i].velocity = _VelocityDirection.normalized * 4f;
 			}
@@ -168,7 +168,7 @@ public class pcBroom_Hitbox : MonoBehaviour
 
 	private void OnDisable()
 	{
-		if ((bool)_BroomVisuals)
+		if (_BroomVisuals)
 		{
 			_BroomVisuals.gameObject.SetActive(value: false);
 		}
@@ -190,15 +190,15 @@ public class pcBroom_Hitbox : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		Vector3 vector = _Player.transform.position + _Player.transform.forward * 1.6f;
+		Vector3 targetPos = _Player.transform.position + _Player.transform.forward * 1.6f;
 		// Velocity is taken from how far the hitbox lags its target this step, flattened to XZ.
-		Vector3 vector2 = (vector - base.transform.position) / Time.deltaTime;
-		vector2.y = 0f;
+		Vector3 velocity = (targetPos - transform.position) / Time.deltaTime;
+		velocity.y = 0f;
 		if (_myBroom.IsBeingUsed)
 		{
 			// Frame-rate independent smoothing: after 1 second about 99.95% of the gap is closed.
-			_VelocityDirection = Vector3.Lerp(_VelocityDirection, vector2, 1f - Mathf.Pow(0.0005f, Time.deltaTime));
-			_VelocityMagnitude += vector2.magnitude * Time.deltaTime * 2f;
+			_VelocityDirection = Vector3.Lerp(_VelocityDirection, velocity, 1f - Mathf.Pow(0.0005f, Time.deltaTime));
+			_VelocityMagnitude += velocity.magnitude * Time.deltaTime * 2f;
 			_VelocityMagnitude = Mathf.Clamp01(_VelocityMagnitude);
 		}
 		else
@@ -218,13 +218,13 @@ public class pcBroom_Hitbox : MonoBehaviour
 				_BustClock = _BustFrequency;
 				for (int i = 0; i < _Grimes.Count; i++)
 				{
-					bool isGrimeAlive = _Grimes[i].IsGrimeAlive;
+					bool wasGrimeAlive = _Grimes[i].IsGrimeAlive;
 					if (!(_Grimes[i].transform.position.y - _Player.transform.position.y > _BustGrimeHeightLimit))
 					{
 						_Grimes[i].OnHitByGrimeBuster(_BustAmountPerTick * _myBroom._Size.GetValue(), _VelocityDirection);
 						// Bust sound plays only when a grime's alive state flipped this tick, and
 						// at most every 0.2 seconds.
-						if (_Grimes[i].IsGrimeAlive != isGrimeAlive && _BustSFXClock <= 0f)
+						if (_Grimes[i].IsGrimeAlive != wasGrimeAlive && _BustSFXClock <= 0f)
 						{
 							_BustSFXClock = _BustSFXFrequency;
 							_GrimeBustSFX._Pitch = UnityEngine.Random.Range(_BustSFXPitchRange.x, _BustSFXPitchRange.y);
@@ -237,13 +237,13 @@ public class pcBroom_Hitbox : MonoBehaviour
 		ApplyRigidbodyForces();
 		// Magnitude decays by 1 per second so the broom stops busting soon after movement stops.
 		_VelocityMagnitude = Mathf.MoveTowards(_VelocityMagnitude, 0f, Time.deltaTime);
-		_myRigidbody.MovePosition(vector);
+		_myRigidbody.MovePosition(targetPos);
 		_myRigidbody.MoveRotation(_Player.transform.rotation);
 	}
 
 	public void ToolUpdate()
 	{
-		bool isBeingUsed = _myBroom.IsBeingUsed;
+		bool wasBeingUsed = _myBroom.IsBeingUsed;
 		// In toggle mode each release flips use; otherwise use follows the held button.
 		if (_myBroom.UseShouldBeToggle)
 		{
@@ -265,7 +265,7 @@ public class pcBroom_Hitbox : MonoBehaviour
 		}
 		// Collider is enabled only on the transition into use, and Shutdown clears tracked objects
 		// on the way out.
-		if (isBeingUsed != _myBroom.IsBeingUsed)
+		if (wasBeingUsed != _myBroom.IsBeingUsed)
 		{
 			if (_myBroom.IsBeingUsed)
 			{
