@@ -29,7 +29,7 @@ public class pcCamping_CampfireBehavior : pcSprayable
 	private void Start()
 	{
 		_LightIntensity = _Light.intensity;
-		_BasePos = base.transform.position;
+		_BasePos = transform.position;
 		// Starts at _BlobsNeededToClean; each blob takes off one.
 		_Health = _BlobsNeededToClean;
 	}
@@ -50,7 +50,7 @@ public class pcCamping_CampfireBehavior : pcSprayable
 	{
 		_HitByWater = true;
 		float clock = 0f;
-		_ExtinguishSFX.Play3D(base.transform.position);
+		_ExtinguishSFX.Play3D(transform.position);
 		_ExtinguishVFX.Play();
 		for (int i = 0; i < _ParticleSystems.Length; i++)
 		{
