@@ -30,12 +30,12 @@ public class pcCorporateBathroom_SpinnyCamera : MonoBehaviour
 
 	private void UpdatePosition()
 	{
-		Vector3 vector = _PlayerGO.transform.position - _Pivot.position;
-		vector.y = 0f;
+		Vector3 pivotToPlayer = _PlayerGO.transform.position - _Pivot.position;
+		pivotToPlayer.y = 0f;
 		// If the player stands right above the pivot, this is a zero vector and the horizontal
 		// offset collapses.
-		vector.Normalize();
-		base.transform.position = _PlayerGO.transform.position + vector * _OffsetZ + Vector3.up * _OffsetY;
-		base.transform.LookAt(_PlayerGO.transform.position + Vector3.up);
+		pivotToPlayer.Normalize();
+		transform.position = _PlayerGO.transform.position + pivotToPlayer * _OffsetZ + Vector3.up * _OffsetY;
+		transform.LookAt(_PlayerGO.transform.position + Vector3.up);
 	}
 }
