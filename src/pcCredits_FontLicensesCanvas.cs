@@ -29,7 +29,7 @@ public class pcCredits_FontLicensesCanvas : MonoBehaviour
 	{
 		if (_ScrollRect == null)
 		{
-			_ScrollRect = base.gameObject.GetComponentInChildren<ScrollRect>();
+			_ScrollRect = gameObject.GetComponentInChildren<ScrollRect>();
 		}
 		if (_SetFromSourceAsset && _SourceAsset && _TextElement)
 		{
@@ -83,7 +83,7 @@ public class pcCredits_FontLicensesCanvas : MonoBehaviour
 			// ButtonUp instead of down, so the release doesn't reach whatever gets input next.
 			if (pcEngineObject.DefaultRewiredPlayer.GetButtonUp(text))
 			{
-				base.gameObject.SetActive(false);
+				gameObject.SetActive(false);
 				return;
 			}
 		}
