@@ -96,53 +96,52 @@ public class pcCredits_Logic : MonoBehaviour
 	protected void GenerateLetters()
 	{
 		this.ClearLetters();
-		string text = this._CreditsFile.text;
-		int num = 0;
-		int num2 = 0;
+		string creditsText = this._CreditsFile.text;
+		int column = 0;
+		int row = 0;
 		// Splits on '\n' only; a trailing '\r' from CRLF is skipped per character below.
-		string[] array = text.Split('\n', System.StringSplitOptions.None);
-		for (int i = 0; i < array.Length; i++)
+		string[] lines = creditsText.Split('\n', System.StringSplitOptions.None);
+		for (int i = 0; i < lines.Length; i++)
 		{
-			string text2 = array[i];
+			string line = lines[i];
 			// Removes a "(http...)" part up to the next ')'. Only when it is not at index 0. A
 			// missing ')' gives -1 and makes Remove throw.
-			int num3 = text2.IndexOf("(http");
-			if (num3 > 0)
+			int urlStart = line.IndexOf("(http");
+			if (urlStart > 0)
 			{
-				int num4 = text2.IndexOf(")", num3);
-				text2 = text2.Remove(num3, num4 - num3 + 1);
+				int urlEnd = line.IndexOf(")", urlStart);
+				line = line.Remove(urlStart, urlEnd - urlStart + 1);
 			}
-			Debug.Log("Processing line: " + text2);
+			Debug.Log("Processing line: " + line);
 			// Checked longest prefix first; "###" is the largest heading, H1, drawn at 3x size.
-			if (text2.StartsWith("###"))
+			if (line.StartsWith("###"))
 			{
 				this._LineSizeMultiplier = 3f;
 				this._LineHeader = 1;
-				text2 = text2.Substring(3);
+				line = line.Substring(3);
 			}
-			else if (text2.StartsWith("##"))
+			else if (line.StartsWith("##"))
 			{
 				this._LineSizeMultiplier = 2.25f;
 				this._LineHeader = 2;
-				text2 = text2.Substring(2);
+				line = line.Substring(2);
 			}
-			else if (text2.StartsWith("#"))
+			else if (line.StartsWith("#"))
 			{
 				this._LineSizeMultiplier = 1.5f;
 				this._LineHeader = 3;
-				text2 = text2.Substring(1);
+				line = line.Substring(1);
 			}
 			else
 			{
 				this._LineHeader = 0;
 				this._LineSizeMultiplier = 1f;
 			}
-			text2 = text2.TrimStart();
-			this._LineLength = text2.Length;
-			string text3 = text2;
-			for (int j = 0; j < text3.Length; j++)
+			line = line.TrimStart();
+			this._LineLength = line.Length;
+			for (int j = 0; j < line.Length; j++)
 			{
-				char inChar = text3[j];
+				char inChar = line[j];
 				switch (inChar)
 				{
 				case '\n':
@@ -151,105 +150,105 @@ public class pcCredits_Logic : MonoBehaviour
 				case '\t':
 					break;
 				default:
-					this.SpawnLetter(inChar, num, num2);
+					this.SpawnLetter(inChar, column, row);
 					break;
 				}
 				// The column advances even for skipped characters and ones with no prefab, so
 				// spaces and tabs leave gaps; a tab counts as one column, not _TabSpacing.
-				num++;
+				column++;
 			}
-			num = 0;
-			num2++;
+			column = 0;
+			row++;
 		}
 	}
 
 	protected void SpawnLetter(char inChar, int inX, int inY)
 	{
-		GameObject gameObject = null;
-		foreach (GameObject gameObject2 in this._LetterPrefabs)
+		GameObject letterPrefab = null;
+		foreach (GameObject prefab in this._LetterPrefabs)
 		{
-			if (gameObject2.name == "alp_" + inChar.ToString().ToUpper())
+			if (prefab.name == "alp_" + inChar.ToString().ToUpper())
 			{
-				gameObject = gameObject2;
+				letterPrefab = prefab;
 				break;
 			}
-			if (gameObject2.name == "num_" + inChar.ToString())
+			if (prefab.name == "num_" + inChar.ToString())
 			{
-				gameObject = gameObject2;
+				letterPrefab = prefab;
 				break;
 			}
-			if (gameObject2.name == "!" && inChar == '!')
+			if (prefab.name == "!" && inChar == '!')
 			{
-				gameObject = gameObject2;
+				letterPrefab = prefab;
 				break;
 			}
 		}
-		if (gameObject)
+		if (letterPrefab)
 		{
 			// Centres the line: with length 10, column 0 moves to -5. Integer division pulls odd
 			// lengths left.
 			inX -= this._LineLength / 2;
-			float num = this._StartPoint.transform.position.x + (float)inX * this._LetterSpacingX * this._LineSizeMultiplier;
+			float x = this._StartPoint.transform.position.x + inX * this._LetterSpacingX * this._LineSizeMultiplier;
 			// Rows go along -Z. Row spacing does not grow with heading size, so big headings can
 			// overlap the rows next to them.
-			float num2 = this._StartPoint.transform.position.z - (float)inY * this._LetterSpacingY;
+			float z = this._StartPoint.transform.position.z - inY * this._LetterSpacingY;
 			float y = this._StartPoint.transform.position.y;
 			if (inChar == 'i' || inChar == 'I')
 			{
 				// Narrow 'I' is nudged right and wide 'W' left, to even out the visual spacing.
-				num += this._LineSizeMultiplier * this._LetterSpacingX * 0.2f;
+				x += this._LineSizeMultiplier * this._LetterSpacingX * 0.2f;
 			}
 			if (inChar == 'w' || inChar == 'W')
 			{
-				num -= this._LineSizeMultiplier * this._LetterSpacingX * 0.3f;
+				x -= this._LineSizeMultiplier * this._LetterSpacingX * 0.3f;
 			}
-			GameObject gameObject3 = Object.Instantiate<GameObject>(gameObject, new Vector3(num, y, num2), Quaternion.identity);
-			gameObject3.transform.SetParent(this._LettersContainer.transform);
-			Vector3 localScale = gameObject3.transform.localScale * this._LetterScale * this._LineSizeMultiplier;
-			gameObject3.transform.localScale = localScale;
+			GameObject letter = Object.Instantiate<GameObject>(letterPrefab, new Vector3(x, y, z), Quaternion.identity);
+			letter.transform.SetParent(this._LettersContainer.transform);
+			Vector3 localScale = letter.transform.localScale * this._LetterScale * this._LineSizeMultiplier;
+			letter.transform.localScale = localScale;
 			// Rotated 180° around Y so the letters face the other way.
-			gameObject3.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
-			MeshRenderer component = gameObject3.GetComponent<MeshRenderer>();
-			if (component)
+			letter.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+			MeshRenderer letterRenderer = letter.GetComponent<MeshRenderer>();
+			if (letterRenderer)
 			{
 				if (this._LineHeader == 1)
 				{
-					component.material = this._LetterMaterialH1;
+					letterRenderer.material = this._LetterMaterialH1;
 				}
 				else if (this._LineHeader == 2)
 				{
-					component.material = this._LetterMaterialH2;
+					letterRenderer.material = this._LetterMaterialH2;
 				}
 				else if (this._LineHeader == 3)
 				{
-					component.material = this._LetterMaterialH3;
+					letterRenderer.material = this._LetterMaterialH3;
 				}
 				else
 				{
-					component.material = this._LetterMaterial;
+					letterRenderer.material = this._LetterMaterial;
 				}
 			}
 			if (this._OverrideLetterMass)
 			{
-				Rigidbody component2 = gameObject3.GetComponent<Rigidbody>();
-				if (component2)
+				Rigidbody letterBody = letter.GetComponent<Rigidbody>();
+				if (letterBody)
 				{
 					switch (this._LineHeader)
 					{
 					case 3:
-						component2.mass = this._LetterMass_H3;
+						letterBody.mass = this._LetterMass_H3;
 						break;
 					case 2:
-						component2.mass = this._LetterMass_H2;
+						letterBody.mass = this._LetterMass_H2;
 						break;
 					default:
 						if (this._LineHeader == 1)
 						{
-							component2.mass = this._LetterMass_H1;
+							letterBody.mass = this._LetterMass_H1;
 						}
 						else
 						{
-							component2.mass = this._LetterMass;
+							letterBody.mass = this._LetterMass;
 						}
 						break;
 					}
@@ -258,8 +257,8 @@ public class pcCredits_Logic : MonoBehaviour
 			// Only H1 and H2 letters in _SprayableLetters become sprayable.
 			if (this._AddSprayableToBigLetters && this._SprayableLetters.Contains(inChar) && (this._LineHeader == 1 || this._LineHeader == 2))
 			{
-				pcSprayable pcSprayable = gameObject3.AddComponent<pcSprayable>();
-				pcSprayable._BlobsNeededToClean = this._SprayableBlobsNeeded;
+				pcSprayable sprayable = letter.AddComponent<pcSprayable>();
+				sprayable._BlobsNeededToClean = this._SprayableBlobsNeeded;
 			}
 		}
 	}
