@@ -76,7 +76,7 @@ public class pcCutscenePlayer_SingleSpeaker : pcCutscenePlayer_Base
 		_Speaker.ClearLine();
 		
 		// set portrait from character asset
-		_Speaker.SetPortrait((bool)myCutscene._Character ? myCutscene._Character._Portrait : null);
+		_Speaker.SetPortrait(myCutscene._Character ? myCutscene._Character._Portrait : null);
 
 		// Must be removed again in PlayerEnd, or a reused speaker would keep calling back into
 		// this player.
