@@ -28,26 +28,26 @@ public class pcDustpan_Hitbox : MonoBehaviour
 	private void Start()
 	{
 		_Player = Object.FindObjectOfType<pcPlayer>();
-		base.transform.position = _TransformToFollow.position;
+		transform.position = _TransformToFollow.position;
 		_myRigidbody = GetComponent<Rigidbody>();
 		_myCollider = GetComponent<Collider>();
 		_RewiredPlayer = pcEngineObject.DefaultRewiredPlayer;
 		_myCollider.enabled = false;
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(value: false);
 	}
 
 	private void OnTriggerEnter(Collider other)
 	{
-		pcGrime_LittleSpawn pcGrime_LittleSpawn = other.GetComponent<pcGrime_LittleSpawn>();
-		if ((bool)pcGrime_LittleSpawn)
+		pcGrime_LittleSpawn littleSpawn = other.GetComponent<pcGrime_LittleSpawn>();
+		if (littleSpawn)
 		{
 			if (_GatheredCluster == null)
 			{
 				// Starts a new cluster at scale 0.2 above the pan; the result of TryGetNextObject
 				// is used unchecked.
-				_GatheredClusterPool.TryGetNextObject(_TransformToFollow.position + Vector3.up, Quaternion.identity, out var result);
-				result.transform.localScale = Vector3.one * 0.2f;
-				_GatheredCluster = result.GetComponent<pcGrime_GatheredCluster>();
+				_GatheredClusterPool.TryGetNextObject(_TransformToFollow.position + Vector3.up, Quaternion.identity, out var clusterObject);
+				clusterObject.transform.localScale = Vector3.one * 0.2f;
+				_GatheredCluster = clusterObject.GetComponent<pcGrime_GatheredCluster>();
 			}
 			else
 			{
@@ -59,14 +59,14 @@ public class pcDustpan_Hitbox : MonoBehaviour
 					EndClustering();
 				}
 			}
-			pcGrime_LittleSpawn.gameObject.SetActive(value: false);
+			littleSpawn.gameObject.SetActive(value: false);
 		}
 	}
 
 	private void FixedUpdate()
 	{
-		Vector3 vector = _TransformToFollow.position - base.transform.position;
-		_VelocityDirection = Vector3.Lerp(_VelocityDirection, vector, 1f - Mathf.Pow(0.1f, Time.deltaTime));
+		Vector3 toTarget = _TransformToFollow.position - transform.position;
+		_VelocityDirection = Vector3.Lerp(_VelocityDirection, toTarget, 1f - Mathf.Pow(0.1f, Time.deltaTime));
 		_myRigidbody.MovePosition(_TransformToFollow.position);
 	}
 
