@@ -27,7 +27,7 @@ public class pcGrimeSystem : pcCleaningSystemBase
 			{
 				if (!pcDebugSettings_CU.EditorUnlockAllTools)
 				{
-					if ((bool)pcPersistentData.Instance)
+					if (pcPersistentData.Instance)
 					{
 						return pcPersistentData.Instance._Tools._BroomUnlocked;
 					}
