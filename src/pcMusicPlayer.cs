@@ -51,7 +51,7 @@ public class pcMusicPlayer : MonoBehaviour
         {
             _Volume = value;
             // During a fade Update owns the volume, so only set it directly when idle.
-            if ((bool)_AudioSource && _FadeMode == EFadeMode.None)
+            if (_AudioSource && _FadeMode == EFadeMode.None)
             {
                 _AudioSource.volume = _Volume * pcSoundManager.Instance.MusicVolumeFloat;
             }
@@ -67,7 +67,7 @@ public class pcMusicPlayer : MonoBehaviour
         set
         {
             _Pitch = value;
-            if ((bool)_AudioSource)
+            if (_AudioSource)
             {
                 _AudioSource.pitch = _Pitch;
             }
@@ -83,7 +83,7 @@ public class pcMusicPlayer : MonoBehaviour
         set
         {
             _Loop = value;
-            if ((bool)_AudioSource)
+            if (_AudioSource)
             {
                 _AudioSource.loop = _Loop;
             }
@@ -92,7 +92,7 @@ public class pcMusicPlayer : MonoBehaviour
 
     private void Awake()
     {
-        _AudioSource = K.Unity.GetOrAddComponent<AudioSource>(base.gameObject);
+        _AudioSource = K.Unity.GetOrAddComponent<AudioSource>(gameObject);
         _AudioSource.clip = _AudioClip;
         // Fully 2D so music does not pan or attenuate with the listener's position.
         _AudioSource.spatialBlend = 0f;
@@ -107,7 +107,7 @@ public class pcMusicPlayer : MonoBehaviour
         // but never updates.
         if (pcConfig.Instance.GetBool("AUDIO.DisableMusic", inDefault: false))
         {
-            base.gameObject.SetActive(value: false);
+            gameObject.SetActive(value: false);
         }
     }
 
@@ -192,7 +192,7 @@ public class pcMusicPlayer : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        float num = _Volume * pcSoundManager.Instance.MusicVolumeFloat;
+        float targetVolume = _Volume * pcSoundManager.Instance.MusicVolumeFloat;
         // Fades only advance while playing, so a stopped source stays frozen mid-fade.
         if (!IsPlaying)
         {
@@ -203,9 +203,9 @@ public class pcMusicPlayer : MonoBehaviour
             // Rate is full scale per _FadeTime, so with _FadeTime 1 and a target of 0.5 the
             // fade-in takes half a second.
             _AudioSource.volume += (1f / _FadeTime) * Time.unscaledDeltaTime;
-            if (_AudioSource.volume >= num)
+            if (_AudioSource.volume >= targetVolume)
             {
-                _AudioSource.volume = num;
+                _AudioSource.volume = targetVolume;
                 _FadeMode = EFadeMode.None;
             }
         }
@@ -216,7 +216,7 @@ public class pcMusicPlayer : MonoBehaviour
             {
                 _AudioSource.volume = 0f;
                 _FadeMode = EFadeMode.None;
-                if ((bool)_NextClip || _NextClipShouldBeNull)
+                if (_NextClip || _NextClipShouldBeNull)
                 {
                     // Reset the flag before starting the next clip so it does not apply to later
                     // fades.
@@ -236,7 +236,7 @@ public class pcMusicPlayer : MonoBehaviour
         else
         {
             // Idle frames keep following the music volume setting.
-            _AudioSource.volume = num;
+            _AudioSource.volume = targetVolume;
         }
     }
 }
