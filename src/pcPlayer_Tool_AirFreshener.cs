@@ -79,22 +79,22 @@ public class pcPlayer_Tool_AirFreshener : pcPlayer_Tool_Base
 		_CityTrees = UnityEngine.Object.FindObjectsOfType<pcFinale_CityTree>();
 		// Hides the prefab only when it lives under this tool, so it does not count as a live
 		// cloud.
-		if (_CloudPrefab.transform.parent == base.transform)
+		if (_CloudPrefab.transform.parent == transform)
 		{
 			_CloudPrefab.SetActive(value: false);
 		}
-		bool flag = false;
-		if ((bool)pcLevelSettings.Instance && (bool)pcLevelSettings.Instance._LevelDefinition && pcLevelSettings.Instance._LevelDefinition._AirFreshenerExtraMaxCloudCount)
+		bool useExtraCloudCount = false;
+		if (pcLevelSettings.Instance && pcLevelSettings.Instance._LevelDefinition && pcLevelSettings.Instance._LevelDefinition._AirFreshenerExtraMaxCloudCount)
 		{
-			flag = true;
+			useExtraCloudCount = true;
 		}
-		GameObject gameObject = new GameObject("CloudPool");
-		gameObject.transform.SetParent(base.transform);
+		GameObject poolObject = new GameObject("CloudPool");
+		poolObject.transform.SetParent(transform);
 		// The pool reuses spawned clouds when full, so the oldest clouds are recycled rather than
 		// spawning fails.
-		int spawnSize = (flag ? (_MaxCloudCount * 2) : _MaxCloudCount);
-		_CloudPool = CGameObjectStaticPool.AddPoolToGameObject(gameObject, _CloudPrefab, spawnSize, useFixedArrays: true, prespawnObjects: true, CGameObjectStaticPool.EFullBehvior.ReUseSpawned);
-		if ((bool)_EquippedMesh)
+		int spawnSize = (useExtraCloudCount ? (_MaxCloudCount * 2) : _MaxCloudCount);
+		_CloudPool = CGameObjectStaticPool.AddPoolToGameObject(poolObject, _CloudPrefab, spawnSize, useFixedArrays: true, prespawnObjects: true, CGameObjectStaticPool.EFullBehvior.ReUseSpawned);
+		if (_EquippedMesh)
 		{
 			_MeshBaseScale = _EquippedMesh.transform.localScale;
 			_EquippedMesh.gameObject.SetActive(value: false);
@@ -104,14 +104,14 @@ public class pcPlayer_Tool_AirFreshener : pcPlayer_Tool_Base
 	public override void OnToolDraw()
 	{
 		base.OnToolDraw();
-		if ((bool)_EquippedMesh)
+		if (_EquippedMesh)
 		{
 			_EquippedMesh.gameObject.SetActive(value: true);
 			if (_ScaleMeshWithUpgrades)
 			{
 				// Mesh scale rises linearly from base to _MeshMaxScale with upgrade level; level 2
 				// of 4 gives a 2.5x base scale when the max is 4.
-				_EquippedMesh.transform.localScale = _MeshBaseScale * Mathf.Lerp(1f, _MeshMaxScale, (float)_CloudSize.GetLevel() / (float)_CloudSize.GetMaxLevel());
+				_EquippedMesh.transform.localScale = _MeshBaseScale * Mathf.Lerp(1f, _MeshMaxScale, (float)_CloudSize.GetLevel() / _CloudSize.GetMaxLevel());
 			}
 		}
 	}
@@ -134,11 +134,11 @@ public class pcPlayer_Tool_AirFreshener : pcPlayer_Tool_Base
 	public override void OnToolHide()
 	{
 		base.OnToolHide();
-		if ((bool)_SprayVFX && _SprayVFX.isPlaying)
+		if (_SprayVFX && _SprayVFX.isPlaying)
 		{
 			_SprayVFX.Stop();
 		}
-		if ((bool)_EquippedMesh)
+		if (_EquippedMesh)
 		{
 			_EquippedMesh.gameObject.SetActive(value: false);
 		}
@@ -146,12 +146,12 @@ public class pcPlayer_Tool_AirFreshener : pcPlayer_Tool_Base
 
 	private void SpawnCloud()
 	{
-		GameObject gameObject = _CloudPool.SpawnInactive();
-		gameObject.transform.position = _CloudSpawnPos.transform.position;
+		GameObject cloud = _CloudPool.SpawnInactive();
+		cloud.transform.position = _CloudSpawnPos.transform.position;
 		// Scale set before activation, so OnEnable registers the cloud and coverage is counted at
 		// its final size.
-		gameObject.transform.localScale = _CloudPrefab.transform.localScale * _CloudSize.GetValue();
-		gameObject.SetActive(value: true);
+		cloud.transform.localScale = _CloudPrefab.transform.localScale * _CloudSize.GetValue();
+		cloud.SetActive(value: true);
 		_SprayVFX.Play();
 		_SpraySFX.Play3D(_CloudSpawnPos.transform.position);
 		GrowTrees();
@@ -160,10 +160,10 @@ public class pcPlayer_Tool_AirFreshener : pcPlayer_Tool_Base
 	private void GrowTrees()
 	{
 		// Trees within 3 units of the spawn point grow on every spray.
-		float num = 3f;
+		float growRadius = 3f;
 		for (int i = 0; i < _CityTrees.Length; i++)
 		{
-			if (Vector3.Distance(_CityTrees[i].transform.position, _CloudSpawnPos.transform.position) <= num)
+			if (Vector3.Distance(_CityTrees[i].transform.position, _CloudSpawnPos.transform.position) <= growRadius)
 			{
 				_CityTrees[i].GrowTree();
 			}
