@@ -96,8 +96,8 @@ public class pcQuest : MonoBehaviour
 		{
 			if (_PersistentID == null)
 			{
-				string name = SceneManager.GetActiveScene().name;
-				_PersistentID = (name + "." + _GameObjectName).ToLower();
+				string sceneName = SceneManager.GetActiveScene().name;
+				_PersistentID = (sceneName + "." + _GameObjectName).ToLower();
 			}
 			return _PersistentID;
 		}
@@ -127,11 +127,11 @@ public class pcQuest : MonoBehaviour
 	public void Awake()
 	{
 		_PersistentID = null;
-		_GameObjectName = base.gameObject.name;
+		_GameObjectName = gameObject.name;
 		// Sandbox mode turns the quest off before any step is gathered.
 		if (pcEngineObject.sIsSandboxMode)
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 			return;
 		}
 		_IsCurrentlyHidden = _IsHidden;
@@ -166,7 +166,7 @@ public class pcQuest : MonoBehaviour
 		{
 			_SkipNextUpdate = false;
 		}
-		else if (State == EState.InProgress && (bool)CurrentStep)
+		else if (State == EState.InProgress && CurrentStep)
 		{
 			CurrentStep.UpdateStep();
 		}
@@ -177,7 +177,7 @@ public class pcQuest : MonoBehaviour
 	{
 		if (State != EState.NotStarted)
 		{
-			Debug.LogWarning("Trying to start quest [" + base.name + "] but it's already started");
+			Debug.LogWarning("Trying to start quest [" + name + "] but it's already started");
 			return;
 		}
 		// Makes the first SendQuestChangedMessage after starting send the start notifications
@@ -206,16 +206,16 @@ public class pcQuest : MonoBehaviour
 	[ContextMenu("Advance Step")]
 	public void AdvanceStep()
 	{
-		bool flag = false;
-		if ((bool)CurrentStep)
+		bool previousStepEnded = false;
+		if (CurrentStep)
 		{
 			CurrentStep.EndStep();
 			CurrentStep.gameObject.SetActive(value: false);
-			flag = true;
+			previousStepEnded = true;
 		}
 		CurrentStep = null;
 		// Unhides only when a previous step ended, not when the first step begins.
-		if (_IsCurrentlyHidden && flag && (_HiddenShowOn == EHiddenShowOn.AnyStepCompleted || _HiddenShowOn == EHiddenShowOn.AnyProgressMade))
+		if (_IsCurrentlyHidden && previousStepEnded && (_HiddenShowOn == EHiddenShowOn.AnyStepCompleted || _HiddenShowOn == EHiddenShowOn.AnyProgressMade))
 		{
 			UnhideQuest();
 		}
@@ -262,7 +262,7 @@ public class pcQuest : MonoBehaviour
 			sLastPlayedSFXTime = Time.unscaledTime;
 			pcPrefabLibrary.Instance._QuestSuccessSFX.Play();
 		}
-		base.gameObject.name += " [SUCCESS]";
+		gameObject.name += " [SUCCESS]";
 	}
 
 	[ContextMenu("Fail Quest")]
@@ -291,7 +291,7 @@ public class pcQuest : MonoBehaviour
 			sLastPlayedSFXTime = Time.unscaledTime;
 			pcPrefabLibrary.Instance._QuestFailSFX.Play();
 		}
-		base.gameObject.name += " [FAIL]";
+		gameObject.name += " [FAIL]";
 	}
 
 	/// <summary>
@@ -306,26 +306,26 @@ public class pcQuest : MonoBehaviour
 		}
 		Debug.Log("Quest [" + PersistentID + "] loading persistent state.");
 		pcQuestPersistentData.CQuestData questData = pcQuestPersistentData.Instance.GetQuestData(PersistentID);
-		bool flag = questData != null && (questData._State == EState.CompletedSuccess || questData._State == EState.CompletedFailure);
+		bool isCompletedInSaveData = questData != null && (questData._State == EState.CompletedSuccess || questData._State == EState.CompletedFailure);
 		HasEverAwardedQuestPoints = questData?._HasAwardedQuestPoints ?? false;
-		bool flag2 = false;
-		if (!(flag || flag2))
+		bool simulateCompleted = false;
+		if (!(isCompletedInSaveData || simulateCompleted))
 		{
 			return;
 		}
-		EState eState = (flag2 ? EState.CompletedSuccess : questData._State);
-		Debug.Log("Quest [" + PersistentID + "] loading persistent state: " + eState);
-		State = eState;
+		EState loadedState = (simulateCompleted ? EState.CompletedSuccess : questData._State);
+		Debug.Log("Quest [" + PersistentID + "] loading persistent state: " + loadedState);
+		State = loadedState;
 		_IsCurrentlyHidden = false;
 		_IsTracked = false;
 		CurrentStep = null;
 		_CurrentStepIndex = -1;
-		if (eState == EState.CompletedSuccess)
+		if (loadedState == EState.CompletedSuccess)
 		{
 			// true marks this end as replayed from save data. Live completions pass false.
 			SendMessage("MsgQuestEndSuccess", true, SendMessageOptions.DontRequireReceiver);
 		}
-		else if (eState == EState.CompletedFailure)
+		else if (loadedState == EState.CompletedFailure)
 		{
 			SendMessage("MsgQuestEndFail", true, SendMessageOptions.DontRequireReceiver);
 		}
@@ -341,7 +341,7 @@ public class pcQuest : MonoBehaviour
 
 	private void SaveQuestStateToPersistentData()
 	{
-		if (_SavePersistentState && (bool)pcQuestPersistentData.Instance)
+		if (_SavePersistentState && pcQuestPersistentData.Instance)
 		{
 			Debug.Log("Quest [" + PersistentID + "] saving persistent state: " + State);
 			pcQuestPersistentData.Instance.SetQuestStatus(PersistentID, State, HasEverAwardedQuestPoints, LevelID);
