@@ -29,17 +29,17 @@ public class pcQuestPersistentData : MonoBehaviour
 	/// </summary>
 	public int GetCompletedSuccessQuestCountForLevel(string inLevelID)
 	{
-		int num = 0;
+		int completedCount = 0;
 		inLevelID = inLevelID.ToLower();
 		for (int i = 0; i < _Quests.Count; i++)
 		{
-			CQuestData cQuestData = _Quests[i];
-			if (cQuestData._LevelID.ToLower() == inLevelID && cQuestData._State == pcQuest.EState.CompletedSuccess)
+			CQuestData questData = _Quests[i];
+			if (questData._LevelID.ToLower() == inLevelID && questData._State == pcQuest.EState.CompletedSuccess)
 			{
-				num++;
+				completedCount++;
 			}
 		}
-		return num;
+		return completedCount;
 	}
 
 	/// <summary>
@@ -48,24 +48,24 @@ public class pcQuestPersistentData : MonoBehaviour
 	/// </summary>
 	public void SetQuestStatus(string inID, pcQuest.EState inState, bool inHasEverAwardedCrowputation, string inLevelID)
 	{
-		CQuestData cQuestData = null;
+		CQuestData questData = null;
 		for (int i = 0; i < _Quests.Count; i++)
 		{
 			if (_Quests[i]._QuestID == inID)
 			{
-				cQuestData = _Quests[i];
+				questData = _Quests[i];
 				break;
 			}
 		}
-		if (cQuestData == null)
+		if (questData == null)
 		{
-			cQuestData = new CQuestData();
-			cQuestData._QuestID = inID;
-			cQuestData._LevelID = inLevelID;
-			cQuestData._HasAwardedQuestPoints = inHasEverAwardedCrowputation;
-			_Quests.Add(cQuestData);
+			questData = new CQuestData();
+			questData._QuestID = inID;
+			questData._LevelID = inLevelID;
+			questData._HasAwardedQuestPoints = inHasEverAwardedCrowputation;
+			_Quests.Add(questData);
 		}
-		cQuestData._State = inState;
+		questData._State = inState;
 	}
 
 	public CQuestData GetQuestData(string inID)
@@ -85,11 +85,11 @@ public class pcQuestPersistentData : MonoBehaviour
 		Debug.Log("Deleting persistent Quest Data for " + inLevelID);
 		inLevelID = inLevelID.ToLower();
 		// Iterates backwards so RemoveAt does not skip the entry after each removal.
-		for (int num = _Quests.Count - 1; num >= 0; num--)
+		for (int i = _Quests.Count - 1; i >= 0; i--)
 		{
-			if (_Quests[num]._LevelID.ToLower() == inLevelID)
+			if (_Quests[i]._LevelID.ToLower() == inLevelID)
 			{
-				_Quests.RemoveAt(num);
+				_Quests.RemoveAt(i);
 			}
 		}
 	}
