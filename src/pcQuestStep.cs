@@ -27,7 +27,7 @@ public class pcQuestStep : MonoBehaviour
 	{
 		get
 		{
-			if ((bool)Quest)
+			if (Quest)
 			{
 				return Quest.CurrentStep == this;
 			}
@@ -62,7 +62,7 @@ public class pcQuestStep : MonoBehaviour
 
 	public virtual void UpdateStep()
 	{
-		bool flag = false;
+		bool anyTaskIncomplete = false;
 		// Only tasks without a result are updated. A step with no tasks advances on its first
 		// update.
 		for (int i = 0; i < _Tasks.Length; i++)
@@ -70,10 +70,10 @@ public class pcQuestStep : MonoBehaviour
 			if (!_Tasks[i].IsCompletedAny)
 			{
 				_Tasks[i].UpdateTask();
-				flag = true;
+				anyTaskIncomplete = true;
 			}
 		}
-		if (_AdvanceWhenAllTasksCompleted && !flag)
+		if (_AdvanceWhenAllTasksCompleted && !anyTaskIncomplete)
 		{
 			Quest.AdvanceStep();
 		}
