@@ -50,7 +50,7 @@ public class pcQuestTask : MonoBehaviour
 	{
 		QuestStep = GetComponentInParent<pcQuestStep>();
 		Quest = GetComponentInParent<pcQuest>();
-		_GameObjectName = base.gameObject.name;
+		_GameObjectName = gameObject.name;
 	}
 
 	/// <summary>
@@ -76,7 +76,7 @@ public class pcQuestTask : MonoBehaviour
 			}
 			// The prefix only renames the object in the hierarchy. Localization keys use the name
 			// captured in Awake.
-			base.gameObject.name = "[OK] " + base.gameObject.name;
+			gameObject.name = "[OK] " + gameObject.name;
 			// Success unhides only for AnyTaskCompleted. Failure also unhides for AnyProgressMade.
 			if (Quest.IsCurrentlyHidden && Quest._HiddenShowOn == pcQuest.EHiddenShowOn.AnyTaskCompleted)
 			{
@@ -98,7 +98,7 @@ public class pcQuestTask : MonoBehaviour
 			{
 				_OnTaskCompletedFail.Invoke(this);
 			}
-			base.gameObject.name = "[FAIL] " + base.gameObject.name;
+			gameObject.name = "[FAIL] " + gameObject.name;
 			if (Quest.IsCurrentlyHidden && (Quest._HiddenShowOn == pcQuest.EHiddenShowOn.AnyTaskCompleted || Quest._HiddenShowOn == pcQuest.EHiddenShowOn.AnyProgressMade))
 			{
 				Quest.UnhideQuest();
