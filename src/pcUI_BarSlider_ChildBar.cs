@@ -8,7 +8,7 @@ public class pcUI_BarSlider_ChildBar : MonoBehaviour, IPointerClickHandler
 {
 	public void OnPointerClick(PointerEventData eventData)
 	{
-		pcUI_BarSlider lPC = base.gameObject.GetComponentInParent<pcUI_BarSlider>();
+		pcUI_BarSlider lPC = gameObject.GetComponentInParent<pcUI_BarSlider>();
 		if (lPC)
 		{
 			lPC.OnBarClicked(this);
