@@ -30,7 +30,7 @@ public class pcZombie : pcLevelMonoBehavior
 
 	public float _WalkAroundRadius = 5f;
 
-	public pcZombie.EBehavior _DefaultBehavior;
+	public EBehavior _DefaultBehavior;
 
 	public bool _ChasePlayer = true;
 
@@ -103,7 +103,7 @@ public class pcZombie : pcLevelMonoBehavior
 
 	private Vector3 _SpawnPos;
 
-	protected pcZombie.EBehavior _Behavior;
+	protected EBehavior _Behavior;
 
 	public bool IsDyingOrDead
 	{
@@ -114,9 +114,9 @@ public class pcZombie : pcLevelMonoBehavior
 	protected void Awake()
 	{
 		_Behavior = _DefaultBehavior;
-		_myAnimator = K.Unity.GetThisOrChildComponentRecursive<Animator>(base.gameObject, null);
+		_myAnimator = K.Unity.GetThisOrChildComponentRecursive<Animator>(gameObject, null);
 		_myWalker = base.GetComponent<pcCreatureWalker>();
-		_SpawnPos = base.transform.position;
+		_SpawnPos = transform.position;
 		_PlayerGO = GameObject.FindGameObjectWithTag("Player");
 	}
 
@@ -150,7 +150,7 @@ public class pcZombie : pcLevelMonoBehavior
 		// This leash only applies while away from the default behaviour, so a monster whose
 		// default is WalkAround can still wander past the limit. The radius is compared squared to
 		// avoid a square root.
-		if (_LimitMaxDistanceFromSpawn && (base.transform.position - _SpawnPos).sqrMagnitude > _MaxDistanceFromSpawn * _MaxDistanceFromSpawn && _Behavior != _DefaultBehavior)
+		if (_LimitMaxDistanceFromSpawn && (transform.position - _SpawnPos).sqrMagnitude > _MaxDistanceFromSpawn * _MaxDistanceFromSpawn && _Behavior != _DefaultBehavior)
 		{
 			_myWalker.Stop(true);
 			_Behavior = _DefaultBehavior;
@@ -158,9 +158,9 @@ public class pcZombie : pcLevelMonoBehavior
 		}
 		// With no player found, the distance becomes 99999, which is over any sane _ChaseRange, so
 		// a chase ends at once.
-		Vector3 vector = (_PlayerGO ? (_PlayerGO.transform.position - (_myVisionCone ? _myVisionCone.transform.position : base.transform.position)) : Vector3.zero);
-		float y = (_PlayerGO ? vector.magnitude : 99999f);
-		if (_Behavior == pcZombie.EBehavior.Idle)
+		Vector3 toPlayer = (_PlayerGO ? (_PlayerGO.transform.position - (_myVisionCone ? _myVisionCone.transform.position : transform.position)) : Vector3.zero);
+		float distToPlayer = (_PlayerGO ? toPlayer.magnitude : 99999f);
+		if (_Behavior == EBehavior.Idle)
 		{
 			if (_ReturnToSpawnPos)
 			{
@@ -168,36 +168,36 @@ public class pcZombie : pcLevelMonoBehavior
 			}
 			DetectPlayer();
 		}
-		else if (_Behavior == pcZombie.EBehavior.RunToPoint)
+		else if (_Behavior == EBehavior.RunToPoint)
 		{
 			_myWalker.RunTo_SameY(_RunToPoint);
 		}
-		else if (_Behavior == pcZombie.EBehavior.WalkToPoint)
+		else if (_Behavior == EBehavior.WalkToPoint)
 		{
 			_myWalker.WalkTo_SameY(_WalkToPoint);
 		}
-		else if (_Behavior == pcZombie.EBehavior.WalkAround)
+		else if (_Behavior == EBehavior.WalkAround)
 		{
 			if (_myWalker.HasReachedDestination || !_myWalker.HasDestination)
 			{
-				Vector3 vector3;
+				Vector3 wanderTarget;
 				if (_ReturnToSpawnPos)
 				{
 					// insideUnitSphere also has a Y part; Y is then pinned to the spawn or current
 					// height so the target stays on the walker's plane.
-					vector3 = _SpawnPos + Random.insideUnitSphere * _WalkAroundRadius;
-					vector3.y = _SpawnPos.y;
+					wanderTarget = _SpawnPos + Random.insideUnitSphere * _WalkAroundRadius;
+					wanderTarget.y = _SpawnPos.y;
 				}
 				else
 				{
-					vector3 = base.transform.position + Random.insideUnitSphere * _WalkAroundRadius;
-					vector3.y = base.transform.position.y;
+					wanderTarget = transform.position + Random.insideUnitSphere * _WalkAroundRadius;
+					wanderTarget.y = transform.position.y;
 				}
-				_myWalker.WalkTo(vector3);
+				_myWalker.WalkTo(wanderTarget);
 			}
 			DetectPlayer();
 		}
-		else if (_Behavior == pcZombie.EBehavior.SpottingPlayer)
+		else if (_Behavior == EBehavior.SpottingPlayer)
 		{
 			if (_myVisionCone)
 			{
@@ -205,7 +205,7 @@ public class pcZombie : pcLevelMonoBehavior
 				// _DetectionTimeToChase; losing sight first sends the monster back to default.
 				if (_myVisionCone.DurationPlayerVisible > _DetectionTimeToChase)
 				{
-					_Behavior = pcZombie.EBehavior.ChasePlayer;
+					_Behavior = EBehavior.ChasePlayer;
 				}
 				else if (!_myVisionCone.IsPlayerVisible)
 				{
@@ -217,25 +217,25 @@ public class pcZombie : pcLevelMonoBehavior
 				_Behavior = _DefaultBehavior;
 			}
 		}
-		else if (_Behavior == pcZombie.EBehavior.ChasePlayer)
+		else if (_Behavior == EBehavior.ChasePlayer)
 		{
 			// The chase range is checked before the attack range, so _AttackRange must be smaller
 			// than _ChaseRange, or the monster stops chasing before it can attack.
-			if (y > _ChaseRange)
+			if (distToPlayer > _ChaseRange)
 			{
 				_myWalker.Stop(true);
 				_Behavior = _DefaultBehavior;
 			}
-			else if (y < _AttackRange)
+			else if (distToPlayer < _AttackRange)
 			{
 				_myWalker.Stop(true);
-				_Behavior = pcZombie.EBehavior.AttackPlayer;
+				_Behavior = EBehavior.AttackPlayer;
 				_myAnimator.SetTrigger("AttackPlayer");
 				_AttackTimer = 0f;
 				_HasDealthDamageThisAttack = false;
 				if (_AttackSFX != null)
 				{
-					_AttackSFX.Play3D(base.transform.position);
+					_AttackSFX.Play3D(transform.position);
 				}
 			}
 			else if (_ChaseIsRun)
@@ -247,14 +247,14 @@ public class pcZombie : pcLevelMonoBehavior
 				_myWalker.WalkTo_SameY(_PlayerGO.transform.position);
 			}
 		}
-		else if (_Behavior == pcZombie.EBehavior.AttackPlayer)
+		else if (_Behavior == EBehavior.AttackPlayer)
 		{
 			_AttackTimer += Time.deltaTime;
 			if (_AttackTimer >= _AttackDuration)
 			{
 				if (_myVisionCone && _myVisionCone.IsPlayerVisible)
 				{
-					_Behavior = pcZombie.EBehavior.ChasePlayer;
+					_Behavior = EBehavior.ChasePlayer;
 				}
 				else
 				{
@@ -264,11 +264,11 @@ public class pcZombie : pcLevelMonoBehavior
 			else if (!_HasDealthDamageThisAttack && _AttackTimer >= _DamageDelay)
 			{
 				_HasDealthDamageThisAttack = true;
-				if (y < _DamageRange)
+				if (distToPlayer < _DamageRange)
 				{
 					if (_DamageHitSFX != null)
 					{
-						_DamageHitSFX.Play3D(base.transform.position);
+						_DamageHitSFX.Play3D(transform.position);
 					}
 					if (_DamageHitVFX != null)
 					{
@@ -285,7 +285,7 @@ public class pcZombie : pcLevelMonoBehavior
 				_myWalker.RotateTowardsIncremental_SameY(_PlayerGO.transform.position, Time.deltaTime);
 			}
 		}
-		else if (_Behavior == pcZombie.EBehavior.DamagedFlinch)
+		else if (_Behavior == EBehavior.DamagedFlinch)
 		{
 			_FlinchTimer += Time.deltaTime;
 			if (_FlinchTimer > _FlinchDuration)
@@ -311,7 +311,7 @@ public class pcZombie : pcLevelMonoBehavior
 		}
 		if (_myVisionCone && _myVisionCone.IsPlayerVisible)
 		{
-			_Behavior = pcZombie.EBehavior.SpottingPlayer;
+			_Behavior = EBehavior.SpottingPlayer;
 			_myWalker.Stop(true);
 		}
 	}
@@ -322,11 +322,11 @@ public class pcZombie : pcLevelMonoBehavior
 		{
 			return;
 		}
-		if (_Behavior == pcZombie.EBehavior.DamagedFlinch)
+		if (_Behavior == EBehavior.DamagedFlinch)
 		{
 			return;
 		}
-		_Behavior = pcZombie.EBehavior.DamagedFlinch;
+		_Behavior = EBehavior.DamagedFlinch;
 		_FlinchTimer = 0f;
 		_myWalker.Stop(true);
 		this.PlayGroanSFX();
@@ -353,7 +353,7 @@ public class pcZombie : pcLevelMonoBehavior
 			return;
 		}
 		IsDyingOrDead = true;
-		_Behavior = pcZombie.EBehavior.Dying;
+		_Behavior = EBehavior.Dying;
 		_myWalker.Stop(true);
 		this.PlayGroanSFX();
 		_myAnimator.SetTrigger("Dying");
@@ -366,23 +366,23 @@ public class pcZombie : pcLevelMonoBehavior
 
 	private void DestroyMyselfBaby()
 	{
-		Object.Destroy(base.gameObject);
+		Object.Destroy(gameObject);
 	}
 
 	public void OnHitByCleaningBlob()
 	{
 		// Knockback is skipped while running to a point, so scripted runs are not pushed off
 		// course.
-		if (_Behavior == pcZombie.EBehavior.RunToPoint)
+		if (_Behavior == EBehavior.RunToPoint)
 		{
 			return;
 		}
 		_myAnimator.CrossFadeInFixedTime("GotDamaged", 0.25f);
 		// The push points away from the player, flat on XZ, scaled by _WaterKnockback.
-		Vector3 vector = base.transform.position - _PlayerGO.transform.position;
-		vector.y = 0f;
-		vector = vector.normalized;
-		_myWalker.AddForce(vector * _WaterKnockback);
+		Vector3 knockbackDir = transform.position - _PlayerGO.transform.position;
+		knockbackDir.y = 0f;
+		knockbackDir = knockbackDir.normalized;
+		_myWalker.AddForce(knockbackDir * _WaterKnockback);
 	}
 
 	public bool IsGettingHitByForce()
@@ -400,13 +400,13 @@ public class pcZombie : pcLevelMonoBehavior
 	{
 		// Unlike WalkToPoint, this does not set the walker target now; the next level update does
 		// it.
-		_Behavior = pcZombie.EBehavior.RunToPoint;
+		_Behavior = EBehavior.RunToPoint;
 		_RunToPoint = point;
 	}
 
 	public void WalkToPoint(Vector3 point)
 	{
-		_Behavior = pcZombie.EBehavior.WalkToPoint;
+		_Behavior = EBehavior.WalkToPoint;
 		_WalkToPoint = point;
 		_myWalker.WalkTo_SameY(point);
 	}
@@ -415,7 +415,7 @@ public class pcZombie : pcLevelMonoBehavior
 	{
 		_myAnimator.SetBool("IsRunning", false);
 		_myAnimator.SetFloat("Speed", 0f);
-		_Behavior = pcZombie.EBehavior.Idle;
+		_Behavior = EBehavior.Idle;
 		_myWalker.Stop(true);
 	}
 }
