@@ -36,7 +36,7 @@ public class pcZombie_ShadowMonster : pcLevelMonoBehavior
 		_myDamagable = base.GetComponent<pcDamagable>();
 		// Needs pcDamagable on the same object, and its _Health must already be set in Awake.
 		_NextFlinchDamageTreshold = _myDamagable._Health - _FlinchEveryDamageInterval;
-		_ReceivingDamage.Create(base.gameObject, "ReceivingDamageSFX");
+		_ReceivingDamage.Create(gameObject, "ReceivingDamageSFX");
 	}
 
 	public void MsgDamagableGotDamage(GameObject inAttacker = null)
@@ -53,7 +53,7 @@ public class pcZombie_ShadowMonster : pcLevelMonoBehavior
 			}
 			if (_myFlinchSFX != null)
 			{
-				_myFlinchSFX.Play3D(base.transform.position);
+				_myFlinchSFX.Play3D(transform.position);
 			}
 		}
 		if (!_ReceivingDamage.AudioSourceController.IsPlay)
@@ -80,7 +80,7 @@ public class pcZombie_ShadowMonster : pcLevelMonoBehavior
 		}
 		if (_myDieSFX != null)
 		{
-			_myDieSFX.Play3D(base.transform.position);
+			_myDieSFX.Play3D(transform.position);
 		}
 		if (_myDieVFX)
 		{
@@ -97,7 +97,7 @@ public class pcZombie_ShadowMonster : pcLevelMonoBehavior
 				// The die VFX is unparented so it keeps playing after the object is deactivated.
 				_myDieVFX.transform.SetParent(null);
 			}
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 }
