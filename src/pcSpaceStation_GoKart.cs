@@ -44,7 +44,6 @@ public class pcSpaceStation_GoKart : MonoBehaviour
         // line exactly.
         Vector3 respawnPos = _SpawnPos + transform.right * Random.Range(-_RespawnHorizontalRange, _RespawnHorizontalRange);
         transform.position = respawnPos;
-        _myRB.position = respawnPos;
         _myRB.MovePosition(respawnPos);
         _CurrentSpeed = Random.Range(_SpeedMin, _SpeedMax);
         // Resetting here allows one hit per run.

@@ -109,7 +109,7 @@ namespace UnityEngine
 		public Vector3 velocity { get => _Velocity; set => _Velocity = value; }
 		/// <summary>Radians per second, in world space.</summary>
 		public Vector3 angularVelocity { get => _AngularVelocity; set => _AngularVelocity = value; }
-		public Vector3 position { get => transform.position; set => transform.position = value; }
+		public Vector3 position { get => transform.position; }
 		public Quaternion rotation { get => transform.rotation; }
 
 		/// <summary>A teleport through the transform before the next step wins over the pending move.</summary>
