@@ -234,11 +234,13 @@ public class pcPhotoMode : pcLevelMonoBehavior {
 			Cursor.lockState = CursorLockMode.Locked;
 		}
 		
-		// This expects an object tagged Player. Its pose is stored so exit can return the
-		// character to it.
+		// The object tagged Player, if any, has its pose stored so exit can return the character
+		// to it.
 		_PlayerGO = GameObject.FindGameObjectWithTag("Player");
-		_PlayerOrgPos = _PlayerGO.transform.position;
-		_PlayerOrgRot = _PlayerGO.transform.rotation;
+		if(_PlayerGO) {
+			_PlayerOrgPos = _PlayerGO.transform.position;
+			_PlayerOrgRot = _PlayerGO.transform.rotation;
+		}
 		
 		_FaceIndex = -1;
 		_WantsToExit = false;

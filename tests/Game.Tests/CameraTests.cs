@@ -260,6 +260,13 @@ public class CameraTests : EngineTest
 		Assert.True(Camera.main.GetComponent<CinemachineBrain>().enabled);
 		Assert.Equal(CursorLockMode.None, Cursor.lockState);
 
+		// Without a player the mode still opens and closes.
+		Object.Destroy(player);
+		Press("Photomode Toggle");
+		Assert.True(pcPhotoMode.IsPhotomodeActive);
+		Press("Photomode Toggle");
+		Assert.Equal(1f, Time.timeScale);
+
 		Press("Photomode Toggle");
 		Press("Pause");
 		Assert.False(pcPhotoMode.IsPhotomodeActive);
