@@ -95,7 +95,16 @@ public class pcFireSystem : MonoBehaviour
 		{
 			_Fires.Add( inFlammable );
 
-			if ( !inFlammable._SpawnUnpooledFireParticle )
+			// A flammable switched off while burning still holds its effect, which is lit again
+			// instead of a second one.
+			pcFireParticleVFX lOldFire = inFlammable.GetComponentInChildren<pcFireParticleVFX>( true );
+			if ( lOldFire && lOldFire.transform.parent == inFlammable.transform )
+			{
+				lOldFire.transform.SetParent( null );
+				lOldFire.gameObject.SetActive( true );
+				lOldFire.AttachTo( inFlammable );
+			}
+			else if ( !inFlammable._SpawnUnpooledFireParticle )
 			{
 				// Pooled particles reuse the oldest spawned one when the pool is full, so past the
 				// maximum earlier fires lose their effect.

@@ -106,6 +106,30 @@ public class HazardTests : EngineTest
 	}
 
 	[Fact]
+	public void BurningFlammableSwitchedOffAndOnKeepsOneFireEffect()
+	{
+		pcFlammable pooled = null, unpooled = null;
+		Begin("pcLevel", () =>
+		{
+			Room();
+			pooled = On<pcFlammable>("Pooled", Vector3.zero);
+			unpooled = On<pcFlammable>("Unpooled", Vector3.right * 5f);
+			unpooled._SpawnUnpooledFireParticle = true;
+		});
+		Stub.Step(2);
+		pooled.Inflame();
+		unpooled.Inflame();
+		pooled.enabled = false;
+		pooled.enabled = true;
+		unpooled.gameObject.SetActive(false);
+		unpooled.gameObject.SetActive(true);
+		Stub.Step();
+		Assert.Single(pooled.GetComponentsInChildren<pcFireParticleVFX>(), f => f.gameObject.activeInHierarchy);
+		Assert.Single(unpooled.GetComponentsInChildren<pcFireParticleVFX>(true));
+		Assert.True(unpooled.GetComponentInChildren<ParticleSystem>().isPlaying);
+	}
+
+	[Fact]
 	public void SoakingPutsOutFireTintsAndPlaysOnePooledSplash()
 	{
 		pcWettable crate = null, other = null;
