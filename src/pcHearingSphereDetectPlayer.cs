@@ -20,6 +20,7 @@ public class pcHearingSphereDetectPlayer : pcLevelMonoBehavior
 
 	private GameObject _PlayerGO;
 	private Collider _PlayerCollider;
+	private pcPlayer _Player;
 
 	public Vector3 LastHeardPosition { get; private set; } = Vector3.zero;
 	public float DurationPlayerHeard { get; private set; }
@@ -34,6 +35,7 @@ public class pcHearingSphereDetectPlayer : pcLevelMonoBehavior
 		if (_PlayerGO)
 		{
 			_PlayerCollider = _PlayerGO.GetComponent<Collider>();
+			_Player = _PlayerGO.GetComponent<pcPlayer>();
 		}
 	}
 
@@ -55,9 +57,21 @@ public class pcHearingSphereDetectPlayer : pcLevelMonoBehavior
 			? _PlayerCollider.bounds.center
 			: _PlayerGO.transform.position;
 		Vector3 directionToPlayer = playerPos - transform.position;
-		
-		// The player counts as heard on every frame while present; no radius or line check is
-		// applied.
+
+		// The radius follows how the player moves, walking when there is no player body to ask.
+		// Anything other than the player between the two blocks the sound.
+		float radius = !_Player ? _HearRadius_Walking
+			: (_Player.IsCrouching ? _HearRadius_Crouching : (_Player.IsSprinting ? _HearRadius_Sprinting : _HearRadius_Walking));
+		RaycastHit hitInfo;
+		if (directionToPlayer.sqrMagnitude > radius * radius
+			|| (_DoLineCheck && Physics.Raycast(transform.position, directionToPlayer.normalized, out hitInfo, directionToPlayer.magnitude, _LineCheckMask.value, QueryTriggerInteraction.Ignore)
+				&& !hitInfo.collider.gameObject.CompareTag("Player")))
+		{
+			IsPlayerHeard = false;
+			DurationPlayerHeard = 0f;
+			return;
+		}
+
 		IsPlayerHeard = true;
 
 		DurationPlayerHeard += Time.deltaTime;

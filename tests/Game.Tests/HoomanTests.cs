@@ -242,6 +242,24 @@ public class HoomanTests : EngineTest
 	}
 
 	[Fact]
+	public void HearingSphereHearsThePlayerWithinTheWalkingRadiusAndNotThroughAWall()
+	{
+		pcHearingSphereDetectPlayer ears = null;
+		GameObject player = Street(-8, () => ears = Hooman(0, 0, go => go.AddComponent<pcHearingSphereDetectPlayer>()).GetComponent<pcHearingSphereDetectPlayer>());
+		Assert.True(ears.IsPlayerHeard && ears.DurationPlayerHeard > 0f);
+		player.transform.position = new Vector3(0, 0, -12);
+		Stub.Step();
+		Assert.False(ears.IsPlayerHeard);
+		Assert.Equal(0f, ears.DurationPlayerHeard);
+		player.transform.position = new Vector3(0, 0, -8);
+		BoxCollider wall = new GameObject("Wall").AddComponent<BoxCollider>();
+		wall.transform.position = new Vector3(0, 0, -4);
+		wall.size = new Vector3(4f, 4f, 0.5f);
+		Stub.Step();
+		Assert.False(ears.IsPlayerHeard);
+	}
+
+	[Fact]
 	public void PanicDropsTheHeldBagAndSpawnsOnceWhileForcePanicReopensPanicForAWhile()
 	{
 		pcHooman h = null;
