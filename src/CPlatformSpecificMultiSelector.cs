@@ -34,8 +34,9 @@ public class CPlatformSpecificMultiSelector : MonoBehaviour
 		Check( _PC_Linux, kPlatform == pcEngineObject.EPlatform.PC_Linux );
 		Check( _WebGL, kPlatform == pcEngineObject.EPlatform.WebGL );
 		Check( _NintendoSwitch, kPlatform == pcEngineObject.EPlatform.NintendoSwitch );
-		Check( _XboxOne, kPlatform == pcEngineObject.EPlatform.XboxOne );
-		Check( _PS4, kPlatform == pcEngineObject.EPlatform.PS4 );
+		// The newer consoles have no slot of their own and show their predecessor's object.
+		Check( _XboxOne, kPlatform == pcEngineObject.EPlatform.XboxOne || kPlatform == pcEngineObject.EPlatform.XboxSeries );
+		Check( _PS4, kPlatform == pcEngineObject.EPlatform.PS4 || kPlatform == pcEngineObject.EPlatform.PS5 );
 		Check( _Android, kPlatform == pcEngineObject.EPlatform.Android );
 		Check( _ApplePhone, kPlatform == pcEngineObject.EPlatform.ApplePhone );
 	}

@@ -383,5 +383,13 @@ public class CoreTests : EngineTest
 		Assert.False(hidden.activeSelf || pc.activeSelf);
 		Assert.True(gone == null);
 		Assert.True(kept.activeSelf && sw.activeSelf);
+
+		Application.platform = RuntimePlatform.PS5;
+		Level(() =>
+		{
+			CPlatformSpecificMultiSelector m = Go("Selector").AddComponent<CPlatformSpecificMultiSelector>();
+			m._PC_Windows = pc = Go("PCPrompt"); m._PS4 = sw = Go("PSPrompt");
+		});
+		Assert.True(sw.activeSelf && !pc.activeSelf);
 	}
 }
