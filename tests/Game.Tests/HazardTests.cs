@@ -127,6 +127,8 @@ public class HazardTests : EngineTest
 		Assert.Single(pooled.GetComponentsInChildren<pcFireParticleVFX>(), f => f.gameObject.activeInHierarchy);
 		Assert.Single(unpooled.GetComponentsInChildren<pcFireParticleVFX>(true));
 		Assert.True(unpooled.GetComponentInChildren<ParticleSystem>().isPlaying);
+		Stub.Step(60);
+		Assert.True(unpooled.GetComponentInChildren<Light>().intensity > 1.5f);
 	}
 
 	[Fact]
